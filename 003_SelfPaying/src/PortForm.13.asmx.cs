@@ -12,21 +12,9 @@ namespace SelfPaying
     /// <summary>
     /// PortForm 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.Web.Services.Protocols.SoapDocumentService(RoutingStyle = System.Web.Services.Protocols.SoapServiceRoutingStyle.RequestElement)]
-    [System.ComponentModel.ToolboxItem(false)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
-        private string strKey;
-        private string strID;
-        private string strPassWord;
         private string strRetXml { get; set; }
-
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         #region 取消挂号
         [WebMethod(Description = "预约挂号取消")]

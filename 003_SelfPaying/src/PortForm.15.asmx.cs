@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
-using DataModel.ServiceModel;
 using SystemModel;
 using SystemModel.DisposeModel;
 using System.Xml;

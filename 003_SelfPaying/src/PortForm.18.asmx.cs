@@ -17,11 +17,7 @@ namespace SelfPaying
     /// value. The SOAP contract therefore does not describe the fields, and the XML paths read in
     /// each method form the real interface.
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [SoapDocumentService(RoutingStyle = SoapServiceRoutingStyle.RequestElement)]
-    [System.ComponentModel.ToolboxItem(false)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
         #region 一、HIS 系统服务调用中间件
 

@@ -13,11 +13,7 @@ namespace SelfPaying
     /// <summary>
     /// PortForm 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    [System.Web.Services.Protocols.SoapDocumentService(RoutingStyle = System.Web.Services.Protocols.SoapServiceRoutingStyle.RequestElement)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
         /// <summary>
         /// 购买病历本
@@ -54,7 +50,7 @@ namespace SelfPaying
                 string userID = classRecXml.GetFirstValue("Request/UserID");
 
                 //处方List
-                List<XmlNode> xmlRecList = classRecXml.GetNodes("Request/List/Item");
+                XmlNodeList xmlRecList = classRecXml.GetNodes("Request/List/Item");
 
                 //金额
                 string payTypeName = "0";

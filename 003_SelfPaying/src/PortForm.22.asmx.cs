@@ -10,11 +10,7 @@ using System.Xml;
 
 namespace SelfPaying
 {
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    [SoapDocumentService(RoutingStyle = SoapServiceRoutingStyle.RequestElement)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
 
         [WebMethod(Description ="获取发票列表详情")]

@@ -682,14 +682,6 @@ namespace SelfPaying
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private static string MaskPassword(string xml)
-        {
-            if (string.IsNullOrEmpty(xml))
-            {
-                return xml;
-            }
-            return Regex.Replace(xml, "<Password>.*?</Password>", "<Password>******</Password>", RegexOptions.Singleline);
-        }
         #endregion
     }
 }

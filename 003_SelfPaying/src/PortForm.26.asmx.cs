@@ -11,11 +11,7 @@ using System.Xml;
 
 namespace SelfPaying
 {
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]    
-    [System.Web.Services.Protocols.SoapDocumentService(RoutingStyle = System.Web.Services.Protocols.SoapServiceRoutingStyle.RequestElement)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
         private string strKey = "YOUR_KEY";
         private string strID = "YOUR_ID";

@@ -612,10 +612,5 @@ namespace SelfPaying
         /// <summary>
         /// 转义SQL字符串中的单引号
         /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
-
     }
 }

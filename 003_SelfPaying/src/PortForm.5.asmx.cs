@@ -559,10 +559,6 @@ namespace SelfPaying
             }
         }
 
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         #endregion
     }
 }

@@ -42,11 +42,6 @@ namespace SelfPaying
             return f.ToString();
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         [WebMethod(Description = "在线退费")]
         public string BillAccountMzBack(string strXML)
         {

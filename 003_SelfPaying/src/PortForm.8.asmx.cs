@@ -597,11 +597,6 @@ namespace SelfPaying
             return objXML.GetXmlString();
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         private static string MaskPassword(string xml)
         {
             if (string.IsNullOrEmpty(xml))

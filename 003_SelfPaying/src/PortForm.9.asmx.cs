@@ -11,11 +11,6 @@ namespace SelfPaying
 {
     public partial class PortForm : System.Web.Services.WebService
     {
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         #region  门诊预交金接口
         [WebMethod(Description = "查询门诊充值记录<诊疗卡>")]
         public string QueryPrePayRecord(string strXML)

@@ -767,5 +767,20 @@ namespace SelfPaying
                 return strXmlEncode;
             }
         }
+
+        /// <summary>Each distinct value of the column, as key and value, in first-seen order.</summary>
+        private static Dictionary<string, string> getDataTableItem(DataTable table, string column)
+        {
+            Dictionary<string, string> items = new Dictionary<string, string>();
+            foreach (DataRow row in table.Rows)
+            {
+                string value = row[column].ToString();
+                if (!items.ContainsKey(value))
+                {
+                    items.Add(value, value);
+                }
+            }
+            return items;
+        }
     }
 }

@@ -13,17 +13,8 @@ namespace SelfPaying
     /// <summary>
     /// PortForm 的摘要说明
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [SoapDocumentService(RoutingStyle = SoapServiceRoutingStyle.RequestElement)]
-    [System.ComponentModel.ToolboxItem(false)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         [WebMethod(Description = "查询挂号记录")]
         public string QueryRegRecord(string strXML)
         {

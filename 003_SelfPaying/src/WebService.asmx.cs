@@ -18,11 +18,7 @@ using DisposeModel = SystemModel.DisposeModel;
 
 namespace SelfPaying
 {
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    [System.Web.Services.Protocols.SoapDocumentService(RoutingStyle = System.Web.Services.Protocols.SoapServiceRoutingStyle.RequestElement)]
-    public class PortForm : System.Web.Services.WebService
+    public partial class PortForm : System.Web.Services.WebService
     {
 
         #region 住院押金接口
@@ -940,10 +936,5 @@ namespace SelfPaying
         /// </summary>
         /// <param name="value">原值</param>
         /// <returns></returns>
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
     }
 }

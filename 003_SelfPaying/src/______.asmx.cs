@@ -9,7 +9,6 @@ using System.Data;
 using SystemModel.DisposeModel;
 using DataModel.EnumModel;
 using System.Xml;
-using DataModel.OutPatientModel;
 using System.Data.SqlClient;
 using System.Web.Configuration;
 using System.Text.RegularExpressions;
@@ -664,9 +663,5 @@ namespace SelfPaying
         }
         #endregion
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

@@ -1,0 +1,56 @@
+-- Tables, views and sequences of the hospital database that the service's SQL reads and writes
+-- (Oracle DDL, loaded by stubs/mariadb.sh into MariaDB in Oracle mode).
+
+-- 号表: one row a clinic label, date and time of day
+CREATE TABLE clinic_for_regist (
+  clinic_date DATE,
+  clinic_label VARCHAR2(40),
+  time_desc VARCHAR2(20),
+  registration_limits NUMBER,
+  appointment_limits NUMBER,
+  current_no NUMBER,
+  registration_num NUMBER,
+  appointment_num NUMBER
+);
+
+-- 号别
+CREATE TABLE clinic_index (
+  clinic_label VARCHAR2(40),
+  clinic_dept VARCHAR2(20),
+  doctor VARCHAR2(20),
+  clinic_type VARCHAR2(20)
+);
+
+CREATE TABLE dept_dict (
+  dept_code VARCHAR2(20),
+  dept_name VARCHAR2(40),
+  dept_rank NUMBER
+);
+
+CREATE TABLE staff_dict (
+  user_name VARCHAR2(20),
+  name VARCHAR2(20),
+  title VARCHAR2(20)
+);
+
+-- 号类的收费项目
+CREATE TABLE clinic_type_setting (
+  clinic_type VARCHAR2(20),
+  charge_item VARCHAR2(20),
+  price_item VARCHAR2(20)
+);
+
+CREATE TABLE price_list (
+  item_code VARCHAR2(20),
+  price NUMBER,
+  stop_date DATE
+);
+
+-- 出诊医生排班: each schedule row with its clinic label's department and doctor
+CREATE VIEW v_staff_dict_dr AS
+SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.dept_rank,
+       s.user_name, s.name, s.title
+  FROM clinic_for_regist r
+  JOIN clinic_index i ON i.clinic_label = r.clinic_label
+  LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
+  LEFT JOIN staff_dict s ON s.user_name = i.doctor;
