@@ -24,13 +24,16 @@ CREATE TABLE clinic_index (
 CREATE TABLE dept_dict (
   dept_code VARCHAR2(20),
   dept_name VARCHAR2(40),
-  dept_rank NUMBER
+  dept_rank NUMBER,
+  outp_or_inp VARCHAR2(2)
 );
 
 CREATE TABLE staff_dict (
   user_name VARCHAR2(20),
   name VARCHAR2(20),
-  title VARCHAR2(20)
+  title VARCHAR2(20),
+  dept_code VARCHAR2(20),
+  job VARCHAR2(20)
 );
 
 -- 号类的收费项目
@@ -44,6 +47,17 @@ CREATE TABLE price_list (
   item_code VARCHAR2(20),
   price NUMBER,
   stop_date DATE
+);
+
+-- 门诊预交金收据
+CREATE TABLE prepayment_rcpt (
+  rcpt_no VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  transact_type VARCHAR2(10),
+  transact_date DATE,
+  pay_way VARCHAR2(20),
+  amount NUMBER,
+  operator_no VARCHAR2(20)
 );
 
 -- 出诊医生排班: each schedule row with its clinic label's department and doctor
