@@ -41,7 +41,12 @@ CREATE TABLE clinic_type_setting (
 );
 
 CREATE TABLE price_list (
+  item_class VARCHAR2(2),
   item_code VARCHAR2(20),
+  item_name VARCHAR2(100),
+  item_spec VARCHAR2(50),
+  units VARCHAR2(10),
+  input_code VARCHAR2(20),
   price NUMBER,
   stop_date DATE
 );

@@ -522,10 +522,8 @@ namespace SelfPaying
                 }
                 DataTable TimeStan = ToOracle.ExecuteSqlToDT(countTimeStan);
                 string countTime;
-                // This count query branches on Type "A", while the page query above branches on
-                // Type "1". With Type "1", the page and this count are drawn from opposite class
-                // groups.
-                if (Type.Equals("A"))
+                // The count query branches on Type as the page query above does.
+                if (Type.Equals("1"))
                 {
                     countTime = "  SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS='A' or  ITEM_CLASS='B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL";
                 }
