@@ -54,3 +54,56 @@ SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.
   JOIN clinic_index i ON i.clinic_label = r.clinic_label
   LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
   LEFT JOIN staff_dict s ON s.user_name = i.doctor;
+
+-- 病人主索引
+CREATE TABLE pat_master_index (
+  patient_id VARCHAR2(20),
+  inp_no VARCHAR2(20)
+);
+
+-- 住院记录
+CREATE TABLE pat_visit (
+  patient_id VARCHAR2(20),
+  visit_id NUMBER,
+  admission_date_time DATE,
+  discharge_date_time DATE
+);
+
+-- 住院押金
+CREATE TABLE prepayment_rcpt (
+  patient_id VARCHAR2(20),
+  visit_id NUMBER,
+  rcpt_no VARCHAR2(20),
+  amount NUMBER,
+  pay_way VARCHAR2(20),
+  transact_type VARCHAR2(20),
+  transact_date DATE,
+  operator_no VARCHAR2(20),
+  used_flag VARCHAR2(1)
+);
+
+-- 自助机押金收据号
+CREATE SEQUENCE seq_rcpt_zzj;
+
+-- 住院费用明细
+CREATE TABLE inp_bill_detail (
+  patient_id VARCHAR2(20),
+  visit_id NUMBER,
+  item_code VARCHAR2(20),
+  item_name VARCHAR2(100),
+  item_spec VARCHAR2(50),
+  units VARCHAR2(20),
+  amount NUMBER,
+  item_price NUMBER,
+  price_quotiety NUMBER,
+  charges NUMBER,
+  billing_date_time DATE
+);
+
+-- 住院清单打印记录
+CREATE TABLE inp_bill_detail_print (
+  ibdp_id VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  billing_date_time DATE,
+  ibdp_print VARCHAR2(20)
+);

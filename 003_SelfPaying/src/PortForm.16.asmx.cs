@@ -45,7 +45,7 @@ namespace SelfPaying
                 and b.billing_date_time >=
                     to_date('" + DateTime.Parse(BeginDate).ToString("yyyy/MM/dd 00:00:01") + @"', 'yyyy/MM/dd hh24:mi:ss')
                 and b.billing_date_time <=
-                    to_date('" + DateTime.Parse(EndDate).ToString("yyyy/MM/dd 00:00:01") + @"', 'yyyy/MM/dd hh24:mi:ss') ORDER BY billing_date_time ";
+                    to_date('" + DateTime.Parse(EndDate).ToString("yyyy/MM/dd 23:59:59") + @"', 'yyyy/MM/dd hh24:mi:ss') ORDER BY billing_date_time ";
                 DataTable reDT = ToOracle.ExecuteSqlToDT(strSql);
                 if (reDT != null && reDT.Rows.Count > 0)
                 {
