@@ -58,11 +58,13 @@ CREATE TABLE price_list (
 CREATE TABLE prepayment_rcpt (
   rcpt_no VARCHAR2(20),
   patient_id VARCHAR2(20),
-  transact_type VARCHAR2(10),
+  transact_type VARCHAR2(20),
   transact_date DATE,
   pay_way VARCHAR2(20),
   amount NUMBER,
-  operator_no VARCHAR2(20)
+  operator_no VARCHAR2(20),
+  visit_id NUMBER,
+  used_flag VARCHAR2(1)
 );
 
 -- 出诊医生排班: each schedule row with its clinic label's department and doctor
@@ -86,19 +88,6 @@ CREATE TABLE pat_visit (
   visit_id NUMBER,
   admission_date_time DATE,
   discharge_date_time DATE
-);
-
--- 住院押金
-CREATE TABLE prepayment_rcpt (
-  patient_id VARCHAR2(20),
-  visit_id NUMBER,
-  rcpt_no VARCHAR2(20),
-  amount NUMBER,
-  pay_way VARCHAR2(20),
-  transact_type VARCHAR2(20),
-  transact_date DATE,
-  operator_no VARCHAR2(20),
-  used_flag VARCHAR2(1)
 );
 
 -- 自助机押金收据号
