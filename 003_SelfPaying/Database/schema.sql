@@ -54,3 +54,105 @@ SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.
   JOIN clinic_index i ON i.clinic_label = r.clinic_label
   LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
   LEFT JOIN staff_dict s ON s.user_name = i.doctor;
+
+-- 患者档案（卡）
+CREATE TABLE pat_card_memo (
+  patient_id VARCHAR2(20),
+  card_no VARCHAR2(40),
+  card_type VARCHAR2(20),
+  expiration_date DATE,
+  name VARCHAR2(40),
+  sex VARCHAR2(8),
+  date_of_birth DATE,
+  nation VARCHAR2(20),
+  id_no VARCHAR2(20),
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  flag VARCHAR2(10),
+  operator VARCHAR2(20),
+  phone_number VARCHAR2(20)
+);
+
+-- 病人就诊卡
+CREATE TABLE medical_card_memo (
+  patient_id VARCHAR2(20),
+  card_no VARCHAR2(40),
+  card_type VARCHAR2(20),
+  expiration_date DATE,
+  account_status VARCHAR2(2),
+  alergy_drugs VARCHAR2(100),
+  diag1 VARCHAR2(100),
+  diag2 VARCHAR2(100),
+  diag3 VARCHAR2(100),
+  blood_type VARCHAR2(10),
+  account_pwd VARCHAR2(40),
+  rcpt_no VARCHAR2(20),
+  flag VARCHAR2(10),
+  operator_no VARCHAR2(20),
+  operate_date DATE,
+  card_money NUMBER,
+  psw VARCHAR2(40)
+);
+
+-- 病人主索引
+CREATE TABLE pat_master_index (
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  sex VARCHAR2(8),
+  date_of_birth DATE,
+  id_no VARCHAR2(20),
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  next_of_kin_phone VARCHAR2(20),
+  operator VARCHAR2(20),
+  create_date DATE
+);
+
+-- 预交金
+CREATE TABLE prepayment_rcpt (
+  patient_id VARCHAR2(20),
+  rcpt_no VARCHAR2(20),
+  amount NUMBER,
+  pay_way VARCHAR2(20),
+  bank VARCHAR2(40),
+  check_no VARCHAR2(20),
+  transact_type VARCHAR2(10),
+  transact_date DATE,
+  operator_no VARCHAR2(20),
+  refunded_rcpt_no VARCHAR2(20),
+  acct_no VARCHAR2(40),
+  addr VARCHAR2(100),
+  check_div VARCHAR2(20),
+  bank_code VARCHAR2(20),
+  visit_id NUMBER,
+  settled_no VARCHAR2(20),
+  used_rcpt_no VARCHAR2(20),
+  used_flag VARCHAR2(2),
+  bank_auount_no VARCHAR2(40),
+  invoice_no VARCHAR2(20),
+  serial_no VARCHAR2(40),
+  settled_pre_no VARCHAR2(20),
+  settle_balance NUMBER,
+  wx_order_no VARCHAR2(64),
+  card_no VARCHAR2(40)
+);
+
+-- 预交金支付明细（POS、微信）
+CREATE TABLE prepayment_rcpt_extend1 (
+  pre1_id VARCHAR2(20),
+  pre1_rcpt_no VARCHAR2(40),
+  pre1_type VARCHAR2(10),
+  pre1_wx_no VARCHAR2(64),
+  pre1_wx_indent_no VARCHAR2(64),
+  pre1_wx_serial_no VARCHAR2(64),
+  pre1_pos_no VARCHAR2(40),
+  pre1_batch_no VARCHAR2(40),
+  pre1_reference_no VARCHAR2(40),
+  pre1_pos_terminal_no VARCHAR2(40),
+  pre1_business_no VARCHAR2(40),
+  pre1_date VARCHAR2(20),
+  pre1_time VARCHAR2(20)
+);
+
+-- 病人ID、预交金收据号
+CREATE SEQUENCE sq_patid;

@@ -434,7 +434,7 @@ namespace SelfPaying
                                 bllOracl.SetInsert("PRE1_POS_TERMINAL_NO", strResultList[5], "0");
                                 bllOracl.SetInsert("PRE1_BUSINESS_NO", strResultList[6], "0");
                                 bllOracl.SetInsert("PRE1_DATE", strResultList[7], "0");
-                                bllOracl.SetInsert("PRE1_TIME", strResultList[9], "0");
+                                bllOracl.SetInsert("PRE1_TIME", strResultList[8], "0");
                             }
                             bllOracl.SetInsert("PRE1_ID", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "1");
                             lstSql.Add(bllOracl.GetInsert());

@@ -4,7 +4,8 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   - TO_CHAR(x) with one plain argument (a number, e.g. seq.nextval; MariaDB's TO_CHAR takes only
+//     dates and strings) becomes CAST(x AS CHAR).
 using System;
 using System.Data;
 using MySqlConnector;
@@ -96,7 +97,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return sql;
+            return System.Text.RegularExpressions.Regex.Replace(sql, @"\bTO_CHAR\s*\(\s*([^(),']+?)\s*\)", "CAST($1 AS CHAR)",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
     }
 
