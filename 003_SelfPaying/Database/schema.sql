@@ -18,7 +18,8 @@ CREATE TABLE clinic_index (
   clinic_label VARCHAR2(40),
   clinic_dept VARCHAR2(20),
   doctor VARCHAR2(20),
-  clinic_type VARCHAR2(20)
+  clinic_type VARCHAR2(20),
+  clinic_position VARCHAR2(40)
 );
 
 CREATE TABLE dept_dict (
@@ -30,7 +31,9 @@ CREATE TABLE dept_dict (
 CREATE TABLE staff_dict (
   user_name VARCHAR2(20),
   name VARCHAR2(20),
-  title VARCHAR2(20)
+  title VARCHAR2(20),
+  dept_code VARCHAR2(20),
+  input_code VARCHAR2(20)
 );
 
 -- 号类的收费项目
@@ -44,6 +47,118 @@ CREATE TABLE price_list (
   item_code VARCHAR2(20),
   price NUMBER,
   stop_date DATE
+);
+
+-- 挂号记录 (预约: mode_code 'Z', registration_status 0)
+CREATE TABLE clinic_master (
+  visit_date DATE,
+  visit_no NUMBER,
+  clinic_label VARCHAR2(40),
+  visit_time_desc VARCHAR2(20),
+  serial_no NUMBER,
+  serial_no_actual NUMBER,
+  patient_id VARCHAR2(20),
+  name VARCHAR2(20),
+  name_phonetic VARCHAR2(40),
+  sex VARCHAR2(4),
+  age NUMBER,
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  insurance_no VARCHAR2(20),
+  clinic_type VARCHAR2(20),
+  first_visit_indicator NUMBER,
+  visit_dept VARCHAR2(20),
+  doctor VARCHAR2(20),
+  registering_date DATE,
+  regist_fee NUMBER,
+  clinic_fee NUMBER,
+  other_fee NUMBER,
+  clinic_charge NUMBER,
+  registration_status NUMBER,
+  clinic_no VARCHAR2(20),
+  operator VARCHAR2(20),
+  mode_code VARCHAR2(4),
+  card_name VARCHAR2(20),
+  mr_provided_indicator NUMBER,
+  patient_source VARCHAR2(20),
+  media_source VARCHAR2(20),
+  clinic_self NUMBER,
+  pay_way VARCHAR2(20),
+  trade_no VARCHAR2(40),
+  fund_fee NUMBER,
+  cash_fee NUMBER,
+  self_fee NUMBER,
+  insur_flag NUMBER
+);
+
+-- 挂号顺序号 (outpadm.visit_no)
+CREATE SEQUENCE visit_no;
+
+-- 挂号分解, 加快查询
+CREATE TABLE tb_registrationresolve (
+  visit_date DATE,
+  visit_text VARCHAR2(20),
+  visit_no NUMBER
+);
+
+-- 病人 (就诊卡)
+CREATE TABLE pat_card_memo (
+  patient_id VARCHAR2(20),
+  name VARCHAR2(20),
+  sex VARCHAR2(4),
+  date_of_birth DATE,
+  id_no VARCHAR2(20),
+  phone_number VARCHAR2(20),
+  charge_type VARCHAR2(20)
+);
+
+-- 预交金
+CREATE TABLE prepayment_rcpt (
+  patient_id VARCHAR2(20),
+  card_no VARCHAR2(20),
+  amount NUMBER,
+  used_flag VARCHAR2(1),
+  visit_id NUMBER
+);
+
+-- 门诊处方 (charge_indicator 0: 未收费)
+CREATE TABLE outp_presc (
+  visit_date DATE,
+  visit_no NUMBER,
+  charge_indicator NUMBER,
+  charges NUMBER
+);
+
+-- 门诊治疗
+CREATE TABLE outp_treat_rec (
+  visit_date DATE,
+  visit_no NUMBER,
+  charge_indicator NUMBER,
+  charges NUMBER
+);
+
+-- 门诊处方明细
+CREATE TABLE outp_presc_t (
+  visit_date DATE,
+  visit_no NUMBER,
+  serial_no NUMBER,
+  order_no NUMBER,
+  presc_no NUMBER,
+  drug_code VARCHAR2(20),
+  ordered_by_dept VARCHAR2(20),
+  ordered_by_doctor VARCHAR2(20),
+  charge_indicator NUMBER
+);
+
+-- 门诊医嘱费用
+CREATE TABLE outp_orders_costs (
+  visit_date DATE,
+  visit_no NUMBER,
+  serial_no NUMBER,
+  order_no NUMBER,
+  item_class VARCHAR2(4),
+  item_code VARCHAR2(20),
+  charges NUMBER
 );
 
 -- 出诊医生排班: each schedule row with its clinic label's department and doctor

@@ -4,8 +4,9 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   owner.seq.nextval / owner.seq.currval: the schema owner is dropped (one database here), seq.nextval.
 using System;
+using System.Text.RegularExpressions;
 using System.Data;
 using MySqlConnector;
 
@@ -96,7 +97,7 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return sql;
+            return Regex.Replace(sql, @"\b\w+\.(\w+\.(nextval|currval))\b", "$1", RegexOptions.IgnoreCase);
         }
     }
 
