@@ -4,10 +4,13 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   - TO_CHAR(x) with one plain argument (a number, e.g. seq.nextval; MariaDB's TO_CHAR takes only
-//     dates and strings) becomes CAST(x AS CHAR).
+//   - owner.seq.nextval / owner.seq.currval: the schema owner is dropped (one database here);
+//   - to_date(column) with no format: the column (a DATE read back as a DATE);
+//   - TO_CHAR(x) with one plain argument (a number such as seq.nextval; MariaDB's TO_CHAR takes
+//     only dates and strings): CAST(x AS CHAR).
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace Oracle.ManagedDataAccess.Client
@@ -97,8 +100,9 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return System.Text.RegularExpressions.Regex.Replace(sql, @"\bTO_CHAR\s*\(\s*([^(),']+?)\s*\)", "CAST($1 AS CHAR)",
-                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b\w+\.(\w+\.(nextval|currval))\b", "$1", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bto_date\(\s*(\w+)\s*\)", "$1", RegexOptions.IgnoreCase);
+            return Regex.Replace(sql, @"\bTO_CHAR\s*\(\s*([^(),']+?)\s*\)", "CAST($1 AS CHAR)", RegexOptions.IgnoreCase);
         }
     }
 
