@@ -5,7 +5,8 @@ DELIMITER //
 
 DROP FUNCTION IF EXISTS TO_DATE //
 -- TO_DATE(text, format): the Oracle format's YYYY, MM, DD, HH24, HH, MI and SS read the text;
--- as in Oracle, any of - / . : separates any two fields.
+-- as in Oracle, any of - / . : separates any two fields, and text with none of them reads the
+-- fields by their widths (20240105 as YYYY/MM/DD).
 CREATE FUNCTION TO_DATE(txt VARCHAR(64), fmt VARCHAR(64)) RETURNS DATETIME DETERMINISTIC
 BEGIN
   DECLARE f VARCHAR(64) DEFAULT REPLACE(REPLACE(REPLACE(UPPER(fmt), '/', '-'), '.', '-'), ':', '-');
@@ -16,6 +17,9 @@ BEGIN
   SET f = REPLACE(f, 'HH', '%H');
   SET f = REPLACE(f, 'MI', '%i');
   SET f = REPLACE(f, 'SS', '%s');
+  IF LOCATE('-', REPLACE(REPLACE(REPLACE(txt, '/', '-'), '.', '-'), ':', '-')) = 0 THEN
+    SET f = REPLACE(f, '-', '');
+  END IF;
   RETURN STR_TO_DATE(REPLACE(REPLACE(REPLACE(txt, '/', '-'), '.', '-'), ':', '-'), f);
 END //
 

@@ -362,7 +362,7 @@ namespace SelfPaying
                         row.AppendChild(parttimeid);
                         XmlElement hospitalid = xmlDoc2.CreateNode("hospitalid", HisModel.strHisCode);
                         row.AppendChild(hospitalid);
-                        XmlElement scheduleidnew = xmlDoc2.CreateNode("scheduleid", dr["TIME_DESC"].ToString() + "_" + dr["CLINIC_LABEL"].ToString() + "_" + dr["TIME_DESC"].ToString());
+                        XmlElement scheduleidnew = xmlDoc2.CreateNode("scheduleid", dr["CLINIC_DATE"].ToString() + "_" + dr["TIME_DESC"].ToString() + "_" + dr["CLINIC_LABEL"].ToString());
                         row.AppendChild(scheduleidnew);
                         XmlElement starttime = xmlDoc2.CreateNode("starttime", "");
                         row.AppendChild(starttime);

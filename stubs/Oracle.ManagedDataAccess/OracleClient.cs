@@ -4,9 +4,11 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   - owner.sequence.nextval -> sequence.nextval (the stand-in has one schema; the sequence is in it);
+//   - to_date(column) with no format -> the column (a DATE read back as a DATE).
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace Oracle.ManagedDataAccess.Client
@@ -96,7 +98,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return sql;
+            sql = Regex.Replace(sql, @"\b\w+\.(\w+\.nextval)\b", "$1", RegexOptions.IgnoreCase);
+            return Regex.Replace(sql, @"\bto_date\(\s*(\w+)\s*\)", "$1", RegexOptions.IgnoreCase);
         }
     }
 
