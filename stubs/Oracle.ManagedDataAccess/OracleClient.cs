@@ -4,7 +4,8 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   - an ideographic (full-width) space U+3000 outside a quoted literal becomes a plain space:
+//     Oracle reads it as white space, MariaDB as a syntax error.
 using System;
 using System.Data;
 using MySqlConnector;
@@ -96,7 +97,20 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return sql;
+            char[] text = sql.ToCharArray();
+            bool quoted = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\'')
+                {
+                    quoted = !quoted;
+                }
+                else if (text[i] == '\u3000' && !quoted)
+                {
+                    text[i] = ' ';
+                }
+            }
+            return new string(text);
         }
     }
 
