@@ -161,7 +161,15 @@ CREATE TABLE outp_presc (
   visit_date DATE,
   visit_no NUMBER,
   charge_indicator NUMBER,
-  charges NUMBER
+  charges NUMBER,
+  serial_no VARCHAR2(20),
+  presc_no NUMBER,
+  item_no NUMBER,
+  drug_code VARCHAR2(20),
+  drug_name VARCHAR2(80),
+  drug_spec VARCHAR2(40),
+  units VARCHAR2(20),
+  amount NUMBER
 );
 
 -- 门诊治疗
@@ -169,7 +177,14 @@ CREATE TABLE outp_treat_rec (
   visit_date DATE,
   visit_no NUMBER,
   charge_indicator NUMBER,
-  charges NUMBER
+  charges NUMBER,
+  serial_no VARCHAR2(20),
+  item_no NUMBER,
+  item_code VARCHAR2(20),
+  item_name VARCHAR2(80),
+  item_spec VARCHAR2(40),
+  units VARCHAR2(20),
+  amount NUMBER
 );
 
 -- 门诊处方明细
@@ -205,6 +220,107 @@ SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.
   LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
   LEFT JOIN staff_dict s ON s.user_name = i.doctor;
 
+-- 门诊就诊记录
+CREATE TABLE clinic_master (
+  visit_date DATE,
+  visit_no NUMBER,
+  patient_id VARCHAR2(20),
+  clinic_no VARCHAR2(20),
+  clinic_label VARCHAR2(40),
+  visit_time_desc VARCHAR2(20),
+  serial_no NUMBER,
+  serial_no_actual NUMBER,
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  sex VARCHAR2(10),
+  age NUMBER,
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  insurance_no VARCHAR2(40),
+  clinic_type VARCHAR2(20),
+  first_visit_indicator NUMBER,
+  visit_dept VARCHAR2(20),
+  doctor VARCHAR2(20),
+  registration_status NUMBER,
+  registering_date DATE,
+  regist_fee NUMBER,
+  clinic_fee NUMBER,
+  other_fee NUMBER,
+  clinic_charge NUMBER,
+  operator VARCHAR2(20),
+  mode_code VARCHAR2(10),
+  card_name VARCHAR2(40),
+  mr_provided_indicator NUMBER,
+  patient_source VARCHAR2(20),
+  media_source VARCHAR2(20),
+  clinic_self NUMBER,
+  pay_way VARCHAR2(20),
+  trade_no VARCHAR2(40),
+  fund_fee NUMBER,
+  cash_fee NUMBER,
+  self_fee NUMBER,
+  insur_flag NUMBER,
+  returned_date DATE
+);
+
+-- 门诊收据主记录
+CREATE TABLE outp_rcpt_master (
+  rcpt_no VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  unit_in_contract VARCHAR2(20),
+  visit_date DATE,
+  total_costs NUMBER,
+  total_charges NUMBER,
+  operator_no VARCHAR2(20)
+);
+
+-- 门诊收据的支付方式
+CREATE TABLE outp_payments_money (
+  rcpt_no VARCHAR2(20),
+  payment_no NUMBER,
+  money_type VARCHAR2(20),
+  payment_amount NUMBER,
+  refunded_amount NUMBER,
+  prepay_no VARCHAR2(20),
+  yj_flag VARCHAR2(10),
+  yj_dt_impback DATE
+);
+
+-- 门诊收据明细
+CREATE TABLE outp_bill_items (
+  visit_date DATE,
+  visit_no NUMBER,
+  rcpt_no VARCHAR2(20),
+  item_no NUMBER,
+  item_class VARCHAR2(10),
+  class_on_rcpt VARCHAR2(10),
+  item_code VARCHAR2(20),
+  item_name VARCHAR2(80),
+  item_spec VARCHAR2(40),
+  amount NUMBER,
+  units VARCHAR2(20),
+  performed_by VARCHAR2(20),
+  costs NUMBER,
+  charges NUMBER,
+  confirmed_operator VARCHAR2(20),
+  confirmed_datetime DATE,
+  invoice_no VARCHAR2(20),
+  flag VARCHAR2(10),
+  repetition NUMBER,
+  class_on_reckoning VARCHAR2(10),
+  subj_code VARCHAR2(10),
+  price_quotiety NUMBER,
+  item_price NUMBER,
+  order_no NUMBER,
+  sub_order_no NUMBER,
+  printed_rcpt_no VARCHAR2(20),
+  administration VARCHAR2(40)
+);
+
 -- 病人主索引
 CREATE TABLE pat_master_index (
   patient_id VARCHAR2(20),
@@ -226,11 +342,17 @@ CREATE TABLE pat_visit (
   patient_id VARCHAR2(20),
   visit_id NUMBER,
   admission_date_time DATE,
-  discharge_date_time DATE
+  discharge_date_time DATE,
+  dept_admission_to VARCHAR2(20),
+  bedno VARCHAR2(20),
+  total_payments NUMBER
 );
 
 -- 自助机押金收据号
 CREATE SEQUENCE seq_rcpt_zzj;
+
+  charge_type VARCHAR2(20)
+);
 
 -- 住院费用明细
 CREATE TABLE inp_bill_detail (
@@ -302,49 +424,6 @@ SELECT r.clinic_date, r.clinic_label, r.time_desc, r.registration_limits, r.appo
   FROM clinic_for_regist r
   JOIN clinic_index i ON i.clinic_label = r.clinic_label;
 
--- 挂号记录
-CREATE TABLE clinic_master (
-  visit_date DATE,
-  visit_no NUMBER,
-  clinic_label VARCHAR2(40),
-  visit_time_desc VARCHAR2(20),
-  serial_no NUMBER,
-  serial_no_actual NUMBER,
-  patient_id VARCHAR2(20),
-  name VARCHAR2(40),
-  name_phonetic VARCHAR2(40),
-  sex VARCHAR2(10),
-  age NUMBER,
-  identity VARCHAR2(20),
-  charge_type VARCHAR2(20),
-  insurance_no VARCHAR2(40),
-  clinic_type VARCHAR2(20),
-  first_visit_indicator NUMBER,
-  visit_dept VARCHAR2(20),
-  doctor VARCHAR2(20),
-  registration_status NUMBER,
-  registering_date DATE,
-  regist_fee NUMBER,
-  clinic_fee NUMBER,
-  other_fee NUMBER,
-  clinic_charge NUMBER,
-  clinic_no VARCHAR2(20),
-  operator VARCHAR2(20),
-  mode_code VARCHAR2(10),
-  card_name VARCHAR2(40),
-  mr_provided_indicator NUMBER,
-  patient_source VARCHAR2(20),
-  media_source VARCHAR2(20),
-  clinic_self NUMBER,
-  pay_way VARCHAR2(20),
-  trade_no VARCHAR2(40),
-  fund_fee NUMBER,
-  cash_fee NUMBER,
-  self_fee NUMBER,
-  insur_flag NUMBER,
-  returned_date DATE
-);
-
 -- 退号记录
 CREATE TABLE clinic_returned_acct (
   visit_date DATE,
@@ -360,4 +439,7 @@ CREATE TABLE clinic_returned_acct (
   returned_date DATE,
   returned_operator VARCHAR2(20),
   pay_way VARCHAR2(20)
+);
+  rcpt_no VARCHAR2(20),
+  charges NUMBER
 );

@@ -8,6 +8,8 @@
 //   - to_date(column) with no format: the column (a DATE read back as a DATE);
 //   - TO_CHAR(x) with one plain argument (a number such as seq.nextval; MariaDB's TO_CHAR takes
 //     only dates and strings): CAST(x AS CHAR).
+//   - an ideographic (full-width) space U+3000 outside a quoted literal becomes a plain space:
+//     Oracle reads it as white space, MariaDB as a syntax error.
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -100,6 +102,20 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
+            char[] text = sql.ToCharArray();
+            bool quoted = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\'')
+                {
+                    quoted = !quoted;
+                }
+                else if (text[i] == '\u3000' && !quoted)
+                {
+                    text[i] = ' ';
+                }
+            }
+            sql = new string(text);
             sql = Regex.Replace(sql, @"\b\w+\.(\w+\.(nextval|currval))\b", "$1", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bto_date\(\s*(\w+)\s*\)", "$1", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"\bTO_CHAR\s*\(\s*([^(),']+?)\s*\)", "CAST($1 AS CHAR)", RegexOptions.IgnoreCase);
