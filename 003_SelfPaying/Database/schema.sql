@@ -34,8 +34,6 @@ CREATE TABLE staff_dict (
   name VARCHAR2(20),
   title VARCHAR2(20),
   dept_code VARCHAR2(20),
-  job VARCHAR2(20),
-  input_code VARCHAR2(20),
   emp_no VARCHAR2(20),
   input_code VARCHAR2(20),
   job VARCHAR2(20),
@@ -50,15 +48,117 @@ CREATE TABLE clinic_type_setting (
 );
 
 CREATE TABLE price_list (
-  item_class VARCHAR2(2),
   item_code VARCHAR2(20),
+  price NUMBER,
+  stop_date DATE,
+  item_class VARCHAR2(2),
   item_name VARCHAR2(100),
   item_spec VARCHAR2(50),
   units VARCHAR2(10),
-  input_code VARCHAR2(20),
-  price NUMBER,
-  stop_date DATE
+  input_code VARCHAR2(20)
 );
+
+-- 出诊医生排班: each schedule row with its clinic label's department and doctor
+CREATE VIEW v_staff_dict_dr AS
+SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.dept_rank,
+       s.user_name, s.name, s.title
+  FROM clinic_for_regist r
+  JOIN clinic_index i ON i.clinic_label = r.clinic_label
+  LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
+  LEFT JOIN staff_dict s ON s.user_name = i.doctor;
+
+-- 当日出诊安排: each schedule row with its clinic label's doctor (no column shared with staff_dict)
+CREATE VIEW v_arrange AS
+SELECT r.clinic_date, r.clinic_label, r.time_desc, r.registration_limits, r.appointment_limits,
+       r.current_no, r.registration_num, r.appointment_num, i.doctor
+  FROM clinic_for_regist r
+  JOIN clinic_index i ON i.clinic_label = r.clinic_label;
+
+-- 病人主索引
+CREATE TABLE pat_master_index (
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  sex VARCHAR2(10),
+  date_of_birth DATE,
+  id_no VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  create_date DATE,
+  identity VARCHAR2(20),
+  next_of_kin_phone VARCHAR2(20),
+  operator VARCHAR2(20),
+  inp_no VARCHAR2(20)
+);
+
+-- 挂号记录
+CREATE TABLE clinic_master (
+  visit_date DATE,
+  visit_no NUMBER,
+  clinic_label VARCHAR2(40),
+  visit_time_desc VARCHAR2(20),
+  serial_no NUMBER,
+  serial_no_actual NUMBER,
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  sex VARCHAR2(10),
+  age NUMBER,
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  insurance_no VARCHAR2(40),
+  clinic_type VARCHAR2(20),
+  first_visit_indicator NUMBER,
+  visit_dept VARCHAR2(20),
+  doctor VARCHAR2(20),
+  registration_status NUMBER,
+  registering_date DATE,
+  regist_fee NUMBER,
+  clinic_fee NUMBER,
+  other_fee NUMBER,
+  clinic_charge NUMBER,
+  clinic_no VARCHAR2(20),
+  operator VARCHAR2(20),
+  mode_code VARCHAR2(10),
+  card_name VARCHAR2(40),
+  mr_provided_indicator NUMBER,
+  patient_source VARCHAR2(20),
+  media_source VARCHAR2(20),
+  clinic_self NUMBER,
+  pay_way VARCHAR2(20),
+  trade_no VARCHAR2(40),
+  fund_fee NUMBER,
+  cash_fee NUMBER,
+  self_fee NUMBER,
+  insur_flag NUMBER,
+  returned_date DATE
+);
+
+-- 挂号的分时说明
+CREATE TABLE tb_registrationresolve (
+  visit_date DATE,
+  visit_no NUMBER,
+  visit_text VARCHAR2(40)
+);
+
+-- 退号记录
+CREATE TABLE clinic_returned_acct (
+  visit_date DATE,
+  visit_no NUMBER,
+  clinic_label VARCHAR2(40),
+  time_desc VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  patient_name VARCHAR2(40),
+  regist_fee NUMBER,
+  clinic_fee NUMBER,
+  other_fee NUMBER,
+  operator VARCHAR2(20),
+  returned_date DATE,
+  returned_operator VARCHAR2(20),
+  pay_way VARCHAR2(20)
+);
+
+-- 挂号序号 (outpadm.visit_no)
+CREATE SEQUENCE visit_no;
 
 -- 门诊预交金收据
 CREATE TABLE prepayment_rcpt (
@@ -69,8 +169,9 @@ CREATE TABLE prepayment_rcpt (
   pay_way VARCHAR2(20),
   amount NUMBER,
   operator_no VARCHAR2(20),
-  visit_id NUMBER,
+  card_no VARCHAR2(40),
   used_flag VARCHAR2(2),
+  visit_id NUMBER,
   bank VARCHAR2(40),
   check_no VARCHAR2(20),
   refunded_rcpt_no VARCHAR2(20),
@@ -85,57 +186,7 @@ CREATE TABLE prepayment_rcpt (
   serial_no VARCHAR2(40),
   settled_pre_no VARCHAR2(20),
   settle_balance NUMBER,
-  wx_order_no VARCHAR2(64),
-  card_no VARCHAR2(40),
-  create TABLE clinic_master (,
-  visit_date DATE,
-  visit_no NUMBER,
-  clinic_label VARCHAR2(40),
-  visit_time_desc VARCHAR2(20),
-  serial_no NUMBER,
-  serial_no_actual NUMBER,
-  patient_id VARCHAR2(20),
-  name VARCHAR2(20),
-  name_phonetic VARCHAR2(40),
-  sex VARCHAR2(4),
-  age NUMBER,
-  identity VARCHAR2(20),
-  charge_type VARCHAR2(20),
-  insurance_no VARCHAR2(20),
-  clinic_type VARCHAR2(20),
-  first_visit_indicator NUMBER,
-  visit_dept VARCHAR2(20),
-  doctor VARCHAR2(20),
-  registering_date DATE,
-  regist_fee NUMBER,
-  clinic_fee NUMBER,
-  other_fee NUMBER,
-  clinic_charge NUMBER,
-  registration_status NUMBER,
-  clinic_no VARCHAR2(20),
-  operator VARCHAR2(20),
-  mode_code VARCHAR2(4),
-  card_name VARCHAR2(20),
-  mr_provided_indicator NUMBER,
-  patient_source VARCHAR2(20),
-  media_source VARCHAR2(20),
-  clinic_self NUMBER,
-  pay_way VARCHAR2(20),
-  trade_no VARCHAR2(40),
-  fund_fee NUMBER,
-  cash_fee NUMBER,
-  self_fee NUMBER,
-  insur_flag NUMBER
-);
-
--- 挂号顺序号 (outpadm.visit_no)
-CREATE SEQUENCE visit_no;
-
--- 挂号分解, 加快查询
-CREATE TABLE tb_registrationresolve (
-  visit_date DATE,
-  visit_text VARCHAR2(40),
-  visit_no NUMBER
+  wx_order_no VARCHAR2(64)
 );
 
 -- 病人 (就诊卡)
@@ -211,57 +262,46 @@ CREATE TABLE outp_orders_costs (
   charges NUMBER
 );
 
--- 出诊医生排班: each schedule row with its clinic label's department and doctor
-CREATE VIEW v_staff_dict_dr AS
-SELECT r.*, i.clinic_type, i.doctor, i.clinic_dept, d.dept_code, d.dept_name, d.dept_rank,
-       s.user_name, s.name, s.title
-  FROM clinic_for_regist r
-  JOIN clinic_index i ON i.clinic_label = r.clinic_label
-  LEFT JOIN dept_dict d ON d.dept_code = i.clinic_dept
-  LEFT JOIN staff_dict s ON s.user_name = i.doctor;
-
--- 门诊就诊记录
-CREATE TABLE clinic_master (
-  visit_date DATE,
-  visit_no NUMBER,
+-- 病人就诊卡
+CREATE TABLE medical_card_memo (
   patient_id VARCHAR2(20),
-  clinic_no VARCHAR2(20),
-  clinic_label VARCHAR2(40),
-  visit_time_desc VARCHAR2(20),
-  serial_no NUMBER,
-  serial_no_actual NUMBER,
-  name VARCHAR2(40),
-  name_phonetic VARCHAR2(40),
-  sex VARCHAR2(10),
-  age NUMBER,
-  identity VARCHAR2(20),
-  charge_type VARCHAR2(20),
-  insurance_no VARCHAR2(40),
-  clinic_type VARCHAR2(20),
-  first_visit_indicator NUMBER,
-  visit_dept VARCHAR2(20),
-  doctor VARCHAR2(20),
-  registration_status NUMBER,
-  registering_date DATE,
-  regist_fee NUMBER,
-  clinic_fee NUMBER,
-  other_fee NUMBER,
-  clinic_charge NUMBER,
-  operator VARCHAR2(20),
-  mode_code VARCHAR2(10),
-  card_name VARCHAR2(40),
-  mr_provided_indicator NUMBER,
-  patient_source VARCHAR2(20),
-  media_source VARCHAR2(20),
-  clinic_self NUMBER,
-  pay_way VARCHAR2(20),
-  trade_no VARCHAR2(40),
-  fund_fee NUMBER,
-  cash_fee NUMBER,
-  self_fee NUMBER,
-  insur_flag NUMBER,
-  returned_date DATE
+  card_no VARCHAR2(40),
+  card_type VARCHAR2(20),
+  expiration_date DATE,
+  account_status VARCHAR2(2),
+  alergy_drugs VARCHAR2(100),
+  diag1 VARCHAR2(100),
+  diag2 VARCHAR2(100),
+  diag3 VARCHAR2(100),
+  blood_type VARCHAR2(10),
+  account_pwd VARCHAR2(40),
+  rcpt_no VARCHAR2(20),
+  flag VARCHAR2(10),
+  operator_no VARCHAR2(20),
+  operate_date DATE,
+  card_money NUMBER,
+  psw VARCHAR2(40)
 );
+
+-- 预交金支付明细（POS、微信）
+CREATE TABLE prepayment_rcpt_extend1 (
+  pre1_id VARCHAR2(20),
+  pre1_rcpt_no VARCHAR2(40),
+  pre1_type VARCHAR2(10),
+  pre1_wx_no VARCHAR2(64),
+  pre1_wx_indent_no VARCHAR2(64),
+  pre1_wx_serial_no VARCHAR2(64),
+  pre1_pos_no VARCHAR2(40),
+  pre1_batch_no VARCHAR2(40),
+  pre1_reference_no VARCHAR2(40),
+  pre1_pos_terminal_no VARCHAR2(40),
+  pre1_business_no VARCHAR2(40),
+  pre1_date VARCHAR2(20),
+  pre1_time VARCHAR2(20)
+);
+
+-- 病人ID、预交金收据号
+CREATE SEQUENCE sq_patid;
 
 -- 门诊收据主记录
 CREATE TABLE outp_rcpt_master (
@@ -321,43 +361,23 @@ CREATE TABLE outp_bill_items (
   administration VARCHAR2(40)
 );
 
--- 病人主索引
-CREATE TABLE pat_master_index (
-  patient_id VARCHAR2(20),
-  inp_no VARCHAR2(20),
-  name VARCHAR2(40),
-  sex VARCHAR2(10),
-  date_of_birth DATE,
-  id_no VARCHAR2(20),
-  identity VARCHAR2(20),
-  charge_type VARCHAR2(20),
-  next_of_kin_phone VARCHAR2(20),
-  operator VARCHAR2(20),
-  create_date DATE,
-  name_phonetic VARCHAR2(40)
-);
-
--- 住院记录
+-- 住院就诊记录
 CREATE TABLE pat_visit (
   patient_id VARCHAR2(20),
   visit_id NUMBER,
+  dept_admission_to VARCHAR2(20),
   admission_date_time DATE,
   discharge_date_time DATE,
-  dept_admission_to VARCHAR2(20),
   bedno VARCHAR2(20),
   total_payments NUMBER
-);
-
--- 自助机押金收据号
-CREATE SEQUENCE seq_rcpt_zzj;
-
-  charge_type VARCHAR2(20)
 );
 
 -- 住院费用明细
 CREATE TABLE inp_bill_detail (
   patient_id VARCHAR2(20),
   visit_id NUMBER,
+  rcpt_no VARCHAR2(20),
+  charges NUMBER,
   item_code VARCHAR2(20),
   item_name VARCHAR2(100),
   item_spec VARCHAR2(50),
@@ -365,9 +385,11 @@ CREATE TABLE inp_bill_detail (
   amount NUMBER,
   item_price NUMBER,
   price_quotiety NUMBER,
-  charges NUMBER,
   billing_date_time DATE
 );
+
+-- 自助机收据号
+CREATE SEQUENCE seq_rcpt_zzj;
 
 -- 住院清单打印记录
 CREATE TABLE inp_bill_detail_print (
@@ -375,71 +397,4 @@ CREATE TABLE inp_bill_detail_print (
   patient_id VARCHAR2(20),
   billing_date_time DATE,
   ibdp_print VARCHAR2(20)
-);
-
--- 病人就诊卡
-CREATE TABLE medical_card_memo (
-  patient_id VARCHAR2(20),
-  card_no VARCHAR2(40),
-  card_type VARCHAR2(20),
-  expiration_date DATE,
-  account_status VARCHAR2(2),
-  alergy_drugs VARCHAR2(100),
-  diag1 VARCHAR2(100),
-  diag2 VARCHAR2(100),
-  diag3 VARCHAR2(100),
-  blood_type VARCHAR2(10),
-  account_pwd VARCHAR2(40),
-  rcpt_no VARCHAR2(20),
-  flag VARCHAR2(10),
-  operator_no VARCHAR2(20),
-  operate_date DATE,
-  card_money NUMBER,
-  psw VARCHAR2(40)
-);
-
--- 预交金支付明细（POS、微信）
-CREATE TABLE prepayment_rcpt_extend1 (
-  pre1_id VARCHAR2(20),
-  pre1_rcpt_no VARCHAR2(40),
-  pre1_type VARCHAR2(10),
-  pre1_wx_no VARCHAR2(64),
-  pre1_wx_indent_no VARCHAR2(64),
-  pre1_wx_serial_no VARCHAR2(64),
-  pre1_pos_no VARCHAR2(40),
-  pre1_batch_no VARCHAR2(40),
-  pre1_reference_no VARCHAR2(40),
-  pre1_pos_terminal_no VARCHAR2(40),
-  pre1_business_no VARCHAR2(40),
-  pre1_date VARCHAR2(20),
-  pre1_time VARCHAR2(20)
-);
-
--- 病人ID、预交金收据号
-CREATE SEQUENCE sq_patid;
--- 当日出诊安排: each schedule row with its clinic label's doctor (no column shared with staff_dict)
-CREATE VIEW v_arrange AS
-SELECT r.clinic_date, r.clinic_label, r.time_desc, r.registration_limits, r.appointment_limits,
-       r.current_no, r.registration_num, r.appointment_num, i.doctor
-  FROM clinic_for_regist r
-  JOIN clinic_index i ON i.clinic_label = r.clinic_label;
-
--- 退号记录
-CREATE TABLE clinic_returned_acct (
-  visit_date DATE,
-  visit_no NUMBER,
-  clinic_label VARCHAR2(40),
-  time_desc VARCHAR2(20),
-  patient_id VARCHAR2(20),
-  patient_name VARCHAR2(40),
-  regist_fee NUMBER,
-  clinic_fee NUMBER,
-  other_fee NUMBER,
-  operator VARCHAR2(20),
-  returned_date DATE,
-  returned_operator VARCHAR2(20),
-  pay_way VARCHAR2(20)
-);
-  rcpt_no VARCHAR2(20),
-  charges NUMBER
 );
