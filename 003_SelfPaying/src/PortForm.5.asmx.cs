@@ -290,7 +290,7 @@ namespace SelfPaying
                     {
                         item_no = 1;
                         lastSerialNo = djWcfDT.Rows[i]["serial_no"].ToString();
-                        String isViSql = "SELECT VISIT_NO.NEXTVAL INTO: il_visit_no FROM   DUAL";
+                        String isViSql = "SELECT VISIT_NO.NEXTVAL FROM   DUAL";
                         ppDt = ToOracle.ExecuteSqlToDT(isViSql);
                         visit_noStr = ppDt.Rows[0]["NEXTVAL"].ToString();
 

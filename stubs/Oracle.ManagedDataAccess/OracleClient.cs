@@ -4,9 +4,14 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   - a full-width space (U+3000) outside quoted text becomes a plain space, as Oracle reads it;
+//   - owner.sequence.nextval loses its owner (the stand-in has one schema);
+//   - a last select item sequence.nextval without alias is named NEXTVAL, as Oracle names it;
+//   - to_char(value, '000000') of a number becomes ' ' || lpad(value, 6, '0'), as Oracle prints it.
 using System;
 using System.Data;
+using System.Text;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace Oracle.ManagedDataAccess.Client
@@ -96,7 +101,24 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
-            return sql;
+            if (sql == null)
+            {
+                return sql;
+            }
+            StringBuilder text = new StringBuilder(sql.Length);
+            bool quoted = false;
+            foreach (char c in sql)
+            {
+                if (c == '\'')
+                {
+                    quoted = !quoted;
+                }
+                text.Append(c == '\u3000' && !quoted ? ' ' : c);
+            }
+            sql = Regex.Replace(text.ToString(), @"\b\w+\.(\w+\.nextval)\b", "$1", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b(\w+\.(nextval))(\s+from\b)", "$1 $2$3", RegexOptions.IgnoreCase);
+            return Regex.Replace(sql, @"\bto_char\(\s*([\w.]+)\s*,\s*'(0+)'\s*\)",
+                m => "concat(' ', lpad(" + m.Groups[1].Value + ", " + m.Groups[2].Value.Length + ", '0'))", RegexOptions.IgnoreCase);
         }
     }
 
