@@ -19,7 +19,7 @@ CREATE TABLE clinic_index (
   clinic_dept VARCHAR2(20),
   doctor VARCHAR2(20),
   clinic_type VARCHAR2(20),
-  clinic_position VARCHAR2(40)
+  clinic_position VARCHAR2(100)
 );
 
 CREATE TABLE dept_dict (
@@ -54,8 +54,12 @@ CREATE TABLE price_list (
   item_class VARCHAR2(2),
   item_name VARCHAR2(100),
   item_spec VARCHAR2(50),
-  units VARCHAR2(10),
-  input_code VARCHAR2(20)
+  units VARCHAR2(20),
+  input_code VARCHAR2(20),
+  start_date DATE,
+  class_on_outp_rcpt VARCHAR2(10),
+  class_on_reckoning VARCHAR2(10),
+  subj_code VARCHAR2(10)
 );
 
 -- 出诊医生排班: each schedule row with its clinic label's department and doctor
@@ -116,7 +120,7 @@ CREATE TABLE clinic_master (
   clinic_fee NUMBER,
   other_fee NUMBER,
   clinic_charge NUMBER,
-  clinic_no VARCHAR2(20),
+  clinic_no VARCHAR2(30),
   operator VARCHAR2(20),
   mode_code VARCHAR2(10),
   card_name VARCHAR2(40),
@@ -125,12 +129,13 @@ CREATE TABLE clinic_master (
   media_source VARCHAR2(20),
   clinic_self NUMBER,
   pay_way VARCHAR2(20),
-  trade_no VARCHAR2(40),
+  trade_no VARCHAR2(50),
   fund_fee NUMBER,
   cash_fee NUMBER,
   self_fee NUMBER,
   insur_flag NUMBER,
-  returned_date DATE
+  returned_date DATE,
+  card_no VARCHAR2(30)
 );
 
 -- 挂号的分时说明
@@ -193,7 +198,7 @@ CREATE TABLE prepayment_rcpt (
 CREATE TABLE pat_card_memo (
   patient_id VARCHAR2(20),
   name VARCHAR2(40),
-  sex VARCHAR2(8),
+  sex VARCHAR2(10),
   date_of_birth DATE,
   id_no VARCHAR2(20),
   phone_number VARCHAR2(20),
@@ -248,7 +253,20 @@ CREATE TABLE outp_presc_t (
   drug_code VARCHAR2(20),
   ordered_by_dept VARCHAR2(20),
   ordered_by_doctor VARCHAR2(20),
-  charge_indicator NUMBER
+  charge_indicator NUMBER,
+  item_no NUMBER,
+  item_class VARCHAR2(2),
+  drug_name VARCHAR2(80),
+  drug_spec VARCHAR2(40),
+  firm_id VARCHAR2(20),
+  units VARCHAR2(10),
+  repetition NUMBER,
+  abidance NUMBER,
+  dosage NUMBER,
+  dosage_units VARCHAR2(10),
+  administration VARCHAR2(20),
+  frequency VARCHAR2(20),
+  dispensary VARCHAR2(20)
 );
 
 -- 门诊医嘱费用
@@ -259,7 +277,21 @@ CREATE TABLE outp_orders_costs (
   order_no NUMBER,
   item_class VARCHAR2(4),
   item_code VARCHAR2(20),
-  charges NUMBER
+  charges NUMBER,
+  patient_id VARCHAR2(20),
+  order_class VARCHAR2(2),
+  order_sub_no NUMBER,
+  item_no NUMBER,
+  item_name VARCHAR2(80),
+  item_spec VARCHAR2(40),
+  units VARCHAR2(10),
+  amount NUMBER,
+  costs NUMBER,
+  performed_by VARCHAR2(20),
+  ordered_by_dept VARCHAR2(20),
+  ordered_by_doctor VARCHAR2(20),
+  class_on_rcpt VARCHAR2(10),
+  charge_indicator NUMBER
 );
 
 -- 病人就诊卡
@@ -315,7 +347,9 @@ CREATE TABLE outp_rcpt_master (
   visit_date DATE,
   total_costs NUMBER,
   total_charges NUMBER,
-  operator_no VARCHAR2(20)
+  operator_no VARCHAR2(20),
+  insur_flag NUMBER,
+  charge_indicator NUMBER
 );
 
 -- 门诊收据的支付方式
@@ -358,7 +392,19 @@ CREATE TABLE outp_bill_items (
   order_no NUMBER,
   sub_order_no NUMBER,
   printed_rcpt_no VARCHAR2(20),
-  administration VARCHAR2(40)
+  administration VARCHAR2(100),
+  data_source NUMBER,
+  ordered_by_doctor VARCHAR2(20),
+  ordered_by_dept VARCHAR2(20),
+  writeoff NUMBER,
+  clinic_item_name VARCHAR2(80),
+  clinic_item_code VARCHAR2(20),
+  fee NUMBER,
+  feein NUMBER,
+  feeout NUMBER,
+  selfpay2 NUMBER,
+  state NUMBER,
+  fee_type VARCHAR2(10)
 );
 
 -- 住院就诊记录
@@ -369,7 +415,8 @@ CREATE TABLE pat_visit (
   admission_date_time DATE,
   discharge_date_time DATE,
   bedno VARCHAR2(20),
-  total_payments NUMBER
+  total_payments NUMBER,
+  charge_type VARCHAR2(20)
 );
 
 -- 住院费用明细
@@ -385,7 +432,8 @@ CREATE TABLE inp_bill_detail (
   amount NUMBER,
   item_price NUMBER,
   price_quotiety NUMBER,
-  billing_date_time DATE
+  billing_date_time DATE,
+  class_on_inp_rcpt VARCHAR2(10)
 );
 
 -- 自助机收据号
@@ -397,4 +445,238 @@ CREATE TABLE inp_bill_detail_print (
   patient_id VARCHAR2(20),
   billing_date_time DATE,
   ibdp_print VARCHAR2(20)
+);
+
+-- 门诊治疗项目（未收费）
+CREATE TABLE outp_treat_rec_t (
+  visit_date DATE,
+  visit_no NUMBER,
+  serial_no VARCHAR2(20),
+  item_no NUMBER,
+  item_class VARCHAR2(2),
+  item_code VARCHAR2(20),
+  item_name VARCHAR2(80),
+  item_spec VARCHAR2(40),
+  units VARCHAR2(10),
+  frequency VARCHAR2(20),
+  appoint_no VARCHAR2(20),
+  charge_indicator NUMBER
+);
+
+-- 门诊病历
+CREATE TABLE outp_mr (
+  patient_id VARCHAR2(20),
+  visit_date DATE,
+  visit_no NUMBER,
+  diag_desc VARCHAR2(200),
+  illness_desc VARCHAR2(200),
+  med_history VARCHAR2(200),
+  anamnesis VARCHAR2(200),
+  advice VARCHAR2(200),
+  body_exam VARCHAR2(200),
+  individual VARCHAR2(200)
+);
+
+CREATE TABLE diagnosis_dict (
+  diagnosis_code VARCHAR2(20),
+  diagnosis_name VARCHAR2(100)
+);
+
+CREATE TABLE administration_dict (
+  administration_code VARCHAR2(20),
+  administration_name VARCHAR2(40)
+);
+
+CREATE TABLE perform_freq_dict (
+  serial_no NUMBER,
+  freq_desc VARCHAR2(20)
+);
+
+-- 收费项目大类
+CREATE TABLE bill_item_class_dict (
+  class_code VARCHAR2(2),
+  class_name VARCHAR2(20)
+);
+
+CREATE SEQUENCE sq_rcpt_number;
+
+-- 待发药处方
+CREATE TABLE drug_presc_master_temp (
+  presc_date DATE,
+  presc_no NUMBER,
+  dispensary VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  presc_type NUMBER,
+  presc_attr VARCHAR2(20),
+  presc_source NUMBER,
+  repetition NUMBER,
+  costs NUMBER,
+  payments NUMBER,
+  ordered_by VARCHAR2(20),
+  prescribed_by VARCHAR2(20),
+  entered_by VARCHAR2(20),
+  doctor_user VARCHAR2(20),
+  rcpt_no VARCHAR2(20),
+  count_per_repetition NUMBER,
+  clinic_no VARCHAR2(20),
+  is_send NUMBER,
+  send_win_no VARCHAR2(10)
+);
+
+CREATE TABLE drug_presc_detail_temp (
+  presc_date DATE,
+  presc_no NUMBER,
+  item_no NUMBER,
+  drug_code VARCHAR2(20),
+  drug_spec VARCHAR2(40),
+  drug_name VARCHAR2(80),
+  firm_id VARCHAR2(20),
+  package_spec VARCHAR2(40),
+  package_units VARCHAR2(10),
+  quantity NUMBER,
+  costs NUMBER,
+  payments NUMBER,
+  administration VARCHAR2(100),
+  order_no NUMBER,
+  order_sub_no NUMBER,
+  dosage_each NUMBER,
+  dosage_units VARCHAR2(10),
+  frequency VARCHAR2(20),
+  freq_detail VARCHAR2(20),
+  batch_no VARCHAR2(20),
+  flag VARCHAR2(2),
+  presc_psno NUMBER,
+  skintest NUMBER,
+  purchase_price_amt NUMBER,
+  diag_desc VARCHAR2(200),
+  skin_flag VARCHAR2(2),
+  round_amt NUMBER,
+  yj_flag VARCHAR2(2),
+  yj_dt_impback DATE
+);
+
+-- 门诊医嘱主记录
+CREATE TABLE outp_order_desc (
+  visit_date DATE,
+  visit_no NUMBER,
+  patient_id VARCHAR2(20),
+  presc_indicator NUMBER,
+  presc_attr VARCHAR2(20),
+  ordered_by_dept VARCHAR2(20),
+  ordered_by_doctor VARCHAR2(20),
+  rcpt_no VARCHAR2(20),
+  clinic_no VARCHAR2(20)
+);
+
+-- 检查申请与项目
+CREATE TABLE exam_appoints (
+  exam_no VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  costs NUMBER,
+  charges NUMBER,
+  billing_indicator NUMBER
+);
+
+CREATE TABLE exam_items (
+  exam_no VARCHAR2(20),
+  billing_indicator NUMBER
+);
+
+-- 检验申请与项目
+CREATE TABLE lab_test_master (
+  test_no VARCHAR2(20),
+  patient_id VARCHAR2(20),
+  billing_indicator NUMBER
+);
+
+CREATE TABLE lab_test_items (
+  test_no VARCHAR2(20),
+  billing_indicator NUMBER
+);
+
+-- 住院诊断
+CREATE TABLE diagnosis (
+  patient_id VARCHAR2(20),
+  visit_id NUMBER,
+  diagnosis_type VARCHAR2(2),
+  diagnosis_desc VARCHAR2(200)
+);
+
+-- 在院病人
+CREATE TABLE pats_in_hospital (
+  patient_id VARCHAR2(20),
+  visit_id NUMBER,
+  prepayments NUMBER,
+  total_charges NUMBER
+);
+
+-- 住院收据费用分类
+CREATE TABLE inp_rcpt_fee_dict (
+  fee_class_code VARCHAR2(10),
+  fee_class_name VARCHAR2(40)
+);
+
+-- 挂号记录的留底, same columns as clinic_master
+CREATE TABLE clinic_master_ly (
+  visit_date DATE,
+  visit_no NUMBER,
+  clinic_label VARCHAR2(40),
+  visit_time_desc VARCHAR2(20),
+  serial_no NUMBER,
+  serial_no_actual NUMBER,
+  patient_id VARCHAR2(20),
+  name VARCHAR2(40),
+  name_phonetic VARCHAR2(40),
+  sex VARCHAR2(10),
+  age NUMBER,
+  identity VARCHAR2(20),
+  charge_type VARCHAR2(20),
+  insurance_no VARCHAR2(30),
+  clinic_type VARCHAR2(20),
+  first_visit_indicator NUMBER,
+  visit_dept VARCHAR2(20),
+  doctor VARCHAR2(20),
+  registering_date DATE,
+  regist_fee NUMBER,
+  clinic_fee NUMBER,
+  other_fee NUMBER,
+  clinic_charge NUMBER,
+  registration_status NUMBER,
+  clinic_no VARCHAR2(30),
+  operator VARCHAR2(20),
+  mode_code VARCHAR2(10),
+  card_no VARCHAR2(30),
+  card_name VARCHAR2(40),
+  mr_provided_indicator NUMBER,
+  patient_source VARCHAR2(20),
+  media_source VARCHAR2(20),
+  clinic_self NUMBER,
+  pay_way VARCHAR2(20),
+  trade_no VARCHAR2(50),
+  fund_fee NUMBER,
+  cash_fee NUMBER,
+  self_fee NUMBER,
+  insur_flag NUMBER
+);
+
+-- 平台号源编码: the new id and the old description date_label_timedesc
+CREATE TABLE clinic_for_regist_ls (
+  cfrl_new_id VARCHAR2(60),
+  cfrl_old_desc VARCHAR2(100)
+);
+
+-- 候诊队列
+CREATE TABLE outp_wait_queue (
+  visit_date DATE,
+  visit_no NUMBER,
+  worked_indicator NUMBER
+);
+
+CREATE TABLE outp_counsel_patient_source (
+  visit_date DATE,
+  visit_no NUMBER
 );

@@ -7,9 +7,11 @@
 //   - owner.seq.nextval / owner.seq.currval: the schema owner is dropped (one database here);
 //   - to_date(column) with no format: the column (a DATE read back as a DATE);
 //   - TO_CHAR(x) with one plain argument (a number such as seq.nextval; MariaDB's TO_CHAR takes
-//     only dates and strings): CAST(x AS CHAR).
+//     only dates and strings): CAST(x AS CHAR);
 //   - an ideographic (full-width) space U+3000 outside a quoted literal becomes a plain space:
-//     Oracle reads it as white space, MariaDB as a syntax error.
+//     Oracle reads it as white space, MariaDB as a syntax error;
+//   - a last select item seq.nextval without alias is named NEXTVAL, as Oracle names it;
+//   - to_char(number, '000000') becomes concat(' ', lpad(number, 6, '0')), as Oracle prints it.
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -117,6 +119,9 @@ namespace Oracle.ManagedDataAccess.Client
             }
             sql = new string(text);
             sql = Regex.Replace(sql, @"\b\w+\.(\w+\.(nextval|currval))\b", "$1", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b(\w+\.(nextval))(\s+from\b)", "$1 $2$3", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bto_char\(\s*([\w.]+)\s*,\s*'(0+)'\s*\)",
+                m => "concat(' ', lpad(" + m.Groups[1].Value + ", " + m.Groups[2].Value.Length + ", '0'))", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bto_date\(\s*(\w+)\s*\)", "$1", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"\bTO_CHAR\s*\(\s*([^(),']+?)\s*\)", "CAST($1 AS CHAR)", RegexOptions.IgnoreCase);
         }
