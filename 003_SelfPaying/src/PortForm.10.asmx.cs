@@ -350,6 +350,7 @@ namespace SelfPaying
                     List1.AppendChild(Item1);
                     Item.AppendChild(List1);
                     List.AppendChild(Item);
+                    stringxml.SetNodeValue("response", List);
                 }
             }
             catch (Exception e)
@@ -415,6 +416,7 @@ namespace SelfPaying
                 List1.AppendChild(Item1);
                 Item.AppendChild(List1);
                 List.AppendChild(Item);
+                stringxml.SetNodeValue("response", List);
             }
             // This runs after the try/catch, so every call is logged with the request and the
             // reply, whether it succeeded, found nothing or threw.

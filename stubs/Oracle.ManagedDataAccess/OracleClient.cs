@@ -4,9 +4,12 @@
 // ToOracle and ToOracleObj call are here.
 // Oracle SQL that neither that mode nor stubs/oracle-functions.sql takes is translated by
 // OracleCommand.Translate; each translation:
-//   (none yet)
+//   - schema.sequence.nextval/currval drops the schema (the stand-in has one schema), e.g.
+//     outpadm.visit_no.nextval becomes visit_no.nextval.
+//   - TO_CHAR with one argument (MariaDB's takes no number) becomes CAST(argument AS CHAR).
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace Oracle.ManagedDataAccess.Client
@@ -96,6 +99,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         private static string Translate(string sql)
         {
+            sql = Regex.Replace(sql, @"\b\w+\.(\w+\.(nextval|currval))\b", "$1", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bto_char\s*\(([^(),']+(\([^()]*\))?[^(),']*)\)", "cast($1 as char)", RegexOptions.IgnoreCase);
             return sql;
         }
     }
