@@ -247,12 +247,10 @@ CREATE TABLE outp_treat_rec (
 CREATE TABLE outp_presc_t (
   visit_date DATE,
   visit_no NUMBER,
-  serial_no NUMBER,
+  serial_no VARCHAR2(20),
   order_no NUMBER,
   presc_no NUMBER,
   drug_code VARCHAR2(20),
-  ordered_by_dept VARCHAR2(20),
-  ordered_by_doctor VARCHAR2(20),
   charge_indicator NUMBER,
   item_no NUMBER,
   item_class VARCHAR2(2),
@@ -273,7 +271,7 @@ CREATE TABLE outp_presc_t (
 CREATE TABLE outp_orders_costs (
   visit_date DATE,
   visit_no NUMBER,
-  serial_no NUMBER,
+  serial_no VARCHAR2(20),
   order_no NUMBER,
   item_class VARCHAR2(4),
   item_code VARCHAR2(20),

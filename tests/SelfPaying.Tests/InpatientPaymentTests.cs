@@ -12,15 +12,15 @@ namespace SelfPaying.Tests
                 "delete from pat_master_index", "delete from pat_visit", "delete from prepayment_rcpt",
                 "delete from inp_bill_detail", "delete from inp_bill_detail_print",
                 "insert into pat_master_index (patient_id, inp_no) values ('P1', 'Z001')",
-                "insert into pat_visit values ('P1', 1, to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-10','yyyy-mm-dd'))",
-                "insert into pat_visit values ('P1', 2, to_date('2024-03-01 08:00:00','yyyy-mm-dd hh24:mi:ss'), null)" };
+                "insert into pat_visit (patient_id, visit_id, admission_date_time, discharge_date_time) values ('P1', 1, to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-10','yyyy-mm-dd'))",
+                "insert into pat_visit (patient_id, visit_id, admission_date_time, discharge_date_time) values ('P1', 2, to_date('2024-03-01 08:00:00','yyyy-mm-dd hh24:mi:ss'), null)" };
             all.AddRange(more);
             Sql(all.ToArray());
         }
 
         private static string Bill(string code, string name, double price, string quotiety, double charges, string when)
         {
-            return "insert into inp_bill_detail values ('P1', 2, '" + code + "', '" + name + "', '10ml', '支', 1, " + price + ", " + quotiety
+            return "insert into inp_bill_detail (patient_id, visit_id, item_code, item_name, item_spec, units, amount, item_price, price_quotiety, charges, billing_date_time) values ('P1', 2, '" + code + "', '" + name + "', '10ml', '支', 1, " + price + ", " + quotiety
                 + ", " + charges + ", to_date('" + when + "','yyyy-mm-dd hh24:mi:ss'))";
         }
 
@@ -43,7 +43,7 @@ namespace SelfPaying.Tests
         [Fact]
         public void DoPrePayInHospitalWritesEachPaymentAndReturnsTheBalance()
         {
-            Inpatient("insert into prepayment_rcpt values ('P1', 2, 'R0', 50, '自现金', '交款', sysdate, 'X', '0')");
+            Inpatient("insert into prepayment_rcpt (patient_id, visit_id, rcpt_no, amount, pay_way, transact_type, transact_date, operator_no, used_flag) values ('P1', 2, 'R0', 50, '自现金', '交款', sysdate, 'X', '0')");
 
             var reply = Plain(Service.DoPrePayInHospital, PrePay("Z001", PayMode("1", "100") + PayMode("7", "20")));
 
@@ -82,9 +82,9 @@ namespace SelfPaying.Tests
         [Fact]
         public void QueryInHospitalPrePayRecordListsUnusedDepositsInTheDates()
         {
-            Inpatient("insert into prepayment_rcpt values ('P1', 2, 'R1', 100, '自微信', '交款', to_date('2024-03-05 10:20:30','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '0')",
-                "insert into prepayment_rcpt values ('P1', 2, 'R2', 30, '自现金', '交款', to_date('2024-03-06 09:00:00','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '1')",
-                "insert into prepayment_rcpt values ('P1', 2, 'R3', 40, '自现金', '交款', to_date('2024-04-01 09:00:00','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '0')");
+            Inpatient("insert into prepayment_rcpt (patient_id, visit_id, rcpt_no, amount, pay_way, transact_type, transact_date, operator_no, used_flag) values ('P1', 2, 'R1', 100, '自微信', '交款', to_date('2024-03-05 10:20:30','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '0')",
+                "insert into prepayment_rcpt (patient_id, visit_id, rcpt_no, amount, pay_way, transact_type, transact_date, operator_no, used_flag) values ('P1', 2, 'R2', 30, '自现金', '交款', to_date('2024-03-06 09:00:00','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '1')",
+                "insert into prepayment_rcpt (patient_id, visit_id, rcpt_no, amount, pay_way, transact_type, transact_date, operator_no, used_flag) values ('P1', 2, 'R3', 40, '自现金', '交款', to_date('2024-04-01 09:00:00','yyyy-mm-dd hh24:mi:ss'), 'ZZJ01', '0')");
             string request = "<Request><TransCode>2002</TransCode><InPatientID>Z001</InPatientID><StartDate>2024-03-01</StartDate><EndDate>2024-03-31</EndDate><UserID>ZZJ01</UserID></Request>";
 
             var reply = Plain(Service.QueryInHospitalPrePayRecord, request);

@@ -21,9 +21,9 @@ namespace SelfPaying.Tests
         {
             Sql("insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name, dept_code, input_code) values ('U01', '张医生', 'D01', 'ZYS')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
                 "insert into price_list (item_code, price) values ('P1', 5)",
-                "insert into pat_card_memo values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
+                "insert into pat_card_memo (patient_id, name, sex, date_of_birth, id_no, phone_number, charge_type) values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
                 "insert into clinic_master (visit_date, visit_no, clinic_label, visit_time_desc, serial_no, patient_id, clinic_type, visit_dept, doctor, other_fee, clinic_no, mode_code, registration_status) "
                 + "values (to_date('" + Tomorrow + "','yyyy-mm-dd'), 7, '内科专家', '上午', 3, 'P01', '专家', 'D01', 'U01', 1.5, 'R0007', 'Z', 0)",
                 "insert into clinic_master (visit_date, visit_no, patient_id, clinic_no, mode_code, registration_status) "
@@ -84,10 +84,10 @@ namespace SelfPaying.Tests
                 "insert into staff_dict (user_name, name) values ('U01', '张医生')",
                 "insert into clinic_master (visit_date, visit_no, patient_id, clinic_no, charge_type, visit_dept, doctor, registering_date) "
                 + "values (to_date('2024-03-05','yyyy-mm-dd'), 7, 'P01', 'R0007', '自费', 'D01', 'U01', to_date('2024-03-05 08:30:00','yyyy-mm-dd hh24:mi:ss'))",
-                "insert into outp_presc values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 10.454)",
-                "insert into outp_presc values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 2)",
-                "insert into outp_presc values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 100)",
-                "insert into outp_treat_rec values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 3.5)");
+                "insert into outp_presc (visit_date, visit_no, charge_indicator, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 10.454)",
+                "insert into outp_presc (visit_date, visit_no, charge_indicator, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 2)",
+                "insert into outp_presc (visit_date, visit_no, charge_indicator, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 100)",
+                "insert into outp_treat_rec (visit_date, visit_no, charge_indicator, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 0, 3.5)");
 
             var reply = Plain(Service.QueryToPayRegList, "<Request><TransCode>3050</TransCode><PatientID>P01</PatientID><UserID>001</UserID></Request>");
 
@@ -107,13 +107,13 @@ namespace SelfPaying.Tests
         public void QueryToPayListSumsTheUnpaidPrescriptionCosts()
         {
             Clear();
-            Sql("insert into pat_card_memo values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
+            Sql("insert into pat_card_memo (patient_id, name, sex, date_of_birth, id_no, phone_number, charge_type) values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
                 "insert into clinic_master (visit_date, visit_no, patient_id, clinic_no, charge_type) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 'P01', 'R0007', '自费')",
-                "insert into outp_presc_t values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 901, 'X1', 'D01', 'U01', 0)",
-                "insert into outp_presc_t values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 901, 'X2', 'D01', 'U01', 0)",
-                "insert into outp_orders_costs values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 'C', 'X1', 12.5)",
-                "insert into outp_orders_costs values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 'C', 'X2', 3)",
-                "insert into outp_orders_costs values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 'A', 'X2', 40)");
+                "insert into outp_presc_t (visit_date, visit_no, serial_no, order_no, presc_no, drug_code, charge_indicator) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 901, 'X1', 0)",
+                "insert into outp_presc_t (visit_date, visit_no, serial_no, order_no, presc_no, drug_code, charge_indicator) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 901, 'X2', 0)",
+                "insert into outp_orders_costs (visit_date, visit_no, serial_no, order_no, item_class, item_code, charges, ordered_by_dept, ordered_by_doctor) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 'C', 'X1', 12.5, 'D01', 'U01')",
+                "insert into outp_orders_costs (visit_date, visit_no, serial_no, order_no, item_class, item_code, charges, ordered_by_dept, ordered_by_doctor) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 'C', 'X2', 3, 'D01', 'U01')",
+                "insert into outp_orders_costs (visit_date, visit_no, serial_no, order_no, item_class, item_code, charges, ordered_by_dept, ordered_by_doctor) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 'A', 'X2', 40, 'D01', 'U01')");
 
             var reply = Plain(Service.QueryToPayList, "<Request><TransCode>3060</TransCode><RegisterNO>R0007</RegisterNO><PatientID>P01</PatientID><UserID>001</UserID></Request>");
 
@@ -137,9 +137,9 @@ namespace SelfPaying.Tests
             Clear();
             Sql("insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type, clinic_position) values ('内科专家', 'D01', 'U01', '专家', '门诊二楼')",
                 "insert into staff_dict (user_name, name, dept_code) values ('U01', '张医生', 'D01')",
-                "insert into prepayment_rcpt values ('P01', 'C1', 100, '0', 0)",
-                "insert into prepayment_rcpt values ('P01', 'C1', 20.5, '0', 0)",
-                "insert into prepayment_rcpt values ('P01', 'C1', 7, '1', 0)",
+                "insert into prepayment_rcpt (patient_id, card_no, amount, used_flag, visit_id) values ('P01', 'C1', 100, '0', 0)",
+                "insert into prepayment_rcpt (patient_id, card_no, amount, used_flag, visit_id) values ('P01', 'C1', 20.5, '0', 0)",
+                "insert into prepayment_rcpt (patient_id, card_no, amount, used_flag, visit_id) values ('P01', 'C1', 7, '1', 0)",
                 "insert into clinic_master (visit_date, visit_no, clinic_label, serial_no, patient_id, name, sex, age, clinic_type, charge_type, visit_dept, doctor, "
                 + "registering_date, clinic_no, pay_way, registration_status) values (to_date('2024-03-05','yyyy-mm-dd'), 7, '内科专家', 3, 'P01', '李四', '男', 33, "
                 + "'专家', '自费', 'D01', 'U01', to_date('2024-03-05 08:30:00','yyyy-mm-dd hh24:mi:ss'), 'R0007', '线上', 1)",
@@ -171,9 +171,9 @@ namespace SelfPaying.Tests
             Sql("insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科专家', 'D01', 'U01', '专家')",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科普通', 'D01', 'U02', '普通')",
-                "insert into clinic_for_regist values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科专家', '上午', 10, 5, 0, 1, 1)",
-                "insert into clinic_for_regist values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科普通', '上午', 20, 4, 2, 1, 1)",
-                "insert into clinic_for_regist values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科专家', '下午', null, 0, 0, 0, 0)");
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科专家', '上午', 10, 5, 0, 1, 1)",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科普通', '上午', 20, 4, 2, 1, 1)",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + Tomorrow + "','yyyy-mm-dd'), '内科专家', '下午', null, 0, 0, 0, 0)");
 
             var reply = Plain(Service.QueryPreRegDoctorList, "<Request><TransCode>3020</TransCode><Date>" + Tomorrow + "</Date><DepartmentID>D01</DepartmentID><UserID>001</UserID></Request>");
 
@@ -192,13 +192,13 @@ namespace SelfPaying.Tests
             Sql("insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name, dept_code, input_code) values ('U01', '张医生', 'D01', 'ZYS')",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type, clinic_position) values ('内科专家', 'D01', 'U01', '专家', '门诊二楼')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
-                "insert into clinic_type_setting values ('专家', '诊疗费', 'P2')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '诊疗费', 'P2')",
                 "insert into price_list (item_code, price) values ('P1', 5)",
                 "insert into price_list (item_code, price) values ('P2', 10.5)",
-                "insert into pat_card_memo values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
-                "insert into prepayment_rcpt values ('P01', 'C1', 30, '0', 0)",
-                "insert into clinic_for_regist values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '上午', " + limits + ")");
+                "insert into pat_card_memo (patient_id, name, sex, date_of_birth, id_no, phone_number, charge_type) values ('P01', '李四', '男', to_date('1990-05-06','yyyy-mm-dd'), '110101199005060011', '13800000000', '自费')",
+                "insert into prepayment_rcpt (patient_id, card_no, amount, used_flag, visit_id) values ('P01', 'C1', 30, '0', 0)",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '上午', " + limits + ")");
         }
 
         [Fact]

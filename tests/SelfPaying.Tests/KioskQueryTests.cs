@@ -21,10 +21,10 @@ namespace SelfPaying.Tests
         public void QueryPrePayRecordListsPaymentsInTheDateRange()
         {
             Sql("delete from prepayment_rcpt",
-                "insert into prepayment_rcpt values ('R1', 'P001', '交款', to_date('2024-01-05 10:20:30','yyyy-mm-dd hh24:mi:ss'), '现金', 100.5, 'OP1')",
-                "insert into prepayment_rcpt values ('R2', 'P001', '退款', to_date('2024-01-06 09:00:00','yyyy-mm-dd hh24:mi:ss'), '现金', 50, 'OP1')",
-                "insert into prepayment_rcpt values ('R3', 'P001', '交款', to_date('2024-01-11 09:00:00','yyyy-mm-dd hh24:mi:ss'), '微信', 20, 'OP2')",
-                "insert into prepayment_rcpt values ('R4', 'P002', '交款', to_date('2024-01-05 09:00:00','yyyy-mm-dd hh24:mi:ss'), '微信', 30, 'OP2')");
+                "insert into prepayment_rcpt (rcpt_no, patient_id, transact_type, transact_date, pay_way, amount, operator_no) values ('R1', 'P001', '交款', to_date('2024-01-05 10:20:30','yyyy-mm-dd hh24:mi:ss'), '现金', 100.5, 'OP1')",
+                "insert into prepayment_rcpt (rcpt_no, patient_id, transact_type, transact_date, pay_way, amount, operator_no) values ('R2', 'P001', '退款', to_date('2024-01-06 09:00:00','yyyy-mm-dd hh24:mi:ss'), '现金', 50, 'OP1')",
+                "insert into prepayment_rcpt (rcpt_no, patient_id, transact_type, transact_date, pay_way, amount, operator_no) values ('R3', 'P001', '交款', to_date('2024-01-11 09:00:00','yyyy-mm-dd hh24:mi:ss'), '微信', 20, 'OP2')",
+                "insert into prepayment_rcpt (rcpt_no, patient_id, transact_type, transact_date, pay_way, amount, operator_no) values ('R4', 'P002', '交款', to_date('2024-01-05 09:00:00','yyyy-mm-dd hh24:mi:ss'), '微信', 30, 'OP2')");
 
             var reply = Plain(Service.QueryPrePayRecord, "<Request><TransCode>3001</TransCode><PatientID>P001</PatientID>"
                 + "<StartDate>2024-01-01</StartDate><EndDate>2024-01-10</EndDate><UserID>K1</UserID></Request>");
@@ -52,9 +52,9 @@ namespace SelfPaying.Tests
                 "insert into clinic_for_regist (clinic_date, clinic_label, time_desc) values (" + Day(day) + ", '内科专家', '下午')",
                 "insert into clinic_for_regist (clinic_date, clinic_label, time_desc) values (" + Day(day) + ", '内科普通', '上午')",
                 "insert into clinic_for_regist (clinic_date, clinic_label, time_desc) values (" + Day(day) + ", '外科急诊', '上午')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
-                "insert into clinic_type_setting values ('专家', '诊查费', 'P2')",
-                "insert into clinic_type_setting values ('专家', '旧诊查费', 'P3')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '诊查费', 'P2')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '旧诊查费', 'P3')",
                 "insert into price_list (item_code, price) values ('P1', 5)",
                 "insert into price_list (item_code, price) values ('P2', 10.5)",
                 "insert into price_list (item_code, price, stop_date) values ('P3', 7, to_date('2020-01-01','yyyy-mm-dd'))");

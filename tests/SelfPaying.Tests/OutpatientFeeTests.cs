@@ -9,10 +9,10 @@ namespace SelfPaying.Tests
         private static void ToPayRows()
         {
             Sql("delete from clinic_master", "delete from outp_presc", "delete from outp_treat_rec",
-                "insert into clinic_master values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'P1', 'C1')",
-                "insert into outp_presc values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S1', 101, 1, 'D1', '阿莫西林', '0.25g*24', '盒', 2, 25.5, 0)",
-                "insert into outp_presc values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S1', 101, 2, 'D2', '已缴药', '1g', '支', 1, 9, 1)",
-                "insert into outp_treat_rec values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S2', 1, 'T1', '换药', '/', '次', 3, 30, 0)");
+                "insert into clinic_master (visit_date, visit_no, patient_id, clinic_no) values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'P1', 'C1')",
+                "insert into outp_presc (visit_date, visit_no, serial_no, presc_no, item_no, drug_code, drug_name, drug_spec, units, amount, charges, charge_indicator) values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S1', 101, 1, 'D1', '阿莫西林', '0.25g*24', '盒', 2, 25.5, 0)",
+                "insert into outp_presc (visit_date, visit_no, serial_no, presc_no, item_no, drug_code, drug_name, drug_spec, units, amount, charges, charge_indicator) values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S1', 101, 2, 'D2', '已缴药', '1g', '支', 1, 9, 1)",
+                "insert into outp_treat_rec (visit_date, visit_no, serial_no, item_no, item_code, item_name, item_spec, units, amount, charges, charge_indicator) values (to_date('2024-05-01','yyyy-mm-dd'), 1, 'S2', 1, 'T1', '换药', '/', '次', 3, 30, 0)");
         }
 
         private static string ToPayRequest(string patientId) =>
@@ -151,16 +151,16 @@ namespace SelfPaying.Tests
         private static void InHospitalRows()
         {
             Sql("delete from pat_master_index", "delete from pat_visit", "delete from dept_dict", "delete from inp_bill_detail", "delete from prepayment_rcpt",
-                "insert into pat_master_index values ('P2', 'ZY001', '李四', '男', to_date('1980-03-15','yyyy-mm-dd'), '110101198003150011', '医保')",
-                "insert into pat_master_index values ('P4', 'ZY004', '赵六', '女', to_date('1970-01-01','yyyy-mm-dd'), '', '自费')",
-                "insert into pat_visit values ('P2', 1, '0301', to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-09','yyyy-mm-dd'), '03', 10)",
-                "insert into pat_visit values ('P2', 2, '0301', to_date('2024-05-01 08:30:00','yyyy-mm-dd hh24:mi:ss'), null, '12', 1000)",
-                "insert into pat_visit values ('P4', 1, '0301', to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-09','yyyy-mm-dd'), '05', 10)",
+                "insert into pat_master_index (patient_id, inp_no, name, sex, date_of_birth, id_no, charge_type) values ('P2', 'ZY001', '李四', '男', to_date('1980-03-15','yyyy-mm-dd'), '110101198003150011', '医保')",
+                "insert into pat_master_index (patient_id, inp_no, name, sex, date_of_birth, id_no, charge_type) values ('P4', 'ZY004', '赵六', '女', to_date('1970-01-01','yyyy-mm-dd'), '', '自费')",
+                "insert into pat_visit (patient_id, visit_id, dept_admission_to, admission_date_time, discharge_date_time, bedno, total_payments) values ('P2', 1, '0301', to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-09','yyyy-mm-dd'), '03', 10)",
+                "insert into pat_visit (patient_id, visit_id, dept_admission_to, admission_date_time, discharge_date_time, bedno, total_payments) values ('P2', 2, '0301', to_date('2024-05-01 08:30:00','yyyy-mm-dd hh24:mi:ss'), null, '12', 1000)",
+                "insert into pat_visit (patient_id, visit_id, dept_admission_to, admission_date_time, discharge_date_time, bedno, total_payments) values ('P4', 1, '0301', to_date('2023-01-01','yyyy-mm-dd'), to_date('2023-01-09','yyyy-mm-dd'), '05', 10)",
                 "insert into dept_dict (dept_code, dept_name) values ('0301', '心内科')",
-                "insert into inp_bill_detail values ('P2', 2, null, 100.5)",
-                "insert into inp_bill_detail values ('P2', 2, null, 50)",
-                "insert into inp_bill_detail values ('P2', 2, 'X1', 999)",
-                "insert into inp_bill_detail values ('P2', 1, null, 200)",
+                "insert into inp_bill_detail (patient_id, visit_id, rcpt_no, charges) values ('P2', 2, null, 100.5)",
+                "insert into inp_bill_detail (patient_id, visit_id, rcpt_no, charges) values ('P2', 2, null, 50)",
+                "insert into inp_bill_detail (patient_id, visit_id, rcpt_no, charges) values ('P2', 2, 'X1', 999)",
+                "insert into inp_bill_detail (patient_id, visit_id, rcpt_no, charges) values ('P2', 1, null, 200)",
                 "insert into prepayment_rcpt (patient_id, amount, visit_id, used_flag) values ('P2', 500, 2, '0')",
                 "insert into prepayment_rcpt (patient_id, amount, visit_id, used_flag) values ('P2', 300, 0, '0')",
                 "insert into prepayment_rcpt (patient_id, amount, visit_id, used_flag) values ('P2', 700, 2, '1')");
@@ -205,8 +205,8 @@ namespace SelfPaying.Tests
         {
             Sql("delete from pat_card_memo", "delete from medical_card_memo", "delete from prepayment_rcpt",
                 "delete from outp_rcpt_master", "delete from outp_payments_money", "delete from outp_bill_items",
-                "insert into pat_card_memo values ('K1', 'P3', '王五', to_date('1990-01-01','yyyy-mm-dd'), '一般人员', '自费')",
-                "insert into medical_card_memo values ('K1', '门诊卡', '0')",
+                "insert into pat_card_memo (card_no, patient_id, name, date_of_birth, identity, charge_type) values ('K1', 'P3', '王五', to_date('1990-01-01','yyyy-mm-dd'), '一般人员', '自费')",
+                "insert into medical_card_memo (card_no, card_type, account_status) values ('K1', '门诊卡', '0')",
                 "insert into prepayment_rcpt (patient_id, rcpt_no, card_no, amount, transact_date, visit_id, used_flag) values ('P3', 'Y1', 'K1', 3, to_date('2024-01-01','yyyy-mm-dd'), 0, '0')",
                 "insert into prepayment_rcpt (patient_id, rcpt_no, card_no, amount, transact_date, visit_id, used_flag) values ('P3', 'Y2', 'K1', 10, to_date('2024-01-02','yyyy-mm-dd'), 0, '0')");
         }

@@ -27,10 +27,10 @@ namespace SelfPaying.Tests
                 "insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name, title) values ('U01', '张医生', '主任医师')",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科专家', 'D01', 'U01', '专家')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
                 "insert into price_list (item_code, price) values ('P1', 5)",
-                "insert into clinic_for_regist values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '上午', 10, 5, 0, 1, 1)",
-                "insert into clinic_for_regist values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '下午', 10, 5, 0, 1, 1)");
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '上午', 10, 5, 0, 1, 1)",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '下午', 10, 5, 0, 1, 1)");
             string request = "<request>" + Invoker + "<pageactionin><currentpagenum>1</currentpagenum><rowsperpage>1</rowsperpage>"
                 + "<pageaction></pageaction><topagenum></topagenum></pageactionin><retrieveargs><outpdate_start></outpdate_start>"
                 + "<outpdate_end>" + day + "</outpdate_end><timeinterval></timeinterval><deptcode>D01</deptcode><doctorno></doctorno>"
@@ -54,15 +54,15 @@ namespace SelfPaying.Tests
                 "insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name, title, dept_code, emp_no, input_code, job, create_date) values ('U01', '张医生', '主任医师', 'D01', 'E01', 'ZYS', '医生', to_date('2020-03-04 05:06:07','yyyy-mm-dd hh24:mi:ss'))",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科专家', 'D01', 'U01', '专家')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
-                "insert into clinic_type_setting values ('专家', '诊疗费', 'P2')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '诊疗费', 'P2')",
                 "insert into price_list (item_code, price) values ('P1', 5)",
                 "insert into price_list (item_code, price) values ('P2', 10)");
             foreach (string time in times)
             {
                 // time: "时段,挂号限额,已叫号"
                 string[] t = time.Split(',');
-                Sql("insert into clinic_for_regist values (to_date('" + day.ToString("yyyy-MM-dd") + "','yyyy-mm-dd'), '内科专家', '" + t[0] + "', " + t[1] + ", 5, " + t[2] + ", 1, 1)");
+                Sql("insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + day.ToString("yyyy-MM-dd") + "','yyyy-mm-dd'), '内科专家', '" + t[0] + "', " + t[1] + ", 5, " + t[2] + ", 1, 1)");
             }
         }
 
@@ -169,7 +169,7 @@ namespace SelfPaying.Tests
             DateTime day = DateTime.Today;
             Schedule(day, "上午,10,0");
             Sql("delete from pat_master_index", "delete from clinic_master", "delete from tb_registrationresolve",
-                "insert into pat_master_index values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
+                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
 
             var reply = Enc(Service.NewOrderAll, Order(day, "上午", "李四"));
 
@@ -194,7 +194,7 @@ namespace SelfPaying.Tests
             DateTime day = DateTime.Today.AddDays(1);
             Schedule(day, "上午,10,16", "停诊,10,0", "下午,10,0");
             Sql("delete from pat_master_index", "delete from clinic_master",
-                "insert into pat_master_index values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
+                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
 
             var full = Enc(Service.NewOrderAll, Order(day, "上午", "李四"));
             Assert.Equal("0", Text(full, "response/returnresult/returncode"));

@@ -20,11 +20,11 @@ namespace SelfPaying.Tests
                 "insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name, title, dept_code, input_code) values ('U01', '张医生', '主任医师', 'D01', 'ZYS')",
                 "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type, clinic_position) values ('内科专家', 'D01', 'U01', '专家', '门诊二楼')",
-                "insert into clinic_type_setting values ('专家', '挂号费', 'P1')",
-                "insert into clinic_type_setting values ('专家', '诊疗费', 'P2')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '挂号费', 'P1')",
+                "insert into clinic_type_setting (clinic_type, charge_item, price_item) values ('专家', '诊疗费', 'P2')",
                 "insert into price_list (item_code, price, units) values ('P1', 5, '次')",
                 "insert into price_list (item_code, price, units) values ('P2', 3, '次')",
-                "insert into clinic_for_regist values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '" + timeDesc + "', "
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no, registration_num, appointment_num) values (to_date('" + day + "','yyyy-mm-dd'), '内科专家', '" + timeDesc + "', "
                     + regLimit + ", " + appLimit + ", " + currentNo + ", 2, 1)");
         }
 
@@ -54,7 +54,7 @@ namespace SelfPaying.Tests
 
         private static void Patient(decimal prepaid)
         {
-            Sql("insert into pat_card_memo values ('P01', '王五', '女', to_date('1980-06-01','yyyy-mm-dd'), '自费')",
+            Sql("insert into pat_card_memo (patient_id, name, sex, date_of_birth, charge_type) values ('P01', '王五', '女', to_date('1980-06-01','yyyy-mm-dd'), '自费')",
                 "insert into prepayment_rcpt (patient_id, rcpt_no, amount, transact_date, visit_id, used_flag, card_no) values ('P01', 'R0', "
                     + prepaid + ", sysdate, 0, '0', 'C1')");
         }
@@ -104,7 +104,7 @@ namespace SelfPaying.Tests
         public void RegisterLocksThenUnlocksANumber()
         {
             Clinic(Tomorrow, 10, 5, 4);
-            Sql("insert into clinic_for_regist_ls values ('H1', '" + Tomorrow + "_内科专家_上午')");
+            Sql("insert into clinic_for_regist_ls (cfrl_new_id, cfrl_old_desc) values ('H1', '" + Tomorrow + "_内科专家_上午')");
 
             var locked = Plain(Service.register, Register("0", "PN1", ""));
 
@@ -141,7 +141,7 @@ namespace SelfPaying.Tests
         public void RegisterRefusesWhatItCannotLock()
         {
             Clinic(Tomorrow, 2, 1, 4);
-            Sql("insert into clinic_for_regist_ls values ('H1', '" + Tomorrow + "_内科专家_上午')");
+            Sql("insert into clinic_for_regist_ls (cfrl_new_id, cfrl_old_desc) values ('H1', '" + Tomorrow + "_内科专家_上午')");
 
             var empty = Plain(Service.register, " ");
             Assert.Equal("接收数据为空，不允许办理业务！", Text(empty, "root/state/stateInfo"));
