@@ -4,10 +4,10 @@ namespace SystemModel.DisposeModel
 {
     public class ToDateLayout
     {
-        /// <summary>The date text re-formatted.</summary>
+        /// <summary>The date text re-formatted; empty text (a null column) stays empty.</summary>
         public static string GetDate(string text, string format)
         {
-            return DateTime.Parse(text).ToString(format);
+            return string.IsNullOrEmpty(text) ? "" : DateTime.Parse(text).ToString(format);
         }
 
         /// <summary>The Chinese weekday name of the date.</summary>
