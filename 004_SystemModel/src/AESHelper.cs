@@ -10,12 +10,12 @@ namespace SystemModel.DisposeModel
     /// </summary>
     public class AESHelper
     {
-        /// <summary>Encrypts.</summary>
+        /// <summary>Encrypts; null (a reply not built yet, as in BillAccountMzBack) as empty text.</summary>
         public static string AesJiaMi(string plain, string key)
         {
             using (ICryptoTransform encryptor = CreateAes(key).CreateEncryptor())
             {
-                byte[] data = Encoding.UTF8.GetBytes(plain);
+                byte[] data = Encoding.UTF8.GetBytes(plain ?? "");
                 return Convert.ToBase64String(encryptor.TransformFinalBlock(data, 0, data.Length));
             }
         }

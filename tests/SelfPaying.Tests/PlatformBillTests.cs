@@ -124,11 +124,10 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
-        public void BillAccountMzBackAnswersAnError()
+        public void BillAccountMzBackAnswersItsEmptyReply()
         {
-            var reply = Enc(Service.BillAccountMzBack, "<request>" + Invoker + "<requestdata><pay_id>1</pay_id></requestdata></request>");
-            Assert.Equal("0", Text(reply, "response/returnresult/returncode"));
-            Assert.NotEqual("", Text(reply, "response/returnresult/errormsg"));
+            string request = "<request>" + Invoker + "<requestdata><pay_id>1</pay_id></requestdata></request>";
+            Assert.Equal("", SystemModel.DisposeModel.AESHelper.AesJieMi(Service.BillAccountMzBack(SystemModel.DisposeModel.AESHelper.AesJiaMi(request, Key)), Key));
         }
 
         [Fact]
