@@ -609,8 +609,5 @@ namespace SelfPaying
             return str;
         }
 
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
     }
 }

@@ -931,10 +931,5 @@ namespace SelfPaying
 
         #endregion
 
-        /// <summary>
-        /// SQL字符串转义
-        /// </summary>
-        /// <param name="value">原值</param>
-        /// <returns></returns>
     }
 }
