@@ -619,47 +619,7 @@ CREATE TABLE inp_rcpt_fee_dict (
 );
 
 -- 挂号记录的留底, same columns as clinic_master
-CREATE TABLE clinic_master_ly (
-  visit_date DATE,
-  visit_no NUMBER,
-  clinic_label VARCHAR2(40),
-  visit_time_desc VARCHAR2(20),
-  serial_no NUMBER,
-  serial_no_actual NUMBER,
-  patient_id VARCHAR2(20),
-  name VARCHAR2(40),
-  name_phonetic VARCHAR2(40),
-  sex VARCHAR2(10),
-  age NUMBER,
-  identity VARCHAR2(20),
-  charge_type VARCHAR2(20),
-  insurance_no VARCHAR2(30),
-  clinic_type VARCHAR2(20),
-  first_visit_indicator NUMBER,
-  visit_dept VARCHAR2(20),
-  doctor VARCHAR2(20),
-  registering_date DATE,
-  regist_fee NUMBER,
-  clinic_fee NUMBER,
-  other_fee NUMBER,
-  clinic_charge NUMBER,
-  registration_status NUMBER,
-  clinic_no VARCHAR2(30),
-  operator VARCHAR2(20),
-  mode_code VARCHAR2(10),
-  card_no VARCHAR2(30),
-  card_name VARCHAR2(40),
-  mr_provided_indicator NUMBER,
-  patient_source VARCHAR2(20),
-  media_source VARCHAR2(20),
-  clinic_self NUMBER,
-  pay_way VARCHAR2(20),
-  trade_no VARCHAR2(50),
-  fund_fee NUMBER,
-  cash_fee NUMBER,
-  self_fee NUMBER,
-  insur_flag NUMBER
-);
+CREATE TABLE clinic_master_ly AS SELECT * FROM clinic_master WHERE 1 = 0;
 
 -- 平台号源编码: the new id and the old description date_label_timedesc
 CREATE TABLE clinic_for_regist_ls (
