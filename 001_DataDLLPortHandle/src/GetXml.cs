@@ -7,11 +7,11 @@ namespace DataDLL.PortHandle
     public class GetXml
     {
         /// <summary>
-        /// Every method assigns this one shared static field and then returns it. Two threads
-        /// calling different methods at the same moment can interleave between the assignment and
-        /// the return.
+        /// Every method assigns this field and then returns it. It is per thread, so two threads
+        /// calling different methods at the same moment each return their own template.
         /// </summary>
-        private static string strRet = "";
+        [System.ThreadStatic]
+        private static string strRet;
 
         /// <summary>
         /// 绑卡
@@ -501,10 +501,10 @@ namespace DataDLL.PortHandle
                           <visited>就诊ID</visited>
                           <prescriptions>
                               <prescriptionrow>
-                                  <prescriptionrno>处方号</prescriptionno>
+                                  <prescriptionno>处方号</prescriptionno>
                               </prescriptionrow>
                               <prescriptionrow>
-                                  <prescriptionrno>处方号</prescriptionno>
+                                  <prescriptionno>处方号</prescriptionno>
                               </prescriptionrow>
                           </prescriptions>
                           <totalamount>总金额</totalamount>
