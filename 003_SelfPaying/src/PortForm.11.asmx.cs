@@ -347,7 +347,7 @@ namespace SelfPaying
                         AddLog.AddTxt("接口名称：DoReg入参：" + logXML + "出参：" + strxml, "接口出入参", "挂号");
                         return strxml;
                     }
-                    if (TodoPatInfo.Rows[0]["CHARGE_TYPE"].ToString().IndexOf("北京") > 0)
+                    if (TodoPatInfo.Rows[0]["CHARGE_TYPE"].ToString().IndexOf("北京") >= 0)
                     {
                         //返回结果 1,个人基本信息,2挂号信息
                         XmlElement ResultCode = newTXML.CreateNode("ResultCode", "-1");
@@ -573,7 +573,7 @@ namespace SelfPaying
                     #region 验证预交宝余额
                     string strSql = "";
                     List<string> lstSql = new List<string>();
-                    if (fy >= decimal.Parse(zhenliao))
+                    if (fy >= decimal.Parse(discount.ToString()))
                     {
                         ToOraclSql1.SetInsert("registration_status", "1", "0");//挂号状态*
                         ToOraclSql1.SetInsert("other_fee", "0.00", "0");//其他费用*

@@ -114,7 +114,9 @@ namespace SelfPaying
 
                     if (dt1.Rows[0]["registration_limits"] != null && dt1.Rows[0]["registration_limits"].ToString().Length > 0)
                     {
-                        if (int.Parse(dt1.Rows[0]["registration_num"].ToString()) >= int.Parse(dt1.Rows[0]["registration_limits"].ToString()))
+                        string rn = dt1.Rows[0]["registration_num"].ToString();
+                        if (string.IsNullOrWhiteSpace(rn)) rn = "0";
+                        if (int.Parse(rn) >= int.Parse(dt1.Rows[0]["registration_limits"].ToString()))
                         {
                             XmlElement resultCode = mytoXmlD.CreateNode("ResultCode", "-1");
                             mytoXmlD.SetNodeValue("response", resultCode);
@@ -382,7 +384,7 @@ namespace SelfPaying
                         if (string.IsNullOrWhiteSpace(qq)) qq = "0";
                         if (string.IsNullOrWhiteSpace(ss) || int.Parse(ss) > int.Parse(qq))
                         {
-                            listsql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=APPOINTMENT_NUM+1 
+                            listsql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=nvl(APPOINTMENT_NUM,0)+1 
                     where  clinic_date = to_date('" + EscapeSql(strDate) + @"', 'YYYY-MM-DD')
                     AND CLINIC_LABEL = '" + EscapeSql(strLabel) + "' AND TIME_DESC = '" + EscapeSql(strDesc) + "'");
                         }

@@ -304,7 +304,7 @@ namespace SelfPaying
                     string sqlpnum = "select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + DateTime.Parse(dt.Rows[0]["visit_date"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/mm/dd')
                     and clinic_label = '" + dt.Rows[0]["clinic_label"].ToString() + @"' and visit_time_desc = '" + dt.Rows[0]["visit_time_desc"].ToString() + @"'";
                     DataTable dtpnum = ToOracle.ExecuteSqlToDT(sqlpnum);
-                    if (DateTime.Parse(date).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd")))
+                    if ((Regex.IsMatch(date, "^[0-9]{8}") ? date.Substring(0, 8) : DateTime.Parse(date).ToString("yyyyMMdd")).Equals(DateTime.Now.ToString("yyyyMMdd")))
                     {
                         if (dtpnum != null && dtpnum.Rows.Count > 0)
                         {

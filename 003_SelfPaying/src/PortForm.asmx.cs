@@ -111,7 +111,7 @@ namespace SelfPaying
                     if (dt_ == null || dt_.Rows.Count <= 0)
                     {
                         System.Xml.XmlElement state = xmlF.CreateNode("state", null);
-                        state.SetAttribute("success", "true");
+                        state.SetAttribute("success", "false");
                         System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "-1");
                         System.Xml.XmlElement stateInfo = xmlF.CreateNode("stateInfo", "根据号【" + sHisRegisterCode + "】未查找到有效号源");
                         state.AppendChild(stateCode);
@@ -162,7 +162,7 @@ namespace SelfPaying
                         //判断病人是否退号
 
                         List<string> listSql = new List<string>();
-                        string sqlCountTNB = "select * from clinic_master  WHERE trade_no='" + EscapeSqlText(rePlatNum) + "'";
+                        string sqlCountTNB = "select * from clinic_master  WHERE trade_no='" + EscapeSqlText(rePlatNum) + "' and registration_status=0";
                         DataTable dt_TNB = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCountTNB);
                         bool isNum = (dt_TNB != null && dt_TNB.Rows.Count > 0);
                         if (isNum)
@@ -236,8 +236,9 @@ namespace SelfPaying
                             {
                                 System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                                 state.SetAttribute("success", "true");
-                                System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "-1");
+                                System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "0");
                                 System.Xml.XmlElement stateInfo = xmlF.CreateNode("stateInfo", "取消预约成功！");
+                                state.AppendChild(stateCode);
                                 state.AppendChild(stateInfo);
                                 xmlF.SetNodeValue("root", state);
 
@@ -309,7 +310,7 @@ namespace SelfPaying
                             else
                             {
                                 System.Xml.XmlElement state = xmlF.CreateNode("state", null);
-                                state.SetAttribute("success", "true");
+                                state.SetAttribute("success", "false");
                                 System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "-1");
                                 System.Xml.XmlElement stateInfo = xmlF.CreateNode("stateInfo", "取消预约失败！写入失败");
                                 state.AppendChild(stateCode);
@@ -353,7 +354,7 @@ namespace SelfPaying
                         else
                         {
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
-                            state.SetAttribute("success", "true");
+                            state.SetAttribute("success", "false");
                             System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "-1");
                             System.Xml.XmlElement stateInfo = xmlF.CreateNode("stateInfo", "取消预约失败！预约号的编码【" + rePlatNum + "】" + "未找到记录【改号或已经退号，请联系平台或医院确认！】");
                             state.AppendChild(stateCode);
@@ -433,7 +434,7 @@ namespace SelfPaying
                         {
                             //错误信息
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
-                            state.SetAttribute("success", "true");
+                            state.SetAttribute("success", "false");
                             System.Xml.XmlElement stateCode = xmlF.CreateNode("stateCode", "-1");
                             System.Xml.XmlElement stateInfo = xmlF.CreateNode("stateInfo", "没有档案信息,家里档案时写入数据失败【" + sHolderNum + "】");
                             state.AppendChild(stateCode);
@@ -645,7 +646,7 @@ namespace SelfPaying
                         DataTable dt1 = null;
                         dt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strSQL1);
 
-                        if (dt1.Rows[0]["charge_type"].ToString().IndexOf("北京") > 0)
+                        if (dt1 != null && dt1.Rows.Count > 0 && dt1.Rows[0]["charge_type"].ToString().IndexOf("北京") >= 0)
                         {
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                             state.SetAttribute("success", "false");

@@ -233,6 +233,15 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
+        public void DoNoCardPreRegBooksAScheduleWithNoCountsYet()
+        {
+            Clear();
+            Schedule(Tomorrow, "10, 5, 4, null, null");
+            Assert.Equal("0", Text(Plain(Service.DoNoCardPreReg, string.Format(Booking, Tomorrow, "内科专家", "P01")), "response/ResultCode"));
+            Assert.Equal("1", Scalar("select appointment_num from clinic_for_regist"));
+        }
+
+        [Fact]
         public void DoNoCardPreRegRefusesWhatTheScheduleOrPatientForbids()
         {
             Func<string, string, string> book = (label, patient) =>

@@ -45,9 +45,9 @@ namespace SelfPaying.Tests
                 + "<List><Item><Amount>" + amount + "</Amount><PayTypeID>2</PayTypeID></Item></List></Request>";
         }
 
-        private static string PayPreRegRequest(string regFlow, string amount)
+        private static string PayPreRegRequest(string regFlow, string amount, string date = null)
         {
-            return "<Request><TransCode>01</TransCode><Date>" + Today + " 09:00:00</Date><PatientID>P01</PatientID><CardTypeID>0</CardTypeID>"
+            return "<Request><TransCode>01</TransCode><Date>" + (date ?? Today + " 09:00:00") + "</Date><PatientID>P01</PatientID><CardTypeID>0</CardTypeID>"
                 + "<CardNO>C1</CardNO><Password>123</Password><RegFlow>" + regFlow + "</RegFlow><DoctorID>U01</DoctorID><UserID>K01</UserID>"
                 + "<List><Item><Amount>" + amount + "</Amount><PayTypeID>2</PayTypeID></Item></List></Request>";
         }
@@ -130,6 +130,7 @@ namespace SelfPaying.Tests
             var unlocked = Plain(Service.register, Register("1", "PN2", "PN1"));
 
             Assert.Equal("取消预约成功！", Text(unlocked, "root/state/stateInfo"));
+            Assert.Equal("0", Text(unlocked, "root/state/stateCode"));
             Assert.Equal(clinicNo, Text(unlocked, "root/output/oldHisNum"));
             Assert.Equal("PN1", Text(unlocked, "root/output/platNum"));
             Assert.Equal("20", Text(unlocked, "root/output/recordState"));
@@ -147,12 +148,23 @@ namespace SelfPaying.Tests
             Assert.Equal("接收数据为空，不允许办理业务！", Text(empty, "root/state/stateInfo"));
             var unknown = Plain(Service.register, Register("0", "PN1", "", "H9"));
             Assert.Equal("根据号【H9】未查找到有效号源", Text(unknown, "root/state/stateInfo"));
+            Assert.Equal("false", Text(unknown, "root/state/@success"));
             var full = Plain(Service.register, Register("0", "PN1", ""));
             Assert.Equal("当前已经超过限号了，不允许继续挂号！", Text(full, "root/state/stateInfo"));
+            Sql("update clinic_for_regist set current_no = 1", "update pat_master_index set charge_type = '北京医保'");
+            var beijing = Plain(Service.register, Register("0", "PN1", ""));
+            Assert.Equal("该患者类型不在自助预约行列，不允许预约【北京医保】！", Text(beijing, "root/state/stateInfo"));
             Assert.Equal("0", Scalar("select count(*) from clinic_master"));
             var notLocked = Plain(Service.register, Register("1", "PN2", "PN1"));
             Assert.StartsWith("取消预约失败！预约号的编码【PN1】", Text(notLocked, "root/state/stateInfo"));
             Assert.Equal("-1", Text(notLocked, "root/state/stateCode"));
+            Assert.Equal("false", Text(notLocked, "root/state/@success"));
+
+            // a visit already taken (status 1) is not cancelled, and its counters stay
+            Sql("insert into clinic_master (visit_date, visit_no, clinic_label, visit_time_desc, trade_no, registration_status) values (to_date('" + Tomorrow + "','yyyy-mm-dd'), 9, '内科专家', '上午', 'PN1', 1)");
+            var taken = Plain(Service.register, Register("1", "PN2", "PN1"));
+            Assert.StartsWith("取消预约失败！预约号的编码【PN1】", Text(taken, "root/state/stateInfo"));
+            Assert.Equal("1|1", Scalar("select current_no || '|' || appointment_num from clinic_for_regist"));
         }
 
         [Fact]
@@ -189,8 +201,13 @@ namespace SelfPaying.Tests
             Patient(5);
             var poor = Plain(Service.DoReg, DoRegRequest("P01", "8"));
             Assert.Equal("余额不足", Text(poor, "response/ErrorMsg"));
+            var clinicFeeOnly = Plain(Service.DoReg, DoRegRequest("P01", "3"));
+            Assert.Equal("费用小于挂号费！", Text(clinicFeeOnly, "response/ErrorMsg"));
             var stranger = Plain(Service.DoReg, DoRegRequest("P99", "8"));
             Assert.Equal("没有查询到患者信息，不允许挂号！", Text(stranger, "response/ErrorMsg"));
+            Sql("update pat_card_memo set charge_type = '北京医保'");
+            var beijing = Plain(Service.DoReg, DoRegRequest("P01", "5"));
+            Assert.Equal("该患者类型不在自助挂号范围之内，不允许挂号！【北京医保】", Text(beijing, "response/ErrorMsg"));
             Assert.Equal("0", Scalar("select count(*) from clinic_master"));
 
             Sql("update clinic_for_regist set current_no = 16");
@@ -222,6 +239,13 @@ namespace SelfPaying.Tests
             Assert.Equal("12", Text(reply, "response/Balance"));
             Assert.Equal("2|K01|1|自预交金", Scalar("select registration_status || '|' || operator || '|' || serial_no_actual || '|' || pay_way from clinic_master"));
             Assert.Equal("结余 12|结算 -8", Scalar("select group_concat(transact_type || ' ' || amount order by amount desc separator '|') from prepayment_rcpt where rcpt_no like 'ZA%'"));
+
+            // the request date in the digits its field documents (YYYYMMDDHH)
+            Sql("insert into clinic_master (visit_date, visit_no, clinic_label, visit_time_desc, serial_no, patient_id, clinic_type, registration_status, clinic_no) "
+                + "values (to_date('" + Today + "','yyyy-mm-dd'), 8, '内科专家', '上午', 5, 'P01', '专家', 0, 'RF2')");
+            var digits = Plain(Service.PayPreReg, PayPreRegRequest("RF2", "8", DateTime.Now.ToString("yyyyMMddHH")));
+            Assert.Equal("0", Text(digits, "response/ResultCode"));
+            Assert.Equal("2", Text(digits, "response/SeeNO"));
         }
 
         [Fact]
