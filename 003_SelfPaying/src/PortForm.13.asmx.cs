@@ -448,7 +448,7 @@ namespace SelfPaying
                 string PatientID = strObj.GetFirstValue("Request/PatientID");
                 string UserID = strObj.GetFirstValue("Request/UserID");
 
-                string StrSql = @"select presc_no,max(a.visit_date) visit_date,max(ORDERED_BY_DEPT) ORDERED_BY_DEPT,
+                string StrSql = @"select presc_no,max(a.visit_date) visit_date,max(ORDERED_BY_DEPT) ORDERED_BY_DEPT,max(d.dept_name) DEPT_NAME,
                             MAX(ORDERED_BY_DOCTOR) ORDERED_BY_DOCTOR,SUM(CHARGES) CHARGES,MAX(CHARGE_TYPE) CHARGE_TYPE
                               from outp_presc_t a
                               left join outp_orders_costs b
@@ -457,14 +457,17 @@ namespace SelfPaying
                                    a.order_no = b.order_no and b.item_class <> 'A' and b.item_class <> 'B')
                               left join clinic_master c
                                 on (a.visit_date = c.visit_date and a.visit_no = c.visit_no)
+                              left join dept_dict d
+                                on (b.ordered_by_dept = d.dept_code)
                              where c.patient_id = '" + SqlText(PatientID) + @"'
-                               and c.CLINIC_NO = '" + SqlText(RegisterNO) + "' AND a.charge_indicator = '0'";
+                               and c.CLINIC_NO = '" + SqlText(RegisterNO) + "' AND a.charge_indicator = '0' group by presc_no";
                 DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(StrSql);
                 //查询到了数据
                 if (gdt != null && gdt.Rows.Count > 0)
                 {
                     string strsql1 = "select  * from   pat_card_memo  where  patient_id='" + SqlText(PatientID) + "'";
                     DataTable gdt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strsql1);
+                    if (gdt1.Rows.Count == 0) gdt1.Rows.Add(gdt1.NewRow());
                     XmlElement ResultCode = strXMLOUt.CreateNode("ResultCode", "0");
                     strXMLOUt.SetNodeValue("response", ResultCode);
                     XmlElement ErrorMsg = strXMLOUt.CreateNode("ErrorMsg", "成功查询待缴费挂号列表信息！");
@@ -483,7 +486,7 @@ namespace SelfPaying
                         XmlElement PatientSexID = strXMLOUt.CreateNode("PatientSexID", gdt1.Rows[0]["SEX"].ToString());
                         Item.AppendChild(PatientSexID);
                         //病人出生日期 
-                        XmlElement Birthday = strXMLOUt.CreateNode("Birthday", DateTime.Parse(gdt1.Rows[0]["DATE_OF_BIRTH"].ToString()).ToString("yyyy-MM-dd"));
+                        XmlElement Birthday = strXMLOUt.CreateNode("Birthday", gdt1.Rows[0]["DATE_OF_BIRTH"].ToString().Length == 0 ? "" : DateTime.Parse(gdt1.Rows[0]["DATE_OF_BIRTH"].ToString()).ToString("yyyy-MM-dd"));
                         Item.AppendChild(Birthday);
                         //处方序列号
                         XmlElement RecipeSEQ = strXMLOUt.CreateNode("RecipeSEQ", gdt.Rows[i]["presc_no"].ToString());
@@ -498,7 +501,7 @@ namespace SelfPaying
                         XmlElement DeptID = strXMLOUt.CreateNode("DeptID", gdt.Rows[i]["ORDERED_BY_DEPT"].ToString());
                         Item.AppendChild(DeptID);
                         //科室名称
-                        XmlElement DeptName = strXMLOUt.CreateNode("DeptName", gdt.Rows[i]["ORDERED_BY_DEPT"].ToString());
+                        XmlElement DeptName = strXMLOUt.CreateNode("DeptName", gdt.Rows[i]["DEPT_NAME"].ToString());
                         Item.AppendChild(DeptName);
                         //门诊号 
                         XmlElement SeeID = strXMLOUt.CreateNode("SeeID", "");

@@ -132,6 +132,24 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
+        public void QueryToPayListGivesEachPrescriptionOfAPatientWithoutACardMemo()
+        {
+            Clear();
+            Sql("insert into clinic_master (visit_date, visit_no, patient_id, clinic_no, charge_type) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 'P02', 'R0007', '自费')",
+                "insert into outp_presc_t (visit_date, visit_no, serial_no, order_no, presc_no, drug_code, charge_indicator) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 901, 'X1', 0)",
+                "insert into outp_presc_t (visit_date, visit_no, serial_no, order_no, presc_no, drug_code, charge_indicator) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 902, 'X2', 0)",
+                "insert into outp_orders_costs (visit_date, visit_no, serial_no, order_no, item_class, item_code, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 1, 'C', 'X1', 12.5)",
+                "insert into outp_orders_costs (visit_date, visit_no, serial_no, order_no, item_class, item_code, charges) values (to_date('2024-03-05','yyyy-mm-dd'), 7, 1, 2, 'C', 'X2', 3)");
+
+            var reply = Plain(Service.QueryToPayList, "<Request><TransCode>3060</TransCode><RegisterNO>R0007</RegisterNO><PatientID>P02</PatientID><UserID>001</UserID></Request>");
+
+            Assert.Equal("0", Text(reply, "response/ResultCode"));
+            Assert.Equal(2, reply.SelectNodes("response/List/Item").Count);
+            Assert.Equal("12.5", Text(reply, "response/List/Item[RecipeSEQ='901']/Fee"));
+            Assert.Equal("3", Text(reply, "response/List/Item[RecipeSEQ='902']/Fee"));
+        }
+
+        [Fact]
         public void QueryRegRecordListsTheRegistrationsInTheDateRange()
         {
             Clear();
