@@ -67,7 +67,7 @@ namespace SelfPaying
                     response.SetNodeValue("response", SYC4);
                     XmlElement SYC5 = response.CreateNode("PatientID", dt.Rows[0]["patient_id"].ToString());
                     response.SetNodeValue("response", SYC5);
-                    XmlElement SYC6 = response.CreateNode("TranSerialNO", dt.Rows[0]["patient_id"].ToString());    //银行流水号
+                    XmlElement SYC6 = response.CreateNode("TranSerialNO", TranSerialNO);    //银行流水号
                     response.SetNodeValue("response", SYC6);
                     XmlElement SYC7 = response.CreateNode("TranTime", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                     response.SetNodeValue("response", SYC7);
@@ -130,7 +130,7 @@ namespace SelfPaying
                     if (retur >= 0)
                     {
 
-                        dt = ToOracle.ExecuteSqlToDT(str_Sql);
+                        dt = ToOracle.ExecuteSqlToDT("select * from  pat_master_index where  patient_id = '" + strnum + "'");
                         
                         XmlElement RES1 = response.CreateNode("ResultCode", "0");
                         response.SetNodeValue("response", RES1);
@@ -142,7 +142,7 @@ namespace SelfPaying
                         response.SetNodeValue("response", SYC4);
                         XmlElement SYC5 = response.CreateNode("PatientID", dt.Rows[0]["patient_id"].ToString());
                         response.SetNodeValue("response", SYC5);
-                        XmlElement SYC6 = response.CreateNode("TranSerialNO", dt.Rows[0]["patient_id"].ToString());    //银行流水号
+                        XmlElement SYC6 = response.CreateNode("TranSerialNO", TranSerialNO);    //银行流水号
                         response.SetNodeValue("response", SYC6);
                         XmlElement SYC7 = response.CreateNode("TranTime", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                         response.SetNodeValue("response", SYC7);

@@ -94,7 +94,7 @@ namespace SelfPaying
 
                 if ((null != dt) && (dt.Rows.Count > 0))
                 {
-                    for (int i = 0; i < dt.Rows.Count; i++)
+                    for (int i = 0; i < 1; i++)
                     {
                         System.Data.DataRow dr = dt.Rows[i];
                         XmlEle = toxmlTempRes.CreateNode("ResultCode", "0");
@@ -109,7 +109,7 @@ namespace SelfPaying
                         toxmlTempRes.SetNodeValue("response", XmlEle);
                         XmlEle = toxmlTempRes.CreateNode("IDCardNO", dr["ID_NO"].ToString());
                         toxmlTempRes.SetNodeValue("response", XmlEle);
-                        string sqls = "select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where card_no='" + (IDCardNO ?? "").Replace("'", "''") + "' and patient_id='" + dr["PATIENT_ID"].ToString().Replace("'", "''") + "' and used_flag='0'";
+                        string sqls = "select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where card_no='" + dr["card_no"].ToString().Replace("'", "''") + "' and patient_id='" + dr["PATIENT_ID"].ToString().Replace("'", "''") + "' and used_flag='0'";
                         DataTable dts = ToOracle.ExecuteSqlToDT(sqls);
                         if (null != dts && dts.Rows.Count>0)
                         {
@@ -133,7 +133,7 @@ namespace SelfPaying
                        
                         XmlEle = toxmlTempRes.CreateNode("Birthday", dr["DATE_OF_BIRTH"].ToString());
                         toxmlTempRes.SetNodeValue("response", XmlEle);
-                        XmlEle = toxmlTempRes.CreateNode("PatientAge", (DateTime.Now.Year - DateTime.Parse(dr["DATE_OF_BIRTH"].ToString()).Year).ToString());
+                        XmlEle = toxmlTempRes.CreateNode("PatientAge", dr["date_of_birth_age"].ToString());
                         toxmlTempRes.SetNodeValue("response", XmlEle);
                         if (dr["ACCOUNT_STATUS"].ToString().Equals("0"))
                         {

@@ -74,11 +74,11 @@ namespace SelfPaying
                         objXML.SetNodeValue("response", objElement);
                         objElement = objXML.CreateNode("ErrorMsg", "当前卡号和身份证已经建立过档案，无需再次简历档案信息!");
                         objXML.SetNodeValue("response", objElement);
-                        objElement = objXML.CreateNode("PatientID", dr["patient_id"].ToString());
+                        objElement = objXML.CreateNode("PatientID", dtMedical.Rows[0]["patient_id"].ToString());
                         objXML.SetNodeValue("response", objElement);
                         objElement = objXML.CreateNode("TranSerialNO", "");
                         objXML.SetNodeValue("response", objElement);
-                        objElement = objXML.CreateNode("TranTime",
+                        objElement = objXML.CreateNode("TranTime", dr["transact_date"].ToString().Length == 0 ? "" :
                             DateTime.Parse(dr["transact_date"].ToString())
                                 .ToString("yyyy-MM-dd HH:mm:ss"));
                         objXML.SetNodeValue("response", objElement);
@@ -427,15 +427,15 @@ namespace SelfPaying
                             else
                             {
                                 bllOracl.SetInsert("PRE1_TYPE", strResultList[0], "0");
-                                bllOracl.SetInsert("PRE1_RCPT_NO", strResultList[1], "0");
-                                bllOracl.SetInsert("PRE1_POS_NO", strResultList[2], "0");
-                                bllOracl.SetInsert("PRE1_BATCH_NO", strResultList[3], "0");
-                                bllOracl.SetInsert("PRE1_REFERENCE_NO", strResultList[4], "0");
-                                bllOracl.SetInsert("PRE1_POS_TERMINAL_NO", strResultList[5], "0");
-                                bllOracl.SetInsert("PRE1_BUSINESS_NO", strResultList[6], "0");
-                                bllOracl.SetInsert("PRE1_DATE", strResultList[7], "0");
-                                bllOracl.SetInsert("PRE1_TIME", strResultList[8], "0");
+                                bllOracl.SetInsert("PRE1_POS_NO", strResultList[1], "0");
+                                bllOracl.SetInsert("PRE1_BATCH_NO", strResultList[2], "0");
+                                bllOracl.SetInsert("PRE1_REFERENCE_NO", strResultList[3], "0");
+                                bllOracl.SetInsert("PRE1_POS_TERMINAL_NO", strResultList[4], "0");
+                                bllOracl.SetInsert("PRE1_BUSINESS_NO", strResultList[5], "0");
+                                bllOracl.SetInsert("PRE1_DATE", strResultList[6], "0");
+                                bllOracl.SetInsert("PRE1_TIME", strResultList[7], "0");
                             }
+                            bllOracl.SetInsert("PRE1_RCPT_NO", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "0");
                             bllOracl.SetInsert("PRE1_ID", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "1");
                             lstSql.Add(bllOracl.GetInsert());
                         }

@@ -55,22 +55,26 @@ namespace SelfPaying.Tests
             Clear(Patient("P1", "C1", "门诊卡"), Card("P1", "C1", "门诊卡", "0"),
                 Rcpt("P1", Id, "R1", 100, "0"), Rcpt("P1", Id, "R2", 20, "1"), Rcpt("P1", "C1", "R3", 7, "0"));
 
-            var reply = Plain(Service.QueryCardInfo, "<Request><TransCode>1002</TransCode><PhoneNO>13800000000</PhoneNO><IDCardNO>" + Id
-                + "</IDCardNO><DocumentType>1</DocumentType><Password></Password><UserID>K01</UserID></Request>");
+            string request = "<Request><TransCode>1002</TransCode><PhoneNO>13800000000</PhoneNO><IDCardNO>" + Id
+                + "</IDCardNO><DocumentType>1</DocumentType><Password></Password><UserID>K01</UserID></Request>";
+            var reply = Plain(Service.QueryCardInfo, request);
 
             Assert.Equal("0", Text(reply, "response/ResultCode"));
             Assert.Equal("P1", Text(reply, "response/PatientID"));
             Assert.Equal("张三", Text(reply, "response/PatientName"));
             Assert.Equal("男", Text(reply, "response/PatientSexID"));
             Assert.Equal(Id, Text(reply, "response/IDCardNO"));
-            Assert.Equal("100", Text(reply, "response/Balance"));
+            Assert.Equal("7", Text(reply, "response/Balance"));
             Assert.Equal(new DateTime(1990, 5, 3).ToString(), Text(reply, "response/Birthday"));
-            Assert.Equal((DateTime.Now.Year - 1990).ToString(), Text(reply, "response/PatientAge"));
+            Assert.Equal((DateTime.Today.Year - 1990 - (DateTime.Today < new DateTime(DateTime.Today.Year, 5, 3) ? 1 : 0)).ToString(), Text(reply, "response/PatientAge"));
             Assert.Equal("0", Text(reply, "response/CardStatus"));
             Assert.Equal("13800000000", Text(reply, "response/Mobile"));
             Assert.Equal("C1", Text(reply, "response/CardNO"));
             Assert.Equal("", Text(reply, "response/BankCardNO"));
             Assert.Equal("自费", Text(reply, "response/FeeType"));
+
+            Sql("update pat_card_memo set date_of_birth = to_date('" + DateTime.Today.AddYears(-30).AddDays(1).ToString("yyyy-MM-dd") + "','yyyy-mm-dd')");
+            Assert.Equal("29", Text(Plain(Service.QueryCardInfo, request), "response/PatientAge"));
         }
 
         [Fact]
@@ -89,7 +93,7 @@ namespace SelfPaying.Tests
             string request = "<Request><TransCode>1004</TransCode><CardTypeID>1</CardTypeID><CardNO>C9</CardNO><PatientName>李四</PatientName>"
                 + "<PatientSexID>2</PatientSexID><Birthday>1985-02-01</Birthday><PatientAge>40</PatientAge><IDCardNO>" + Id + "</IDCardNO>"
                 + "<Address></Address><Mobile>13900000000</Mobile><Password></Password><UserID>K01</UserID><Amount>50</Amount>"
-                + Pay("1", "50", "1|RC1|POS1|B1|REF1|T1|BUS1|20240101|101010") + "</Request>";
+                + Pay("1", "50", "1|POS1|B1|REF1|T1|BUS1|20240101|101010") + "</Request>";
 
             var reply = Plain(Service.CreateCardInfo, request);
 
@@ -103,7 +107,7 @@ namespace SelfPaying.Tests
             Assert.Equal("1985-02-01", Scalar("select to_char(date_of_birth, 'yyyy-mm-dd') from pat_master_index where patient_id = '" + patientId + "' and id_no = '" + Id + "'"));
             Assert.Equal("门诊卡|0", Scalar("select card_type || '|' || account_status from medical_card_memo where patient_id = '" + patientId + "' and card_no = 'C9'"));
             Assert.Equal("自银行卡|交款|C9", Scalar("select pay_way || '|' || transact_type || '|' || card_no from prepayment_rcpt where rcpt_no = '" + serial.TrimEnd(',') + "'"));
-            Assert.Equal("RC1|POS1|101010", Scalar("select pre1_rcpt_no || '|' || pre1_pos_no || '|' || pre1_time from prepayment_rcpt_extend1 where pre1_id = '" + serial.TrimEnd(',') + "'"));
+            Assert.Equal(serial.TrimEnd(',') + "|POS1|101010", Scalar("select pre1_rcpt_no || '|' || pre1_pos_no || '|' || pre1_time from prepayment_rcpt_extend1 where pre1_id = '" + serial.TrimEnd(',') + "'"));
         }
 
         [Fact]
@@ -130,6 +134,11 @@ namespace SelfPaying.Tests
             Assert.Matches("^Z[0-9]{8}$", patientId);
             Assert.Equal("0", Text(reply, "response/Balance"));
             Assert.Equal("王五|1|13700000000|K01", Scalar("select name || '|' || sex || '|' || next_of_kin_phone || '|' || operator from pat_master_index where patient_id = '" + patientId + "'"));
+
+            var noId = Plain(Service.CreateCardInfoWithNoCard, "<Request><TransCode>1006</TransCode><PatientName>赵六</PatientName><PatientSexID>1</PatientSexID>"
+                + "<Birthday>1970-12-31</Birthday><Mobile>13700000001</Mobile><UserID>K01</UserID></Request>");
+            Assert.Equal("0", Text(noId, "response/ResultCode"));
+            Assert.Equal("赵六", Scalar("select name from pat_master_index where patient_id = '" + Text(noId, "response/PatientID") + "'"));
         }
 
         [Fact]
@@ -209,8 +218,9 @@ namespace SelfPaying.Tests
             Clear(Patient("P1", "C1", "门诊卡"), Card("P1", "C1", "门诊卡", "0"), Rcpt("P1", "C1", "R1", 30, "0"), Rcpt("P1", Id, "R2", 12, "1"),
                 "insert into pat_master_index (patient_id, id_no, name) values ('P1', '" + Id + "', '张三')");
 
-            var card = Plain(Service.CreateCardInfo, "<Request><TransCode>1004</TransCode><CardTypeID>1</CardTypeID><CardNO>C1</CardNO><PatientName>张三</PatientName>"
-                + "<PatientSexID>1</PatientSexID><Birthday>1990-05-03</Birthday><IDCardNO>" + Id + "</IDCardNO><Mobile>13800000000</Mobile><UserID>K01</UserID></Request>");
+            string request = "<Request><TransCode>1004</TransCode><CardTypeID>1</CardTypeID><CardNO>C1</CardNO><PatientName>张三</PatientName>"
+                + "<PatientSexID>1</PatientSexID><Birthday>1990-05-03</Birthday><IDCardNO>" + Id + "</IDCardNO><Mobile>13800000000</Mobile><UserID>K01</UserID></Request>";
+            var card = Plain(Service.CreateCardInfo, request);
             Assert.Equal("-1", Text(card, "response/ResultCode"));
             Assert.Equal("P1", Text(card, "response/PatientID"));
             Assert.Equal("42", Text(card, "response/Balance"));
@@ -221,6 +231,11 @@ namespace SelfPaying.Tests
             Assert.Equal("P1", Text(noCard, "response/PatientID"));
             Assert.Equal("30", Text(noCard, "response/Balance"));
             Assert.Equal("1", Scalar("select count(*) from pat_master_index"));
+
+            Sql("delete from prepayment_rcpt");
+            var unpaid = Plain(Service.CreateCardInfo, request);
+            Assert.Equal("-1", Text(unpaid, "response/ResultCode"));
+            Assert.Equal("P1", Text(unpaid, "response/PatientID"));
         }
 
         [Fact]
