@@ -88,6 +88,8 @@ namespace SelfPaying
                     {
                         DataRow dr = dtFeeClinic.Rows[i];
                         XmlElement xmlListItem = objXml.CreateNode("Item");
+                        XmlElement xmlItemID = objXml.CreateNode("ItemID", dr["SERIAL_FLAG"].ToString() + "_"+ dr["Serial_No"].ToString() + "_" + dr["ITEM_NO"].ToString());
+                        xmlListItem.AppendChild(xmlItemID);
                         XmlElement xmlPresc_no = objXml.CreateNode("RecipeSEQ", dr["PRESC_NO"].ToString());
                         xmlListItem.AppendChild(xmlPresc_no);
                         XmlElement xmlItem_no = objXml.CreateNode("Num", dr["ITEM_NO"].ToString());
@@ -323,7 +325,7 @@ namespace SelfPaying
                 else
                 {
                     //查询职工折扣计算
-                    XmlElement xmlCode = objXml.CreateNode("ResultCode", "0");
+                    XmlElement xmlCode = objXml.CreateNode("ResultCode", "-1");
                     objXml.SetNodeValue("response", xmlCode);
                     XmlElement xmlMsg = objXml.CreateNode("ErrorMsg", "职工折扣计算失败！");
                     objXml.SetNodeValue("response", xmlMsg);
@@ -344,7 +346,7 @@ namespace SelfPaying
             catch (Exception ee)
             {
 
-                XmlElement xmlCode = objXml.CreateNode("ResultCode", "0");
+                XmlElement xmlCode = objXml.CreateNode("ResultCode", "-1");
                 objXml.SetNodeValue("response", xmlCode);
                 XmlElement xmlMsg = objXml.CreateNode("ErrorMsg", "系统错误：" + ee.ToString());
                 objXml.SetNodeValue("response", xmlMsg);

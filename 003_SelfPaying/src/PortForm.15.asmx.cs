@@ -387,7 +387,8 @@ namespace SelfPaying
                     XmlElement Birthday = toXML.CreateNode("Birthday", dr["DATE_OF_BIRTH"].ToString());
                     toXML.SetNodeValue("response", Birthday);
 
-                    XmlElement PatientAge = toXML.CreateNode("PatientAge", (DateTime.Now.Year - DateTime.Parse(dr["DATE_OF_BIRTH"].ToString()).Year).ToString());
+                    DateTime born;
+                    XmlElement PatientAge = toXML.CreateNode("PatientAge", DateTime.TryParse(dr["DATE_OF_BIRTH"].ToString(), out born) ? (DateTime.Today.Year - born.Year - (born.Date.AddYears(DateTime.Today.Year - born.Year) > DateTime.Today ? 1 : 0)).ToString() : "");
                     toXML.SetNodeValue("response", PatientAge);
 
                     XmlElement InDate = toXML.CreateNode("InDate", dr["ADMISSION_DATE_TIME"].ToString());

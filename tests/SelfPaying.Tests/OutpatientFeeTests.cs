@@ -36,6 +36,7 @@ namespace SelfPaying.Tests
             Assert.Equal("2", Text(reply, "response/List/Item[1]/Quantity"));
             Assert.Equal("25.5", Text(reply, "response/List/Item[1]/Cost"));
             Assert.Equal("0", Text(reply, "response/List/Item[2]/RecipeSEQ"));
+            Assert.Equal("B_S2_1", Text(reply, "response/List/Item[2]/ItemID"));
             Assert.Equal("S2", Text(reply, "response/List/Item[2]/serial_no"));
             Assert.Equal("换药", Text(reply, "response/List/Item[2]/Name"));
             Assert.Equal("10.0000", Text(reply, "response/List/Item[2]/Price"));
@@ -74,6 +75,10 @@ namespace SelfPaying.Tests
             Assert.Equal("职工折扣计算成功！", Text(reply, "response/ErrorMsg"));
             Assert.Equal(1, reply.SelectNodes("response/List/Item").Count);
             Assert.Equal("", Text(reply, "response/List/Item/Cost"));
+
+            var bad = Plain(Service.GetStaffDiscount, "<request><TransCode>CW008</TransCode><PatientID>P1</PatientID><WorkerID>W1</WorkerID>"
+                + "<UserID>U1</UserID><List><Item RecipeSEQ=\"101\" Cost=\"25.5\" /></List></request>");
+            Assert.Equal("-1", Text(bad, "response/ResultCode"));
         }
 
         private static void PayRecordRows()
@@ -177,7 +182,7 @@ namespace SelfPaying.Tests
             Assert.Equal("P2_2", Text(reply, "response/InPatientNO"));
             Assert.Equal("李四", Text(reply, "response/PatientName"));
             Assert.Equal(new DateTime(1980, 3, 15).ToString(), Text(reply, "response/Birthday"));
-            Assert.Equal((DateTime.Now.Year - 1980).ToString(), Text(reply, "response/PatientAge"));
+            Assert.Equal((DateTime.Today.Year - 1980 - (DateTime.Today < new DateTime(DateTime.Today.Year, 3, 15) ? 1 : 0)).ToString(), Text(reply, "response/PatientAge"));
             Assert.Equal(new DateTime(2024, 5, 1, 8, 30, 0).ToString(), Text(reply, "response/InDate"));
             Assert.Equal("12", Text(reply, "response/BedNO"));
             Assert.Equal("心内科", Text(reply, "response/DepartmentName"));
