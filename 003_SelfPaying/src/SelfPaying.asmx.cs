@@ -82,7 +82,7 @@ namespace SelfPaying
                     string patient_id = dataTable.Rows[0]["PATIENT_ID"].ToString();
                   string sql2 = " select  a.REPETITION,a.abidance,a.dosage,a.dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                " +
                         "    a.item_no,a.item_class,a.drug_code,a.drug_name,a.drug_spec,\r\n                    " +
-                        "a.units,0 as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*\r\n                     " +
+                        "a.units,0 as presc_no,a.administration as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*\r\n                     " +
                         "from outp_presc_t a  left  join outp_orders_costs b\r\n                    " +
                         "on  (a.visit_no=b.visit_no and \r\n                    " +
                         "a.serial_no=b.serial_no and \r\n                    " +
@@ -217,8 +217,8 @@ namespace SelfPaying
                         string operator_by = "";
                         string visit_date = "";
                         string visit_dept_code = "";
-                        float total_charges = 0.0f;
-                        float total_cost = 0.0f;
+                        decimal total_charges = 0;
+                        decimal total_cost = 0;
                         foreach (KeyValuePair<string, string> drug in drugs)
                         {
                             XmlElement pres_mc_info_row = tx2.CreateNode("prescriptionrow");
@@ -237,7 +237,7 @@ namespace SelfPaying
                             var tem_list = dataTable2.Select(" serial_no='" + drug.Value.ToString() + "' ");
                             operator_by = "";
                             //amount
-                            float amount = 0.0f;
+                            decimal amount = 0;
                             if (tem_list != null && tem_list.Length > 0)
                             {
                                 for (int i = 0; i < tem_list.Length; i++)
@@ -261,9 +261,9 @@ namespace SelfPaying
                                         XmlElement itemtype = tx2.CreateNode("itemtype", "1");
                                         pres_mc_charge_info_row.AppendChild(itemtype);
                                     }
-                                    amount += float.Parse(tem_list[i]["charges"].ToString());
-                                    total_charges += float.Parse(tem_list[i]["charges"].ToString());
-                                    total_cost += float.Parse(tem_list[i]["COSTS"].ToString());
+                                    amount += decimal.Parse(tem_list[i]["charges"].ToString());
+                                    total_charges += decimal.Parse(tem_list[i]["charges"].ToString());
+                                    total_cost += decimal.Parse(tem_list[i]["COSTS"].ToString());
 
                                     operator_by = tem_list[i]["ordered_by_doctor"].ToString();
                                     visit_date = tem_list[i]["visit_date"].ToString();
@@ -286,7 +286,7 @@ namespace SelfPaying
                                     pres_mc_charge_info_row.AppendChild(amounts);
                                     XmlElement continues = tx2.CreateNode("persistDays", tem_list[i]["abidance"].ToString());
                                     pres_mc_charge_info_row.AppendChild(continues);
-                                    string adminsql = "select * from  ADMINISTRATION_DICT where administration_name='" + tem_list[i]["FREQUENCY"].ToString().Replace("'", "''") + "'";
+                                    string adminsql = "select * from  ADMINISTRATION_DICT where administration_name='" + tem_list[i]["ADMINISTRATION"].ToString().Replace("'", "''") + "'";
                                     DataTable dataTableAdmin = ToOracle.ExecuteSqlToDT(adminsql);
                                     if (dataTableAdmin != null && dataTableAdmin.Rows.Count > 0)
                                     {
@@ -369,7 +369,7 @@ namespace SelfPaying
                         visit.AppendChild(dept_code);
                         string deptsq = "select * from  DEPT_DICT where dept_code='" + visit_dept_code.Replace("'", "''") + "'";
                         DataTable dataTable3 = ToOracle.ExecuteSqlToDT(deptsq);
-                        XmlElement dept_name = tx2.CreateNode("visitdeptname", dataTable3.Rows[0]["dept_name"].ToString());
+                        XmlElement dept_name = tx2.CreateNode("visitdeptname", dataTable3 != null && dataTable3.Rows.Count > 0 ? dataTable3.Rows[0]["dept_name"].ToString() : "");
                         visit.AppendChild(dept_name);
 
                         string sqls2 = "select * from STAFF_DICT where name='" + operator_by.Replace("'", "''") + "'";
@@ -402,14 +402,14 @@ namespace SelfPaying
                             {
                                 XmlElement price_row = tx2.CreateNode("summaryrow");
                                 var temsummaryTypeTB = dataTable2.Select(" item_class='" + summaryTypeTB.Rows[i]["class_code"].ToString() + "' ");
-                                float tempcharge = 0.0f;
+                                decimal tempcharge = 0;
                                 if (temsummaryTypeTB != null && temsummaryTypeTB.Length > 0)
                                 {
                                     foreach (var tem in temsummaryTypeTB)
                                     {
                                         try
                                         {
-                                            tempcharge += float.Parse(tem["charges"].ToString());
+                                            tempcharge += decimal.Parse(tem["charges"].ToString());
                                         }
                                         catch (Exception)
                                         {                                          
@@ -589,7 +589,7 @@ namespace SelfPaying
                         met.AppendChild(Self_Fee_Amount);
                         data_info.AppendChild(met);
 
-                        tx2.SetNodeValue("response", met);
+                        tx2.SetNodeValue("response", data_info);
                         this.strRetXml = tx2.GetXmlString();
                     }
                 }
@@ -743,7 +743,7 @@ namespace SelfPaying
                     pay_info.AppendChild(self_fee_amount);
                     data_info.AppendChild(pay_info);
 
-                    tx3.SetNodeValue("response", pay_info);
+                    tx3.SetNodeValue("response", data_info);
                     this.strRetXml = tx3.GetXmlString();
                 }
 

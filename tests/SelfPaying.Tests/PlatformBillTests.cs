@@ -88,6 +88,11 @@ namespace SelfPaying.Tests
             Assert.Equal("血常规", Text(reply, test + "/details/detailrow/charge_name"));
             Assert.Equal("30", Text(reply, "response/datainfo/paysummarys/summaryrow[billcode='C']/charge"));
             Assert.Equal("55", Text(reply, "response/datainfo/payinfo/totalamount"));
+
+            Sql("delete from dept_dict", "update outp_orders_costs set charges = 100000.01 where serial_no = 'S2'");
+            var big = Enc(Service.GetBillAndDetail, "<request>" + Invoker + "<requestdata><patientid>P1</patientid></requestdata></request>");
+            Assert.Equal("", Text(big, "response/datainfo/visit/visitdeptname"));
+            Assert.Equal("100025.01", Text(big, "response/datainfo/payinfo/totalamount"));
         }
 
         [Fact]
