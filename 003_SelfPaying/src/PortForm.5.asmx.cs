@@ -125,6 +125,26 @@ namespace SelfPaying
                     AddLog.AddTxt(strRetXml.ToString(), "返回数据", "BillAccountMz");
                     return AESHelper.AesJiaMi(strRetXml, strKey);
                 }
+                decimal paid;
+                if (!decimal.TryParse(paytotal, out paid) || paid != decimal.Parse(GetJSJE(djWcfDT, "CHARGES")))
+                {
+                    ToXML objXML = new ToXML();
+                    objXML.CreatXml();
+
+                    XmlElement returnresult = objXML.CreateNode("returnresult", null);
+
+                    XmlElement returncode = objXML.CreateNode("returncode", "0");
+                    returnresult.AppendChild(returncode);
+
+                    XmlElement errormsg = objXML.CreateNode("errormsg", "缴费金额与应缴金额不一致，不允许结算！");
+                    returnresult.AppendChild(errormsg);
+
+                    objXML.SetNodeValue("response", returnresult);
+
+                    strRetXml = objXML.GetXmlString();
+                    AddLog.AddTxt(strRetXml.ToString(), "返回数据", "BillAccountMz");
+                    return AESHelper.AesJiaMi(strRetXml, strKey);
+                }
                 #endregion
                 //3、获取RamnuDt
                 string RamnuStr;
@@ -273,7 +293,7 @@ namespace SelfPaying
                 }
 
                 //6、查询项目表
-                float sumzje = 0;
+                decimal sumzje = 0;
                 string lastSerialNo = "";
                 int item_no = 0;
                 string visit_noStr = string.Empty;
@@ -311,8 +331,8 @@ namespace SelfPaying
 
                         dayInsert.SetInsert("PRESC_ATTR", visitIndicator == 1 ? "门诊处方" : "", "0");
 
-                        dayInsert.SetInsert("ORDERED_BY_DEPT", djWcfDT.Rows[0]["ORDERED_BY_DEPT"].ToString(), "0");
-                        dayInsert.SetInsert("ORDERED_BY_DOCTOR", djWcfDT.Rows[0]["ORDERED_BY_DOCTOR"].ToString(), "0");
+                        dayInsert.SetInsert("ORDERED_BY_DEPT", djWcfDT.Rows[i]["ORDERED_BY_DEPT"].ToString(), "0");
+                        dayInsert.SetInsert("ORDERED_BY_DOCTOR", djWcfDT.Rows[i]["ORDERED_BY_DOCTOR"].ToString(), "0");
                         dayInsert.SetInsert("RCPT_NO", RamnuDt.Rows[0]["rmnu"].ToString(), "0");
                         dayInsert.SetInsert("CLINIC_NO", DateTime.Parse(maxvisitInfoDt.Rows[0]["REGISTERING_DATE"].ToString()).ToString("yyyyMMdd") + maxvisitInfoDt.Rows[0]["VISIT_NO"].ToString(), "1");
                         SQLlist.Add(dayInsert.GetInsert());
@@ -337,7 +357,7 @@ namespace SelfPaying
                     tmpsql.SetInsert("charges", mdrow["charges"].ToString(), "0");
                     tmpsql.SetInsert("flag", "0", "0");
                     tmpsql.SetInsert("repetition", "1", "0");
-                    string ppsql = " SELECT  * FROM    PRICE_LIST  where sysdate <= STOP_DATE Or STOP_DATE Is null and SYSDATE >= START_DATE " +
+                    string ppsql = " SELECT  * FROM    PRICE_LIST  where (sysdate <= STOP_DATE Or STOP_DATE Is null) and SYSDATE >= START_DATE " +
                         string.Format("  and item_code='{0}' and item_spec='{1}' and units = '{2}'", SqlText(mdrow["drug_code"].ToString()), SqlText(mdrow["item_spec"].ToString()), SqlText(mdrow["units"].ToString()));
                     DataTable ppDTable = null;
                     ppDTable = ToOracle.ExecuteSqlToDT(ppsql);
@@ -353,8 +373,8 @@ namespace SelfPaying
                         AddLog.AddTxt(ppsql.ToString(), "从价表获取门诊费别等:" + ppDTable.Rows.Count, "BillAccountMz");
                     }
                     tmpsql.SetInsert("price_quotiety", "1.0000", "0");
-                    sumzje += float.Parse(mdrow["charges"].ToString());
-                    tmpsql.SetInsert("item_price", (float.Parse(mdrow["charges"].ToString()) / float.Parse(mdrow["amount"].ToString())).ToString("0.0000"), "0");
+                    sumzje += decimal.Parse(mdrow["charges"].ToString());
+                    tmpsql.SetInsert("item_price", (decimal.Parse(mdrow["charges"].ToString()) / decimal.Parse(mdrow["amount"].ToString())).ToString("0.0000"), "0");
                     tmpsql.SetInsert("order_no", mdrow["item_no"].ToString(), "0");
                     tmpsql.SetInsert("administration", mdrow["pj"].ToString(), "0");
                     tmpsql.SetInsert("data_source", "0", "0");
@@ -376,7 +396,7 @@ namespace SelfPaying
                 tmpsql.SetTableName("OUTP_PAYMENTS_MONEY");
                 tmpsql.SetInsert("RCPT_NO", RamnuDt.Rows[0]["rmnu"].ToString(), "0");
                 tmpsql.SetInsert("PAYMENT_NO", "1", "0");
-                tmpsql.SetInsert("MONEY_TYPE", "微信", "0");
+                tmpsql.SetInsert("MONEY_TYPE", paytype == "2" ? "支付宝" : "微信", "0");
                 tmpsql.SetInsert("PAYMENT_AMOUNT", sumzje.ToString(), "0");
                 tmpsql.SetInsert("REFUNDED_AMOUNT", "0.00", "1");
                 SQLlist.Add(tmpsql.GetInsert());
@@ -431,7 +451,7 @@ namespace SelfPaying
                 }
 
                 //更改检查收费标致位
-                string checkSql = "select a.appoint_no,sum(b.costs) costs,sum(b.charges) charges\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date)\r\n                                    where  b.patient_id = '" + total + "' and b.visit_date = (select max(visit_date) from clinic_master where patient_id = '" + total + "')\r\n                        and a.visit_no = (select max(visit_no) from clinic_master where visit_date = (select max(visit_date)\r\n                         from clinic_master where patient_id = '" + total + "')\r\n                        and patient_id = '" + total + "') group by a.appoint_no ";
+                string checkSql = "select a.appoint_no,sum(b.costs) costs,sum(b.charges) charges\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date)\r\n                                    where  b.patient_id = '" + total + "' and a.serial_no in (" + cfh + ") and b.visit_date = (select max(visit_date) from clinic_master where patient_id = '" + total + "')\r\n                        and a.visit_no = (select max(visit_no) from clinic_master where visit_date = (select max(visit_date)\r\n                         from clinic_master where patient_id = '" + total + "')\r\n                        and patient_id = '" + total + "') group by a.appoint_no ";
                 DataTable checkDT = null;
                 checkDT = ToOracle.ExecuteSqlToDT(checkSql);
                 //修改检验信息表
@@ -461,32 +481,32 @@ namespace SelfPaying
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_master");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("patient_id", total, "=", "1");
+                tmpsql.SetWhere("patient_id", total, "=", "0");
+                tmpsql.SetWhere("test_no", "(select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + "))", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + total + "' )", "in", "3");
+                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + total + "' and test_no in (select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + ")))", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //修改检验红条表
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_appoints");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("patient_id", total, "=", "1");
+                tmpsql.SetWhere("patient_id", total, "=", "0");
+                tmpsql.SetWhere("exam_no", "(select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + "))", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + total + "')", "in", "3");
+                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + total + "' and exam_no in (select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + ")))", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //执行写入
-                int returnInt = -1;
                 AddLog.AddTxt(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "执行查询并操作", "BillAccountMz");
+                int returnInt = ToOracle.ExecuteSqlIn(SQLlist);
                 for (int i = 0; i < SQLlist.Count; i++)
                 {
-                    int cutinit = ToOracle.ExecuteSqlIn(SQLlist[i]);
-                    returnInt += cutinit;
-                    AddLog.AddTxt(cutinit + "__________" + SQLlist[i], "SQL语句", "BillAccountMz");
+                    AddLog.AddTxt(returnInt + "__________" + SQLlist[i], "SQL语句", "BillAccountMz");
                 }
                 AddLog.AddTxt(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "执行写入", "BillAccountMz");
                 //输出开方结果

@@ -24,14 +24,14 @@ namespace SelfPaying
         /// <returns></returns>
         private string GetJSJE(DataTable dt, string strFlag)
         {
-            float f = 0;
+            decimal f = 0;
             if (dt != null && dt.Rows.Count > 0)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     try
                     {
-                        f = f + float.Parse(dt.Rows[i][strFlag].ToString());
+                        f = f + decimal.Parse(dt.Rows[i][strFlag].ToString());
                     }
                     catch (Exception)
                     {

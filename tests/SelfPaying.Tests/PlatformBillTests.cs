@@ -32,11 +32,12 @@ namespace SelfPaying.Tests
                 "insert into bill_item_class_dict (class_code, class_name) values ('C', '检验')",
                 "insert into dept_dict (dept_code, dept_name) values ('D01', '内科')",
                 "insert into staff_dict (user_name, name) values ('U01', '张医生')",
+                "insert into price_list (item_code, item_spec, units, start_date, stop_date, class_on_outp_rcpt, class_on_reckoning, subj_code) values ('T001', '次', '次', to_date('2020-01-01','yyyy-mm-dd'), to_date('2099-12-31','yyyy-mm-dd'), 'C1', 'R2', 'K2')",
                 "insert into price_list (item_code, item_spec, units, start_date, class_on_outp_rcpt, class_on_reckoning, subj_code) values ('D001', '0.25g*24', '盒', to_date('2020-01-01','yyyy-mm-dd'), 'A1', 'R1', 'K1')",
                 "insert into exam_appoints (exam_no, patient_id, billing_indicator) values ('E1', 'P1', 0)",
                 "insert into exam_items (exam_no, billing_indicator) values ('E1', 0)",
-                "insert into lab_test_master (test_no, patient_id, billing_indicator) values ('L1', 'P1', 0)",
-                "insert into lab_test_items (test_no, billing_indicator) values ('L1', 0)");
+                "insert into lab_test_master (test_no, patient_id, billing_indicator) values ('E1', 'P1', 0)",
+                "insert into lab_test_items (test_no, billing_indicator) values ('E1', 0)");
         }
 
         /// <summary>Patient Z1's stay 2: admitted 2024-03-01 to 内科, still in, with deposits and charges.</summary>
@@ -117,7 +118,7 @@ namespace SelfPaying.Tests
             Assert.Equal("1", Scalar("select charge_indicator from outp_treat_rec_t where serial_no='S2'"));
             Assert.Equal("2", Scalar("select sum(charge_indicator) from outp_orders_costs"));
             Assert.Equal("30", Scalar("select charges from exam_appoints where exam_no='E1' and billing_indicator=1"));
-            Assert.Equal("1", Scalar("select billing_indicator from lab_test_items where test_no='L1'"));
+            Assert.Equal("1", Scalar("select billing_indicator from lab_test_items where test_no='E1'"));
 
             var again = Enc(Service.BillAccountMz, "<request>" + Invoker + "<requestdata><patientid>P1</patientid><prescriptions>"
                 + "<prescriptionrow><prescriptionid>S1</prescriptionid></prescriptionrow></prescriptions></requestdata></request>");
@@ -126,6 +127,42 @@ namespace SelfPaying.Tests
 
             var none = Enc(Service.BillAccountMz, "<request>" + Invoker + "<requestdata><patientid>P1</patientid><prescriptions></prescriptions></requestdata></request>");
             Assert.Equal("参数处方号未传递，不允许结算！", Text(none, "response/returnresult/errormsg"));
+        }
+
+        private static string Pay(string total, string paytype, params string[] serials)
+        {
+            return "<request>" + Invoker + "<requestdata><patientid>P1</patientid><prescriptions><prescriptionrow><prescriptionid>"
+                + string.Join("</prescriptionid></prescriptionrow><prescriptionrow><prescriptionid>", serials)
+                + "</prescriptionid></prescriptionrow></prescriptions><totalamount>" + total + "</totalamount><paytype>" + paytype + "</paytype></requestdata></request>";
+        }
+
+        [Fact]
+        public void BillAccountMzRecordsWhatIsPaid()
+        {
+            OutpatientBill();
+            Sql("update outp_orders_costs set charges = 100000.01, ordered_by_dept = 'D02' where serial_no = 'S2'");
+            Assert.Equal("0", Text(Enc(Service.BillAccountMz, Pay("55", "2", "S1", "S2")), "response/returnresult/returncode"));
+            string rcpt = Text(Enc(Service.BillAccountMz, Pay("100025.01", "2", "S1", "S2")), "response/hisinfo/pay_id");
+            Assert.Equal("100025.01", Scalar("select payment_amount from outp_payments_money where rcpt_no='" + rcpt + "' and money_type='支付宝'"));
+            Assert.Equal("100025.01", Scalar("select total_charges from outp_rcpt_master where rcpt_no='" + rcpt + "'"));
+            Assert.Equal("D02", Scalar("select ordered_by_dept from outp_order_desc where presc_indicator=0"));
+
+            OutpatientBill();
+            Assert.Equal("1", Text(Enc(Service.BillAccountMz, Pay("25", "1", "S1")), "response/returnresult/returncode"));
+            Assert.Equal("0", Scalar("select billing_indicator from exam_appoints where exam_no='E1'"));
+            Assert.Equal("0", Scalar("select billing_indicator from lab_test_items where test_no='E1'"));
+
+            OutpatientBill();
+            Sql("rename table exam_items to exam_items_away");
+            try
+            {
+                Assert.Equal("0", Text(Enc(Service.BillAccountMz, Pay("55", "1", "S1", "S2")), "response/returnresult/returncode"));
+                Assert.Equal("0", Scalar("select count(*) from outp_rcpt_master"));
+            }
+            finally
+            {
+                Sql("rename table exam_items_away to exam_items");
+            }
         }
 
         [Fact]
