@@ -722,7 +722,7 @@ namespace SelfPaying
                     #endregion
                     #region 预约、挂号
                     //挂号
-                    lstSql.Add(@"update clinic_for_regist set current_no=current_no+1,registration_num=registration_num+1
+                    lstSql.Add(@"update clinic_for_regist set current_no=current_no+1,registration_num=nvl(registration_num,0)+1
                     where  clinic_date = to_date('" + sqlRegDate + @"', 'YYYY-MM-DD')
                     AND CLINIC_LABEL = '" + sqlRegTypeID + "' AND TIME_DESC = '" + sqlRegDesc + "'");
                     #endregion

@@ -129,6 +129,22 @@ namespace SelfPaying.Tests
             Assert.Equal("参数处方号未传递，不允许结算！", Text(none, "response/returnresult/errormsg"));
         }
 
+        [Fact]
+        public void BillAccountMzTakesTheCallersFilledTemplate()
+        {
+            OutpatientBill();
+            var request = new System.Xml.XmlDocument();
+            request.LoadXml(DataDLL.PortHandle.GetXml.BillAccountMz());
+            foreach (string[] pair in new[] { new[] { "requestid", "YOUR_ID" }, new[] { "password", "YOUR_PASSWORD" }, new[] { "patientid", "P1" },
+                new[] { "visited", "" }, new[] { "totalamount", "55" }, new[] { "paytype", "1" } })
+            {
+                request.SelectSingleNode("//" + pair[0]).InnerText = pair[1];
+            }
+            request.SelectNodes("//prescriptionno")[0].InnerText = "S1";
+            request.SelectNodes("//prescriptionno")[1].InnerText = "S2";
+            Assert.Equal("1", Text(Enc(Service.BillAccountMz, request.OuterXml), "response/returnresult/returncode"));
+        }
+
         private static string Pay(string total, string paytype, params string[] serials)
         {
             return "<request>" + Invoker + "<requestdata><patientid>P1</patientid><prescriptions><prescriptionrow><prescriptionid>"

@@ -172,6 +172,7 @@ namespace SelfPaying.Tests
         {
             Clinic(Today, 10, 5, 4);
             Patient(20);
+            Sql("update clinic_for_regist set registration_num = null");
 
             var reply = Plain(Service.DoReg, DoRegRequest("P01", "8"));
 
@@ -190,7 +191,7 @@ namespace SelfPaying.Tests
             Assert.Equal("1|4|自预交金|8|C1", Scalar("select registration_status || '|' || serial_no || '|' || pay_way || '|' || clinic_charge || '|' || card_no from clinic_master"));
             Assert.Equal("1", Scalar("select used_flag from prepayment_rcpt where rcpt_no = 'R0'"));
             Assert.Equal("结余 12 0|结算 -8 1", Scalar("select group_concat(transact_type || ' ' || amount || ' ' || used_flag order by amount desc separator '|') from prepayment_rcpt where rcpt_no like 'ZA%'"));
-            Assert.Equal("5|3", Scalar("select current_no || '|' || registration_num from clinic_for_regist"));
+            Assert.Equal("5|1", Scalar("select current_no || '|' || registration_num from clinic_for_regist"));
             Assert.Equal("7:00-12:00", Scalar("select visit_text from tb_registrationresolve"));
         }
 
