@@ -122,7 +122,7 @@ namespace SelfPaying
                     //检测卡剩余余额
                     var sql1 = $@" select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt   where patient_id='{patlist.Rows[0]["patient_id"].ToString()}' and card_no='{cardNOSql}'  and used_flag='0' and   visit_id='0'";
                     DataTable accountbalance = ToOracle.ExecuteSqlToDT(sql1);
-                    if (accountbalance != null && accountbalance.Rows.Count > 0 && decimal.Parse(accountbalance.Rows[0]["amount"].ToString()) > decimal.Parse(payTypeName))
+                    if (accountbalance != null && accountbalance.Rows.Count > 0 && decimal.Parse(accountbalance.Rows[0]["amount"].ToString()) >= decimal.Parse(payTypeName))
                     {
                         var sqlArr = new List<string>();
                         var totalcost = decimal.Parse(payTypeName);
@@ -594,11 +594,11 @@ namespace SelfPaying
                     classXml.SetNodeValue("response", List);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                XmlElement ResultCode = classXml.CreateNode("ResultCode", "0");
+                XmlElement ResultCode = classXml.CreateNode("ResultCode", "-1");
                 classXml.SetNodeValue("response", ResultCode);
-                XmlElement ErrorMsg = classXml.CreateNode("ErrorMsg", "积分卡信息查询成功！");
+                XmlElement ErrorMsg = classXml.CreateNode("ErrorMsg", "系统错误：" + ex.ToString());
                 classXml.SetNodeValue("response", ErrorMsg);
                 XmlElement Name = classXml.CreateNode("Name", "");
                 classXml.SetNodeValue("response", Name);

@@ -243,7 +243,7 @@ namespace SelfPaying.Tests
             Assert.Equal("-1", Text(zero, "response/ResultCode"));
             Assert.Contains("金额必须大于零！", Text(zero, "response/ErrorMsg"));
 
-            var poor = Plain(Service.DoPurchaseMedicalRecordNOte, RecordBookRequest("K1", "13"));
+            var poor = Plain(Service.DoPurchaseMedicalRecordNOte, RecordBookRequest("K1", "14"));
             Assert.Equal("-1", Text(poor, "response/ResultCode"));
             Assert.Equal("卡余额不足！", Text(poor, "response/ErrorMsg"));
 
@@ -274,6 +274,10 @@ namespace SelfPaying.Tests
             Assert.Equal("第三方凭条补打成功！", Text(reply, "response/ErrorMsg"));
             Assert.Equal("", Text(reply, "response/InvoicesId"));
             Assert.Equal(1, reply.SelectNodes("response/List/Item").Count);
+
+            var bad = Plain(Service.pay_Print, "<request><TransCode>");
+            Assert.Equal("-1", Text(bad, "response/ResultCode"));
+            Assert.StartsWith("系统错误：", Text(bad, "response/ErrorMsg"));
         }
     }
 }
