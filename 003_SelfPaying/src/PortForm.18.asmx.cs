@@ -500,10 +500,10 @@ namespace SelfPaying
                 // literal below. A missing PYCode becomes an empty string, so LIKE '%%' matches
                 // every row whose INPUT_CODE is not null.
                 PYCode = (PYCode ?? "").Replace("'", "''");
-                // The upper row bound is Start plus End, and both bounds are inclusive, so Start=1
-                // and End=10 select rows numbered 1 through 11. A non-numeric or missing Start or
+                // End is the page length and both bounds are inclusive, so Start=1 and End=10
+                // select rows numbered 1 through 10. A non-numeric or missing Start or
                 // End makes int.Parse throw, which the catch block turns into a -1 reply.
-                string endss = (int.Parse(Start) + int.Parse(End)).ToString();
+                string endss = (int.Parse(Start) + int.Parse(End) - 1).ToString();
 
                 string countTimeStan;
                 // Type "1" selects items of class A or B. Any other value, including a missing

@@ -88,7 +88,7 @@ namespace SelfPaying.Tests
         public void QueryDrugListPagesTheDrugsMatchingThePinyin()
         {
             PriceRows();
-            var reply = Plain(Service.QueryDrugList, "<Request><TransCode>7001</TransCode><PYCode>A</PYCode><Type>1</Type><Start>2</Start><End>1</End><UserID>U</UserID></Request>");
+            var reply = Plain(Service.QueryDrugList, "<Request><TransCode>7001</TransCode><PYCode>A</PYCode><Type>1</Type><Start>2</Start><End>2</End><UserID>U</UserID></Request>");
             Assert.Equal("0", Text(reply, "response/ResultCode"));
             Assert.Equal("3", Text(reply, "response/Count"));
             Assert.Equal("2", Text(reply, "response/ReturnQty"));
@@ -96,6 +96,8 @@ namespace SelfPaying.Tests
             Assert.Equal("阿奇霉素", Text(reply, "response/List/Item[2]/Name"));
             Assert.Equal("20", Text(reply, "response/List/Item[2]/Price"));
             Assert.Equal("0.5g", Text(reply, "response/List/Item[2]/Factory"));
+            var page = Plain(Service.QueryDrugList, "<Request><PYCode>A</PYCode><Type>1</Type><Start>1</Start><End>1</End></Request>");
+            Assert.Equal("1", Text(page, "response/ReturnQty"));
         }
 
         [Fact]
