@@ -386,7 +386,7 @@ namespace SelfPaying
                 {
 
                     //失败返回结果
-                    XmlElement xNode = clsSendXml.CreateNode("ResultCode", "0");
+                    XmlElement xNode = clsSendXml.CreateNode("ResultCode", "-1");
                     clsSendXml.SetNodeValue("response", xNode);
                     XmlElement xNode1 = clsSendXml.CreateNode("ErrorMsg", "获取发票号失败！");
                     clsSendXml.SetNodeValue("response", xNode1);
@@ -400,7 +400,7 @@ namespace SelfPaying
             catch (Exception ex)
             {
                 //失败返回结果
-                XmlElement xNode = clsSendXml.CreateNode("ResultCode", "0");
+                XmlElement xNode = clsSendXml.CreateNode("ResultCode", "-1");
                 clsSendXml.SetNodeValue("response", xNode);
                 XmlElement xNode1 = clsSendXml.CreateNode("ErrorMsg", "系统错误：" + ex.ToString());
                 clsSendXml.SetNodeValue("response", xNode1);
@@ -627,9 +627,7 @@ namespace SelfPaying
                     //失败返回结果
                     XmlElement xNode0 = clsSendXml.CreateNode("TransCode", "11001");
                     clsSendXml.SetNodeValue("response", xNode0);
-                    // On this path ResultCode matches the success value. Callers must use ErrorMsg
-                    // to see that the query returned nothing.
-                    XmlElement xNode = clsSendXml.CreateNode("ResultCode", "0");
+                    XmlElement xNode = clsSendXml.CreateNode("ResultCode", "-1");
                     clsSendXml.SetNodeValue("response", xNode);
                     XmlElement xNode1 = clsSendXml.CreateNode("ErrorMsg", "获取 His 对账单失败！");
                     clsSendXml.SetNodeValue("response", xNode1);
@@ -693,9 +691,9 @@ namespace SelfPaying
                 //失败返回结果
                 XmlElement xNode0 = clsSendXml.CreateNode("TransCode", "11001");
                 clsSendXml.SetNodeValue("response", xNode0);
-                // The exception path also writes ResultCode 0, with the exception text in ErrorMsg
+                // The exception path writes ResultCode -1, with the exception text in ErrorMsg
                 // and the usual placeholder BillDate and List.
-                XmlElement xNode = clsSendXml.CreateNode("ResultCode", "0");
+                XmlElement xNode = clsSendXml.CreateNode("ResultCode", "-1");
                 clsSendXml.SetNodeValue("response", xNode);
                 XmlElement xNode1 = clsSendXml.CreateNode("ErrorMsg", "系统错误：" + ex.ToString());
                 clsSendXml.SetNodeValue("response", xNode1);

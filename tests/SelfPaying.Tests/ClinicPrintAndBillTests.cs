@@ -186,14 +186,13 @@ namespace SelfPaying.Tests
             Assert.Equal("-1", Text(status, "response/ResultCode"));
             Assert.Equal(2, Count(status, "response/*"));
 
-            // These two answer an exception with ResultCode 0: only ErrorMsg tells it apart.
             var invoiceNo = Plain(Service.QueryInvoiceNo, bad);
-            Assert.Equal("0", Text(invoiceNo, "response/ResultCode"));
+            Assert.Equal("-1", Text(invoiceNo, "response/ResultCode"));
             Assert.StartsWith("系统错误：", Text(invoiceNo, "response/ErrorMsg"));
             Assert.Equal("", Text(invoiceNo, "response/InvoiceNO"));
 
             var bills = Plain(Service.GetBills, bad);
-            Assert.Equal("0", Text(bills, "response/ResultCode"));
+            Assert.Equal("-1", Text(bills, "response/ResultCode"));
             Assert.StartsWith("系统错误：", Text(bills, "response/ErrorMsg"));
             Assert.Equal(1, Count(bills, "response/List/Item"));
         }
