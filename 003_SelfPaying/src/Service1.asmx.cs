@@ -122,7 +122,7 @@ namespace SelfPaying
                         var dt2 = ToOracle.ExecuteSqlToDT(sql2);
                         if (dt2 != null && dt2.Rows.Count > 0)
                         {
-                            var docid = outputxml.CreateNode("DoctorID", dt2.Rows[0]["dept_code"].ToString());
+                            var docid = outputxml.CreateNode("DoctorID", dt2.Rows[0]["user_name"].ToString());
                             row.AppendChild(docid);
 
                             //医生姓名
@@ -449,14 +449,6 @@ namespace SelfPaying
                                 var reglmts = outputxml.CreateNode("RegLimits", (RegistrationLimits + AppointmentLimits).ToString());
                                 row.AppendChild(reglmts);
 
-                                var remainnum = outputxml.CreateNode("RemainNum", "999999");
-                                row.AppendChild(remainnum);
-                            }
-                            else
-                            {
-                                var reglmts = outputxml.CreateNode("RegLimits", "");
-                                row.AppendChild(reglmts);
-
                                 if (RegistrationLimits + AppointmentLimits - CurrentNo >= 0)
                                 {
                                     var remainnum = outputxml.CreateNode("RemainNum", (RegistrationLimits + AppointmentLimits - CurrentNo+1).ToString());
@@ -467,6 +459,14 @@ namespace SelfPaying
                                     var remainnum = outputxml.CreateNode("RemainNum", "0");
                                     row.AppendChild(remainnum);
                                 }
+                            }
+                            else
+                            {
+                                var reglmts = outputxml.CreateNode("RegLimits", "");
+                                row.AppendChild(reglmts);
+
+                                var remainnum = outputxml.CreateNode("RemainNum", "999999");
+                                row.AppendChild(remainnum);
                               
                             }
                         }

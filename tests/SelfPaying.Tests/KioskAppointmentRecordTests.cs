@@ -158,7 +158,7 @@ namespace SelfPaying.Tests
             Assert.Equal("33", Text(reply, "response/List/Item/PatientAge"));
             Assert.Equal("内科专家", Text(reply, "response/List/Item/FeeItem"));
             Assert.Equal("门诊二楼", Text(reply, "response/List/Item/DepartmentName"));
-            Assert.Equal("D01", Text(reply, "response/List/Item/DoctorID"));
+            Assert.Equal("U01", Text(reply, "response/List/Item/DoctorID"));
             Assert.Equal("张医生", Text(reply, "response/List/Item/DoctorName"));
             Assert.Equal("120.5", Text(reply, "response/List/Item/TotalCost"));
             Assert.Equal("线上", Text(reply, "response/List/Item/PayTypeName"));
@@ -180,7 +180,7 @@ namespace SelfPaying.Tests
             Assert.Equal("0", Text(reply, "response/ResultCode"));
             Assert.Equal(2, reply.SelectNodes("response/List/Item").Count);
             Assert.Equal("39", Text(reply, "response/List/Item[TimeRange='07:00-12:00']/RegLimits"));
-            Assert.Equal("999999", Text(reply, "response/List/Item[TimeRange='07:00-12:00']/RemainNum"));
+            Assert.Equal("38", Text(reply, "response/List/Item[TimeRange='07:00-12:00']/RemainNum"));
             Assert.Equal("1000", Text(reply, "response/List/Item[TimeRange='14:00-17:00']/RegLimits"));
         }
 
