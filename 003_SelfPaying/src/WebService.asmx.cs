@@ -221,7 +221,7 @@ namespace SelfPaying
                 
                 tocon.CloseDB();
 
-                if (k >= 0)
+                if (k >= 0 && listSql.Count > 0)
                 {
 
                     XmlElement a1 = xmlBack.CreateNode("ResultCode", "0");
@@ -381,7 +381,7 @@ namespace SelfPaying
                 }
                 else
                 {
-                    XmlElement a1 = xmlBack.CreateNode("ResultCode", "0");
+                    XmlElement a1 = xmlBack.CreateNode("ResultCode", "-1");
                     xmlBack.SetNodeValue("response", a1);
 
                     XmlElement a2 = xmlBack.CreateNode("ErrorMsg", "押金明细查询失败！");
@@ -392,27 +392,27 @@ namespace SelfPaying
                     XmlElement b2 = xmlBack.CreateNode("Item", null);
 
                     XmlElement b3 = xmlBack.CreateNode("InPatientNO", "");
-                    xmlBack.SetNodeValue("response", b3);
+                    b2.AppendChild(b3);
 
                     XmlElement b4 = xmlBack.CreateNode("TranSerialNO", "");
-                    xmlBack.SetNodeValue("response", b4);
+                    b2.AppendChild(b4);
 
                     XmlElement b5 = xmlBack.CreateNode("PrePayCost", "");
-                    xmlBack.SetNodeValue("response", b5);
+                    b2.AppendChild(b5);
 
                     XmlElement b6 = xmlBack.CreateNode("PayWay", "");
-                    xmlBack.SetNodeValue("response", b6);
+                    b2.AppendChild(b6);
 
                     XmlElement b7 = xmlBack.CreateNode("IsBalance", "");
-                    xmlBack.SetNodeValue("response", b7);
+                    b2.AppendChild(b7);
 
                     XmlElement b8 = xmlBack.CreateNode("OperatorNO", "");
-                    xmlBack.SetNodeValue("response", b8);
+                    b2.AppendChild(b8);
 
                     XmlElement b9 = xmlBack.CreateNode("OperDate", "");
-                    xmlBack.SetNodeValue("response", b9);
+                    b2.AppendChild(b9);
 
-                    xmlBack.SetNodeValue("response", b2);
+                    b1.AppendChild(b2);
                     xmlBack.SetNodeValue("response", b1);
 
                 }
@@ -420,7 +420,7 @@ namespace SelfPaying
             }
             catch (Exception ee)
             {
-                XmlElement a1 = xmlBack.CreateNode("ResultCode", "0");
+                XmlElement a1 = xmlBack.CreateNode("ResultCode", "-1");
                 xmlBack.SetNodeValue("response", a1);
 
                 XmlElement a2 = xmlBack.CreateNode("ErrorMsg", "系统错误：" + ee.ToString());
@@ -796,7 +796,7 @@ namespace SelfPaying
                               from (select charges,
                                            to_char(b.billing_date_time, 'yyyy-MM-dd') billing_date_time
                                       from pat_visit a
-                                      left join INP_BILL_DETAIL b
+                                      join INP_BILL_DETAIL b
                                         on (a.PATIENT_ID = b.PATIENT_ID and
                                            a.visit_id = b.visit_id)
                                      where DISCHARGE_DATE_TIME is null
@@ -899,7 +899,7 @@ namespace SelfPaying
             }
             catch (Exception ee)
             {
-                XmlElement a1 = xmlBack.CreateNode("ResultCode", "0");
+                XmlElement a1 = xmlBack.CreateNode("ResultCode", "-1");
                 xmlBack.SetNodeValue("response", a1);
 
                 XmlElement a2 = xmlBack.CreateNode("ErrorMsg", "系统错误：" + ee.ToString());

@@ -74,8 +74,8 @@ namespace SelfPaying.Tests
             }
 
             var zero = Plain(Service.DoPrePayInHospital, PrePay("Z002", PayMode("0", "0")));
-            Assert.Equal("0", Text(zero, "response/ResultCode"));
-            Assert.Equal("0", Text(zero, "response/InBalance"));
+            Assert.Equal("-1", Text(zero, "response/ResultCode"));
+            Assert.Equal("", Text(zero, "response/TranSerialNO"));
             Assert.Equal("0", Scalar("select count(*) from prepayment_rcpt"));
         }
 
@@ -101,9 +101,9 @@ namespace SelfPaying.Tests
             Assert.Equal("2024-03-05 10:20:30", Text(reply, "response/List/Item/OperDate"));
 
             var none = Plain(Service.QueryInHospitalPrePayRecord, request.Replace("Z001", "Z999"));
-            Assert.Equal("0", Text(none, "response/ResultCode"));
+            Assert.Equal("-1", Text(none, "response/ResultCode"));
             Assert.Equal("押金明细查询失败！", Text(none, "response/ErrorMsg"));
-            Assert.Equal("", Text(none, "response/InPatientNO"));
+            Assert.Equal("", Text(none, "response/List/Item/InPatientNO"));
         }
 
         [Fact]
