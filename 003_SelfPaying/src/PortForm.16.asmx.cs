@@ -59,7 +59,7 @@ namespace SelfPaying
                         DataRow row = reDT.Rows[N];
                         XmlElement item = tx.CreateNode("Item", null);
 
-                        XmlElement ItemType = tx.CreateNode("ItemType", row["ITEM_NAME"].ToString());
+                        XmlElement ItemType = tx.CreateNode("ItemType", row["CLASS_ON_INP_RCPT"].ToString());
                         item.AppendChild(ItemType);
                         XmlElement ItemCode = tx.CreateNode("ItemCode", row["ITEM_CODE"].ToString());
                         item.AppendChild(ItemCode);
