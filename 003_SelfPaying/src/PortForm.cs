@@ -68,11 +68,11 @@ namespace SelfPaying
                 {
                     strWhere = strWhere + " and USER_NAME='" + strDoctorno.Replace("'", "''") + "'";
                 }
-                var strSql = "select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR where CLINIC_DATE>TO_DATE('" + start.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') and  CLINIC_DATE<=TO_DATE('" + end.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') " + strWhere + ")  where rn>" + ((pageindex - 1) * pagesize) + " and rn<=" + (pageindex * pagesize) + "  ";
+                var strSql = "select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR where CLINIC_DATE>=TO_DATE('" + start.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') and  CLINIC_DATE<=TO_DATE('" + end.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') " + strWhere + ")  where rn>" + ((pageindex - 1) * pagesize) + " and rn<=" + (pageindex * pagesize) + "  ";
                 DataTable DT = ToOracle.ExecuteSqlToDT(strSql);
 
                 var strALLSQL = @"select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR) 
-                where  CLINIC_DATE>TO_DATE('" + start.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') and CLINIC_DATE<=TO_DATE('" + end.ToString("yyyy/MM/dd") + "','YYYY/MM/DD')";
+                where  CLINIC_DATE>=TO_DATE('" + start.ToString("yyyy/MM/dd") + "','YYYY/MM/DD') and CLINIC_DATE<=TO_DATE('" + end.ToString("yyyy/MM/dd") + "','YYYY/MM/DD')";
                 if (!string.IsNullOrEmpty(strTimeinterval))
                 {
                     strALLSQL = strALLSQL + " and time_desc='" + strTimeinterval.Replace("'", "''") + "'";

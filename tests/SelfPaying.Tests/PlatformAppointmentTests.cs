@@ -45,6 +45,8 @@ namespace SelfPaying.Tests
             Assert.Equal("张医生", Text(reply, "response/data/data_row/doctorname"));
             Assert.Equal("5", Text(reply, "response/data/data_row/registrationfee"));
             Assert.Equal("0", Text(reply, "response/data/data_row/clinicfee"));
+            var oneDay = Enc(Service.GetScheduleList, request.Replace("<outpdate_start></outpdate_start>", "<outpdate_start>" + day + "</outpdate_start>"));
+            Assert.Equal("2", Text(oneDay, "response/pageactionout/rowcountall"));
         }
             /// <summary>One clinic label 内科专家 (department D01, doctor U01, type 专家, fees 5 and 10) and its rows on one day.</summary>
         private static void Schedule(DateTime day, params string[] times)
