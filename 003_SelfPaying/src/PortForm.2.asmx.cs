@@ -59,21 +59,21 @@ namespace SelfPaying
                 int intpagesize = int.Parse(rowsperpage);   //每页显示多少条
                 // The page window comes from the row numbers of the inner query. For example, page
                 // 3 with 10 rows per page gives rn>20 and rn<=30. The row numbers are assigned
-                // over all doctors before the outer conditions are applied.
-                string sql = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
-,rownum rn from   STAFF_DICT left join DEPT_DICT
+                // over the matching doctors in name order.
+                string sql = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn from ( select t.*,rownum rn from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
+ from   STAFF_DICT left join DEPT_DICT
                 on(STAFF_DICT.dept_code=DEPT_DICT.DEPT_CODE)
-                   where   job='医生') where  rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + " ";
+                   where   job='医生'";
 
-                // This condition is added to the outer query, so it is applied after the inner
-                // query has numbered the rows.
+                // This condition is added to the innermost query, so it is applied before the rows
+                // are numbered.
                 if (doctorno != null && !doctorno.Equals(""))
                 {
                     // Each single quote is doubled so the value stays inside the SQL string
                     // literal.
                     sql += " and user_name='" + doctorno.Replace("'", "''") + "' ";
                 }
-                sql += " order by name";
+                sql += " order by name) t) where  rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + " ";
 
                 DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 // This query repeats the filters without the rn window. Its row count gives

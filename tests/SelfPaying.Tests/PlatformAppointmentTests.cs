@@ -105,6 +105,13 @@ namespace SelfPaying.Tests
             Assert.Equal("张医生", Text(reply, "response/data/data_row/doctorname"));
             Assert.Equal("1", Text(reply, "response/data/data_row/scheduleflag"));
             Assert.Equal("2020-03-04 05:06:07", Text(reply, "response/data/data_row/createtime"));
+            Sql("insert into staff_dict (user_name, name, job) values ('U02', '刘医生', '医生')");
+            Func<string, System.Xml.XmlDocument> firstOfOne = no => Enc(Service.GetDoctorList, request.Replace("<rowsperpage>10<", "<rowsperpage>1<").Replace("U01", no));
+            Assert.Equal("U02", Text(firstOfOne(""), "response/data/data_row/doctorno"));
+            foreach (string no in new[] { "U01", "U02" })
+            {
+                Assert.Equal(no, Text(firstOfOne(no), "response/data/data_row/doctorno"));
+            }
         }
 
         [Fact]
