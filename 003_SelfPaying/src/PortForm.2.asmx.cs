@@ -367,9 +367,9 @@ namespace SelfPaying
                 // date. The rn window works as in GetDoctorList: page 2 with size 5 gives rn>5 and
                 // rn<=10.
                 string sql = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A inner JOIN V_ARRANGE B
- ON(a.user_name = b.doctor AND CLINIC_DATE = to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"', 'YYYY/MM/DD'))) WHERE  job='医生' and rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + "" ?? "";
-                // The department and doctor filters are added to the outer WHERE, after rownum has
-                // been assigned.
+ ON(a.user_name = b.doctor AND CLINIC_DATE = to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"', 'YYYY/MM/DD')) WHERE  job='医生'";
+                // The department and doctor filters are added to the inner WHERE, before rownum is
+                // assigned.
                 if (!String.IsNullOrEmpty(deptcode))
                 {
                     sql += " and dept_code='" + deptcode.Replace("'", "''") + "'";
@@ -378,12 +378,12 @@ namespace SelfPaying
                 {
                     sql += " and user_name='" + doctorno.Replace("'", "''") + "'";
                 }
+                sql += ") WHERE rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize;
                 DataTable dt = ToOracle.ExecuteSqlToDT(sql);
 
-                // This count query uses a left join, so doctors with no arrangement today are
-                // counted too. rowcountall can therefore be larger than the number of rows that
-                // can appear across all pages of dt.
-                string sql2 = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A LEFT JOIN V_ARRANGE B
+                // This count query repeats the join and filters without the rn window, so
+                // rowcountall counts the rows that appear across all pages of dt.
+                string sql2 = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A inner JOIN V_ARRANGE B
  ON(a.user_name=b.doctor AND CLINIC_DATE=to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"','YYYY/MM/DD'))) WHERE  job='医生' ";
                 if (!String.IsNullOrEmpty(deptcode))
                 {

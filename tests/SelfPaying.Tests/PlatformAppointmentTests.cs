@@ -130,6 +130,15 @@ namespace SelfPaying.Tests
             Assert.Equal("U01", rows[0].SelectSingleNode("doctorno").InnerText);
             Assert.Equal("2", rows[0].SelectSingleNode("scheduleflag").InnerText);
             Assert.Equal("1", rows[1].SelectSingleNode("scheduleflag").InnerText);
+            Sql("insert into staff_dict (user_name, name, dept_code, job) values ('U02', '刘医生', 'D01', '医生')",
+                "insert into staff_dict (user_name, name, dept_code, job) values ('U03', '王医生', 'D01', '医生')",
+                "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科普通', 'D01', 'U02', '专家')",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no) values (to_date('" + DateTime.Today.ToString("yyyy-MM-dd") + "','yyyy-mm-dd'), '内科普通', '上午', 10, 5, 0)");
+            Assert.Equal("3", Text(Enc(Service.GetDoctorScheduleFlag, request.Replace("U01", "")), "response/pageactionout/rowcountall"));
+            foreach (string no in new[] { "U01", "U02" })
+            {
+                Assert.Equal(no, Text(Enc(Service.GetDoctorScheduleFlag, request.Replace("<rowsperpage>10<", "<rowsperpage>1<").Replace("U01", no)), "response/data/data_row/doctorno"));
+            }
         }
 
         [Fact]
