@@ -201,7 +201,7 @@ namespace SelfPaying
                             toOraclSql.SetInsert("visit_no", dataTablevisit.Rows[0]["visit_no1"].ToString(), "2");
                             toOraclSql.SetInsert("clinic_label", scheduleidarr[2], "0");
                             toOraclSql.SetInsert("visit_time_desc", scheduleidarr[1], "0");
-                            toOraclSql.SetInsert("serial_no", int.Parse(dataTable.Rows[0]["CURRENT_NO"].ToString()).ToString(), "0");
+                            toOraclSql.SetInsert("serial_no", "(select current_no-1 from clinic_for_regist where clinic_date=to_date('" + EscapeSqlLiteral(scheduleidarr[0]) + "','YYYY-MM-DD') AND CLINIC_LABEL='" + EscapeSqlLiteral(scheduleidarr[2]) + "' AND TIME_DESC='" + EscapeSqlLiteral(scheduleidarr[1]) + "')", "2");
                             toOraclSql.SetInsert("patient_id", dataTablepat.Rows[0]["patient_id"].ToString(), "0");
                             toOraclSql.SetInsert("name", dataTablepat.Rows[0]["name"].ToString(), "0");
                             toOraclSql.SetInsert("name_phonetic", dataTablepat.Rows[0]["name_phonetic"].ToString(), "0");
@@ -209,7 +209,8 @@ namespace SelfPaying
                             int yer = 0;
                             try
                             {
-                                yer = DateTime.Now.Year - DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString()).Year;
+                                DateTime birth = DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString());
+                                yer = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
                                 SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + yer, "入参", "newOrderAll");
 
                             }
@@ -298,7 +299,7 @@ namespace SelfPaying
                             toOraclSql.SetInsert("self_fee", "0.00", "0");
                             toOraclSql.SetInsert("insur_flag", "0", "0");
 
-                            string strlop6 = "select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + EscapeSqlLiteral(scheduleidarr[0]) + "','yyyy/mm/dd')\r\n" +
+                            string strlop6 = "select nvl(max(serial_no_actual),0)+1 aa from clinic_master  where visit_date=to_date('" + EscapeSqlLiteral(scheduleidarr[0]) + "','yyyy/mm/dd')\r\n" +
                           "                    and clinic_label = '" + EscapeSqlLiteral(scheduleidarr[2]) + "' and visit_time_desc = '" + EscapeSqlLiteral(scheduleidarr[1]) + "'";
 
                             System.Data.DataTable dataTablevisit1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strlop6);
@@ -315,7 +316,7 @@ namespace SelfPaying
                                     }
                                     else
                                     {
-                                        toOraclSql.SetInsert("serial_no_actual", dataTablevisit1.Rows[0]["aa"].ToString(), "1");
+                                        toOraclSql.SetInsert("serial_no_actual", "(" + strlop6 + ")", "3");
                                     }
                                 }
                                 else
@@ -330,12 +331,11 @@ namespace SelfPaying
 
 
                             List<string> lis = new List<string>();
-                            SystemModel.DisposeModel.AddLog.AddTxt(toOraclSql.GetInsert(), "预约语句", "newOrderAll");
-                            lis.Add(toOraclSql.GetInsert());
-
                             lis.Add("update clinic_for_regist set current_no=current_no+1,registration_num=registration_num+1\r\n" +
                                 "                    where  clinic_date = to_date('" + EscapeSqlLiteral(scheduleidarr[0]) + "', 'YYYY-MM-DD')\r\n" +
                                 "                    AND CLINIC_LABEL = '" + EscapeSqlLiteral(scheduleidarr[2]) + "' AND TIME_DESC = '" + EscapeSqlLiteral(scheduleidarr[1]) + "'");
+                            SystemModel.DisposeModel.AddLog.AddTxt(toOraclSql.GetInsert(), "预约语句", "newOrderAll");
+                            lis.Add(toOraclSql.GetInsert());
 
                             toOraclSql = new SystemModel.DisposeModel.ToOraclSql();
                             toOraclSql.SetTableName("TB_RegistrationResolve");
@@ -345,30 +345,9 @@ namespace SelfPaying
                             toOraclSql.SetInsert("VISIT_TEXT", strParttimeid, "1");
                             lis.Add(toOraclSql.GetInsert());
 
-                            int alltreaon = -1;
-                            int alltreaonin = -1;
-                            for (int i = 0; i < lis.Count; i++)
-                            {
-                                int treaon = 0;
+                            int alltreaon = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(lis);
 
-                                SystemModel.DisposeModel.ToOracleObj toOracle1 = new SystemModel.DisposeModel.ToOracleObj();
-                                toOracle1.InitDB();
-                                treaon = toOracle1.ExecuteSqlIn(lis[i]);
-                                toOracle1.CloseDB();
-
-                                if (i == 0)
-                                {
-                                    alltreaonin = treaon;
-                                }
-
-                                if (treaon > 0)
-                                {
-                                    alltreaon += treaon;
-                                }
-
-                            }
-
-                            if (alltreaonin > 0)
+                            if (alltreaon > 0)
                             {
                                 SystemModel.DisposeModel.ToXML toxml = new SystemModel.DisposeModel.ToXML();
                                 toxml.CreatXml(); ;

@@ -207,6 +207,19 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
+        public void NewOrderAllGivesBookingsAtOnceTheirOwnNumbers()
+        {
+            Schedule(DateTime.Today, "上午,10,0");
+            Sql("delete from pat_master_index", "delete from clinic_master", "delete from tb_registrationresolve",
+                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
+            string order = Order(DateTime.Today, "上午", "李四");
+
+            System.Threading.Tasks.Parallel.For(0, 4, i => Enc(new PortForm().NewOrderAll, order));
+
+            Assert.Equal("4|4|4", Scalar("select count(distinct serial_no)||'|'||count(distinct serial_no_actual)||'|'||max(current_no) from clinic_master, clinic_for_regist"));
+        }
+
+        [Fact]
         public void NewOrderAllRefusesFullOrStoppedSchedulesAndUnknownPatients()
         {
             DateTime day = DateTime.Today.AddDays(1);
