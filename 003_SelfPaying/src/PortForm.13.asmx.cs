@@ -35,7 +35,7 @@ namespace SelfPaying
                 {
                     string aa = stroderno.Substring(0, 8);
                     string cc = stroderno.Substring(8, stroderno.Length - 8);
-                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}'", SqlText(aa), SqlText(cc));
+                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}' and registration_status<>'4'", SqlText(aa), SqlText(cc));
                     SystemModel.DisposeModel.AddLog.AddTxt("在退号表中增加一条记录" + sql, "先查询获取数据", "CancelOrder");
                     DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql);
                     if (gdt.Rows.Count > 0)
@@ -60,7 +60,7 @@ namespace SelfPaying
 
                     }
 
-                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + SqlText(aa) + "','yyyy/mm/dd') and visit_no='" + SqlText(cc) + "' ";
+                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + SqlText(aa) + "','yyyy/mm/dd') and visit_no='" + SqlText(cc) + "' and registration_status<>'4' ";
                     SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号", "CancelOrder");
                     int aa111 = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(sql_1);
                     SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号" + aa111, "CancelOrder");

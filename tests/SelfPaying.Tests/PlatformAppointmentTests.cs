@@ -270,6 +270,8 @@ namespace SelfPaying.Tests
             Assert.Equal("成功（退号）", Text(reply, "response/returnresult/errormsg"));
             Assert.Equal("4", Scalar("select registration_status from clinic_master"));
             Assert.Equal("2026-01-05|7|内科专家|上午|P001|李四|5|10|9328|微信", Scalar("select to_char(visit_date,'yyyy-mm-dd')||'|'||visit_no||'|'||clinic_label||'|'||time_desc||'|'||patient_id||'|'||patient_name||'|'||regist_fee||'|'||clinic_fee||'|'||returned_operator||'|'||pay_way from clinic_returned_acct"));
+            Assert.Equal("0", Text(cancel("202601057"), "response/returnresult/returncode"));
+            Assert.Equal("1", Scalar("select count(*) from clinic_returned_acct"));
             var unknown = cancel("202601059");
             Assert.Equal("0", Text(unknown, "response/returnresult/returncode"));
             Assert.Equal("失败（退号）", Text(unknown, "response/returnresult/errormsg"));
