@@ -228,6 +228,7 @@ namespace SelfPaying
                 }
 
                 string[] Scheduleid = scheduleid.Split('_');
+                if (Scheduleid.Length < 3) Scheduleid = new string[] { "", "", "" };
 
                 string strScheduleSql = @"select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR) 
             where CLINIC_DATE=TO_DATE('" + Scheduleid[0].Replace("'", "''") + "','yyyy-mm-dd hh24:mi:ss') AND TIME_DESC='" + Scheduleid[1].Replace("'", "''") + @"' AND CLINIC_LABEL='" + Scheduleid[2].Replace("'", "''") + "' and TIME_DESC<>'停诊'";
