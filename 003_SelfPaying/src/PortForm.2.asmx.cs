@@ -59,21 +59,21 @@ namespace SelfPaying
                 int intpagesize = int.Parse(rowsperpage);   //每页显示多少条
                 // The page window comes from the row numbers of the inner query. For example, page
                 // 3 with 10 rows per page gives rn>20 and rn<=30. The row numbers are assigned
-                // over all doctors before the outer conditions are applied.
-                string sql = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
-,rownum rn from   STAFF_DICT left join DEPT_DICT
+                // over the matching doctors in name order.
+                string sql = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn from ( select t.*,rownum rn from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
+ from   STAFF_DICT left join DEPT_DICT
                 on(STAFF_DICT.dept_code=DEPT_DICT.DEPT_CODE)
-                   where   job='医生') where  rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + " ";
+                   where   job='医生'";
 
-                // This condition is added to the outer query, so it is applied after the inner
-                // query has numbered the rows.
+                // This condition is added to the innermost query, so it is applied before the rows
+                // are numbered.
                 if (doctorno != null && !doctorno.Equals(""))
                 {
                     // Each single quote is doubled so the value stays inside the SQL string
                     // literal.
                     sql += " and user_name='" + doctorno.Replace("'", "''") + "' ";
                 }
-                sql += " order by name";
+                sql += " order by name) t) where  rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + " ";
 
                 DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 // This query repeats the filters without the rn window. Its row count gives
@@ -367,9 +367,9 @@ namespace SelfPaying
                 // date. The rn window works as in GetDoctorList: page 2 with size 5 gives rn>5 and
                 // rn<=10.
                 string sql = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A inner JOIN V_ARRANGE B
- ON(a.user_name = b.doctor AND CLINIC_DATE = to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"', 'YYYY/MM/DD'))) WHERE  job='医生' and rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize + "" ?? "";
-                // The department and doctor filters are added to the outer WHERE, after rownum has
-                // been assigned.
+ ON(a.user_name = b.doctor AND CLINIC_DATE = to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"', 'YYYY/MM/DD')) WHERE  job='医生'";
+                // The department and doctor filters are added to the inner WHERE, before rownum is
+                // assigned.
                 if (!String.IsNullOrEmpty(deptcode))
                 {
                     sql += " and dept_code='" + deptcode.Replace("'", "''") + "'";
@@ -378,12 +378,12 @@ namespace SelfPaying
                 {
                     sql += " and user_name='" + doctorno.Replace("'", "''") + "'";
                 }
+                sql += ") WHERE rn>" + (intpage - 1) * intpagesize + " and rn<=" + intpage * intpagesize;
                 DataTable dt = ToOracle.ExecuteSqlToDT(sql);
 
-                // This count query uses a left join, so doctors with no arrangement today are
-                // counted too. rowcountall can therefore be larger than the number of rows that
-                // can appear across all pages of dt.
-                string sql2 = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A LEFT JOIN V_ARRANGE B
+                // This count query repeats the join and filters without the rn window, so
+                // rowcountall counts the rows that appear across all pages of dt.
+                string sql2 = @"select * from (SELECT a.*,b.*,rownum rn FROM  STAFF_DICT A inner JOIN V_ARRANGE B
  ON(a.user_name=b.doctor AND CLINIC_DATE=to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + @"','YYYY/MM/DD'))) WHERE  job='医生' ";
                 if (!String.IsNullOrEmpty(deptcode))
                 {

@@ -45,6 +45,8 @@ namespace SelfPaying.Tests
             Assert.Equal("张医生", Text(reply, "response/data/data_row/doctorname"));
             Assert.Equal("5", Text(reply, "response/data/data_row/registrationfee"));
             Assert.Equal("0", Text(reply, "response/data/data_row/clinicfee"));
+            var oneDay = Enc(Service.GetScheduleList, request.Replace("<outpdate_start></outpdate_start>", "<outpdate_start>" + day + "</outpdate_start>"));
+            Assert.Equal("2", Text(oneDay, "response/pageactionout/rowcountall"));
         }
             /// <summary>One clinic label 内科专家 (department D01, doctor U01, type 专家, fees 5 and 10) and its rows on one day.</summary>
         private static void Schedule(DateTime day, params string[] times)
@@ -103,6 +105,13 @@ namespace SelfPaying.Tests
             Assert.Equal("张医生", Text(reply, "response/data/data_row/doctorname"));
             Assert.Equal("1", Text(reply, "response/data/data_row/scheduleflag"));
             Assert.Equal("2020-03-04 05:06:07", Text(reply, "response/data/data_row/createtime"));
+            Sql("insert into staff_dict (user_name, name, job) values ('U02', '刘医生', '医生')");
+            Func<string, System.Xml.XmlDocument> firstOfOne = no => Enc(Service.GetDoctorList, request.Replace("<rowsperpage>10<", "<rowsperpage>1<").Replace("U01", no));
+            Assert.Equal("U02", Text(firstOfOne(""), "response/data/data_row/doctorno"));
+            foreach (string no in new[] { "U01", "U02" })
+            {
+                Assert.Equal(no, Text(firstOfOne(no), "response/data/data_row/doctorno"));
+            }
         }
 
         [Fact]
@@ -121,6 +130,15 @@ namespace SelfPaying.Tests
             Assert.Equal("U01", rows[0].SelectSingleNode("doctorno").InnerText);
             Assert.Equal("2", rows[0].SelectSingleNode("scheduleflag").InnerText);
             Assert.Equal("1", rows[1].SelectSingleNode("scheduleflag").InnerText);
+            Sql("insert into staff_dict (user_name, name, dept_code, job) values ('U02', '刘医生', 'D01', '医生')",
+                "insert into staff_dict (user_name, name, dept_code, job) values ('U03', '王医生', 'D01', '医生')",
+                "insert into clinic_index (clinic_label, clinic_dept, doctor, clinic_type) values ('内科普通', 'D01', 'U02', '专家')",
+                "insert into clinic_for_regist (clinic_date, clinic_label, time_desc, registration_limits, appointment_limits, current_no) values (to_date('" + DateTime.Today.ToString("yyyy-MM-dd") + "','yyyy-mm-dd'), '内科普通', '上午', 10, 5, 0)");
+            Assert.Equal("3", Text(Enc(Service.GetDoctorScheduleFlag, request.Replace("U01", "")), "response/pageactionout/rowcountall"));
+            foreach (string no in new[] { "U01", "U02" })
+            {
+                Assert.Equal(no, Text(Enc(Service.GetDoctorScheduleFlag, request.Replace("<rowsperpage>10<", "<rowsperpage>1<").Replace("U01", no)), "response/data/data_row/doctorno"));
+            }
         }
 
         [Fact]
@@ -189,6 +207,19 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
+        public void NewOrderAllGivesBookingsAtOnceTheirOwnNumbers()
+        {
+            Schedule(DateTime.Today, "上午,10,0");
+            Sql("delete from pat_master_index", "delete from clinic_master", "delete from tb_registrationresolve",
+                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
+            string order = Order(DateTime.Today, "上午", "李四");
+
+            System.Threading.Tasks.Parallel.For(0, 4, i => Enc(new PortForm().NewOrderAll, order));
+
+            Assert.Equal("4|4|4", Scalar("select count(distinct serial_no)||'|'||count(distinct serial_no_actual)||'|'||max(current_no) from clinic_master, clinic_for_regist"));
+        }
+
+        [Fact]
         public void NewOrderAllRefusesFullOrStoppedSchedulesAndUnknownPatients()
         {
             DateTime day = DateTime.Today.AddDays(1);
@@ -239,6 +270,8 @@ namespace SelfPaying.Tests
             Assert.Equal("成功（退号）", Text(reply, "response/returnresult/errormsg"));
             Assert.Equal("4", Scalar("select registration_status from clinic_master"));
             Assert.Equal("2026-01-05|7|内科专家|上午|P001|李四|5|10|9328|微信", Scalar("select to_char(visit_date,'yyyy-mm-dd')||'|'||visit_no||'|'||clinic_label||'|'||time_desc||'|'||patient_id||'|'||patient_name||'|'||regist_fee||'|'||clinic_fee||'|'||returned_operator||'|'||pay_way from clinic_returned_acct"));
+            Assert.Equal("0", Text(cancel("202601057"), "response/returnresult/returncode"));
+            Assert.Equal("1", Scalar("select count(*) from clinic_returned_acct"));
             var unknown = cancel("202601059");
             Assert.Equal("0", Text(unknown, "response/returnresult/returncode"));
             Assert.Equal("失败（退号）", Text(unknown, "response/returnresult/errormsg"));
