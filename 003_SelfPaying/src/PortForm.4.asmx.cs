@@ -331,7 +331,7 @@ namespace SelfPaying
 
 
                             List<string> lis = new List<string>();
-                            lis.Add("update clinic_for_regist set current_no=current_no+1,registration_num=registration_num+1\r\n" +
+                            lis.Add("update clinic_for_regist set current_no=current_no+1,registration_num=nvl(registration_num,0)+1\r\n" +
                                 "                    where  clinic_date = to_date('" + EscapeSqlLiteral(scheduleidarr[0]) + "', 'YYYY-MM-DD')\r\n" +
                                 "                    AND CLINIC_LABEL = '" + EscapeSqlLiteral(scheduleidarr[2]) + "' AND TIME_DESC = '" + EscapeSqlLiteral(scheduleidarr[1]) + "'");
                             SystemModel.DisposeModel.AddLog.AddTxt(toOraclSql.GetInsert(), "预约语句", "newOrderAll");

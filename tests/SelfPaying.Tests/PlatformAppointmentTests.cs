@@ -187,7 +187,8 @@ namespace SelfPaying.Tests
             DateTime day = DateTime.Today;
             Schedule(day, "上午,10,0");
             Sql("delete from pat_master_index", "delete from clinic_master", "delete from tb_registrationresolve",
-                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)");
+                "insert into pat_master_index (patient_id, name, name_phonetic, sex, date_of_birth, id_no, charge_type, create_date) values ('P001', '李四', 'LI SI', '男', to_date('1990-01-01','yyyy-mm-dd'), '110101199001011234', '自费', sysdate)",
+                "update clinic_for_regist set registration_num = null");
 
             var reply = Enc(Service.NewOrderAll, Order(day, "上午", "李四"));
 
@@ -201,7 +202,7 @@ namespace SelfPaying.Tests
             Assert.Equal("0", Text(reply, "response/outputvalues/payregfee"));
             Assert.Equal(visitNo + "|P001|李四|" + (DateTime.Now.Year - 1990) + "|专家|D01|U01|1|15|0|1|" + day.ToString("yyyyMMdd") + visitNo.PadLeft(4, '0'),
                 Scalar("select visit_no||'|'||patient_id||'|'||name||'|'||age||'|'||clinic_type||'|'||visit_dept||'|'||doctor||'|'||registration_status||'|'||clinic_charge||'|'||serial_no||'|'||serial_no_actual||'|'||clinic_no from clinic_master"));
-            Assert.Equal("1|2", Scalar("select current_no||'|'||registration_num from clinic_for_regist"));
+            Assert.Equal("1|1", Scalar("select current_no||'|'||registration_num from clinic_for_regist"));
             Assert.Equal(visitNo + "|上午", Scalar("select visit_no||'|'||visit_text from tb_registrationresolve"));
             Assert.Equal("1990-01-01", Scalar("select to_char(date_of_birth,'yyyy-mm-dd') from pat_master_index"));
         }
