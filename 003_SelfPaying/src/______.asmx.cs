@@ -518,6 +518,10 @@ namespace SelfPaying
                                 PayAmount = strItemValue;
 
                             }
+                            if (strItemName.Equals("POSTransNo"))
+                            {
+                                WXID = strItemValue;
+                            }
                         }
                         sql = new ToOraclSql();
                         sql.SetTableName("prepayment_rcpt");
@@ -573,13 +577,13 @@ namespace SelfPaying
                             else
                             {
                                 sql.SetInsert("PRE1_TYPE", extend[0], "0");
-                                sql.SetInsert("PRE1_POS_NO", extend[0], "0");
-                                sql.SetInsert("PRE1_BATCH_NO", extend[1], "0");
-                                sql.SetInsert("PRE1_REFERENCE_NO", extend[2], "0");
-                                sql.SetInsert("PRE1_POS_TERMINAL_NO", extend[3], "0");
-                                sql.SetInsert("PRE1_BUSINESS_NO", extend[4], "0");
-                                sql.SetInsert("PRE1_DATE", extend[5], "0");
-                                sql.SetInsert("PRE1_TIME", extend[6], "0");
+                                sql.SetInsert("PRE1_POS_NO", extend[1], "0");
+                                sql.SetInsert("PRE1_BATCH_NO", extend[2], "0");
+                                sql.SetInsert("PRE1_REFERENCE_NO", extend[3], "0");
+                                sql.SetInsert("PRE1_POS_TERMINAL_NO", extend[4], "0");
+                                sql.SetInsert("PRE1_BUSINESS_NO", extend[5], "0");
+                                sql.SetInsert("PRE1_DATE", extend[6], "0");
+                                sql.SetInsert("PRE1_TIME", extend[7], "0");
                             }
                             sql.SetInsert("PRE1_RCPT_NO", "ZZ" + dtGetOrder.Rows[0]["ORDERNUM"].ToString(), "0");
                             sql.SetInsert("PRE1_ID", "ZZ" + dtGetOrder.Rows[0]["ORDERNUM"].ToString(), "1");

@@ -203,13 +203,14 @@ namespace SelfPaying.Tests
             Clear(Patient("P1", "C1", "门诊卡"), Card("P1", "B1", "银行卡", "0"), Rcpt("P1", "B1", "R0", 5, "0"), Rcpt("P1", "B1", "R9", 9, "1"));
 
             var reply = Plain(Service.DoPrePay, "<Request><TransCode>1011</TransCode><CardTypeID>4</CardTypeID><CardNO>B1</CardNO><PatientID>P1</PatientID><UserID>K01</UserID>"
-                + Pay("1", "100", "") + Pay("7", "20", "") + "</Request>");
+                + Pay("1", "100", "1|POS1|B1|REF1|T1|BUS1|20240101|101010") + Pay("7", "20", "") + "</Request>");
 
             Assert.Equal("0", Text(reply, "response/ResultCode"));
             string[] serials = Text(reply, "response/TranSerialNO").TrimEnd(',').Split(',');
             Assert.Equal(2, serials.Length);
             Assert.Equal("125", Text(reply, "response/Balance"));
             Assert.Equal("自微信|自微信|20|交款|K01", Scalar("select pay_way || '|' || bank || '|' || amount || '|' || transact_type || '|' || operator_no from prepayment_rcpt where rcpt_no = '" + serials[1] + "'"));
+            Assert.Equal("POS1|101010", Scalar("select pre1_pos_no || '|' || pre1_time from prepayment_rcpt_extend1 where pre1_id = '" + serials[0] + "'"));
         }
 
         [Fact]
