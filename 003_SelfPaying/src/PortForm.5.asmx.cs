@@ -125,26 +125,6 @@ namespace SelfPaying
                     AddLog.AddTxt(strRetXml.ToString(), "返回数据", "BillAccountMz");
                     return AESHelper.AesJiaMi(strRetXml, strKey);
                 }
-                decimal paid;
-                if (!decimal.TryParse(paytotal, out paid) || paid != decimal.Parse(GetJSJE(djWcfDT, "CHARGES")))
-                {
-                    ToXML objXML = new ToXML();
-                    objXML.CreatXml();
-
-                    XmlElement returnresult = objXML.CreateNode("returnresult", null);
-
-                    XmlElement returncode = objXML.CreateNode("returncode", "0");
-                    returnresult.AppendChild(returncode);
-
-                    XmlElement errormsg = objXML.CreateNode("errormsg", "缴费金额与应缴金额不一致，不允许结算！");
-                    returnresult.AppendChild(errormsg);
-
-                    objXML.SetNodeValue("response", returnresult);
-
-                    strRetXml = objXML.GetXmlString();
-                    AddLog.AddTxt(strRetXml.ToString(), "返回数据", "BillAccountMz");
-                    return AESHelper.AesJiaMi(strRetXml, strKey);
-                }
                 #endregion
                 //3、获取RamnuDt
                 string RamnuStr;

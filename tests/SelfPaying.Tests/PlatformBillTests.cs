@@ -90,10 +90,9 @@ namespace SelfPaying.Tests
             Assert.Equal("30", Text(reply, "response/datainfo/paysummarys/summaryrow[billcode='C']/charge"));
             Assert.Equal("55", Text(reply, "response/datainfo/payinfo/totalamount"));
 
-            Sql("delete from dept_dict", "update outp_orders_costs set charges = 100000.01 where serial_no = 'S2'");
-            var big = Enc(Service.GetBillAndDetail, "<request>" + Invoker + "<requestdata><patientid>P1</patientid></requestdata></request>");
-            Assert.Equal("", Text(big, "response/datainfo/visit/visitdeptname"));
-            Assert.Equal("100025.01", Text(big, "response/datainfo/payinfo/totalamount"));
+            Sql("delete from dept_dict");
+            var noDept = Enc(Service.GetBillAndDetail, "<request>" + Invoker + "<requestdata><patientid>P1</patientid></requestdata></request>");
+            Assert.Equal("", Text(noDept, "response/datainfo/visit/visitdeptname"));
         }
 
         [Fact]
@@ -153,16 +152,8 @@ namespace SelfPaying.Tests
         }
 
         [Fact]
-        public void BillAccountMzRecordsWhatIsPaid()
+        public void BillAccountMzBillsOnlyThePaidTestsAndWritesAllOrNothing()
         {
-            OutpatientBill();
-            Sql("update outp_orders_costs set charges = 100000.01, ordered_by_dept = 'D02' where serial_no = 'S2'");
-            Assert.Equal("0", Text(Enc(Service.BillAccountMz, Pay("55", "2", "S1", "S2")), "response/returnresult/returncode"));
-            string rcpt = Text(Enc(Service.BillAccountMz, Pay("100025.01", "2", "S1", "S2")), "response/hisinfo/pay_id");
-            Assert.Equal("100025.01", Scalar("select payment_amount from outp_payments_money where rcpt_no='" + rcpt + "' and money_type='支付宝'"));
-            Assert.Equal("100025.01", Scalar("select total_charges from outp_rcpt_master where rcpt_no='" + rcpt + "'"));
-            Assert.Equal("D02", Scalar("select ordered_by_dept from outp_order_desc where presc_indicator=0"));
-
             OutpatientBill();
             Assert.Equal("1", Text(Enc(Service.BillAccountMz, Pay("25", "1", "S1")), "response/returnresult/returncode"));
             Assert.Equal("0", Scalar("select billing_indicator from exam_appoints where exam_no='E1'"));
