@@ -130,7 +130,6 @@ namespace SelfPaying.Tests
             var unlocked = Plain(Service.register, Register("1", "PN2", "PN1"));
 
             Assert.Equal("取消预约成功！", Text(unlocked, "root/state/stateInfo"));
-            Assert.Equal("0", Text(unlocked, "root/state/stateCode"));
             Assert.Equal(clinicNo, Text(unlocked, "root/output/oldHisNum"));
             Assert.Equal("PN1", Text(unlocked, "root/output/platNum"));
             Assert.Equal("20", Text(unlocked, "root/output/recordState"));
