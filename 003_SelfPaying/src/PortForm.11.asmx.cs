@@ -430,7 +430,8 @@ namespace SelfPaying
                     int Age = 0;
                     try
                     {
-                        Age = DateTime.Now.Year - DateTime.Parse(TodoPatInfo.Rows[0]["date_of_birth"].ToString()).Year;
+                        DateTime birth = DateTime.Parse(TodoPatInfo.Rows[0]["date_of_birth"].ToString());
+                        Age = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
                     }
                     catch (Exception e)
                     {

@@ -256,7 +256,8 @@ namespace SelfPaying
                     int age = 0;
                     try
                     {
-                        age = DateTime.Now.Year - DateTime.Parse(dtt.Rows[0]["date_of_birth"].ToString()).Year;
+                        DateTime birth = DateTime.Parse(dtt.Rows[0]["date_of_birth"].ToString());
+                        age = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
                     }
                     catch (Exception)
                     {

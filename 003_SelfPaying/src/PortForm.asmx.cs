@@ -758,7 +758,8 @@ namespace SelfPaying
                         int performancexingming = 0;
                         try
                         {
-                            performancexingming = DateTime.Now.Year - DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString()).Year;
+                            DateTime birth = DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString());
+                            performancexingming = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
                         }
                         catch (Exception)
                         {

@@ -244,7 +244,7 @@ namespace SelfPaying.Tests
             Assert.Equal("张医生", Text(reply, "response/DoctorName"));
             Assert.Equal("30", Text(reply, "response/Balance"));
 
-            Assert.Equal("15.5|5|10.5|Z|0|1|" + (DateTime.Now.Year - 1990) + "|K01", Scalar("select clinic_charge||'|'||regist_fee||'|'||clinic_fee||'|'||mode_code||'|'||registration_status"
+            Assert.Equal("15.5|5|10.5|Z|0|1|" + (DateTime.Today.Year - 1990 - (DateTime.Today < new DateTime(DateTime.Today.Year, 5, 6) ? 1 : 0)) + "|K01", Scalar("select clinic_charge||'|'||regist_fee||'|'||clinic_fee||'|'||mode_code||'|'||registration_status"
                 + "||'|'||serial_no_actual||'|'||age||'|'||operator from clinic_master"));
             Assert.Equal("3", Scalar("select appointment_num from clinic_for_regist"));
             Assert.Equal("7:00-12:00|" + visitNo, Scalar("select visit_text||'|'||visit_no from tb_registrationresolve"));
