@@ -430,8 +430,7 @@ namespace SelfPaying
                     int Age = 0;
                     try
                     {
-                        DateTime birth = DateTime.Parse(TodoPatInfo.Rows[0]["date_of_birth"].ToString());
-                        Age = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
+                        Age = GetAge(DateTime.Parse(TodoPatInfo.Rows[0]["date_of_birth"].ToString()));
                     }
                     catch (Exception e)
                     {

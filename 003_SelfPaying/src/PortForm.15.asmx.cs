@@ -388,7 +388,7 @@ namespace SelfPaying
                     toXML.SetNodeValue("response", Birthday);
 
                     DateTime born;
-                    XmlElement PatientAge = toXML.CreateNode("PatientAge", DateTime.TryParse(dr["DATE_OF_BIRTH"].ToString(), out born) ? (DateTime.Today.Year - born.Year - (born.Date.AddYears(DateTime.Today.Year - born.Year) > DateTime.Today ? 1 : 0)).ToString() : "");
+                    XmlElement PatientAge = toXML.CreateNode("PatientAge", DateTime.TryParse(dr["DATE_OF_BIRTH"].ToString(), out born) ? GetAge(born).ToString() : "");
                     toXML.SetNodeValue("response", PatientAge);
 
                     XmlElement InDate = toXML.CreateNode("InDate", dr["ADMISSION_DATE_TIME"].ToString());

@@ -256,8 +256,7 @@ namespace SelfPaying
                     int age = 0;
                     try
                     {
-                        DateTime birth = DateTime.Parse(dtt.Rows[0]["date_of_birth"].ToString());
-                        age = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
+                        age = GetAge(DateTime.Parse(dtt.Rows[0]["date_of_birth"].ToString()));
                     }
                     catch (Exception)
                     {

@@ -209,8 +209,7 @@ namespace SelfPaying
                             int yer = 0;
                             try
                             {
-                                DateTime birth = DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString());
-                                yer = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
+                                yer = GetAge(DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString()));
                                 SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + yer, "入参", "newOrderAll");
 
                             }

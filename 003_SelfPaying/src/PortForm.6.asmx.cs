@@ -42,6 +42,14 @@ namespace SelfPaying
             return f.ToString();
         }
 
+        /// <summary>
+        /// 按出生日期计算周岁（今年生日未到则减一）
+        /// </summary>
+        private static int GetAge(DateTime birth)
+        {
+            return DateTime.Today.Year - birth.Year - (birth.Date.AddYears(DateTime.Today.Year - birth.Year) > DateTime.Today ? 1 : 0);
+        }
+
         [WebMethod(Description = "在线退费")]
         public string BillAccountMzBack(string strXML)
         {

@@ -758,8 +758,7 @@ namespace SelfPaying
                         int performancexingming = 0;
                         try
                         {
-                            DateTime birth = DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString());
-                            performancexingming = DateTime.Now.Year - birth.Year - (birth.AddYears(DateTime.Now.Year - birth.Year) > DateTime.Now ? 1 : 0);
+                            performancexingming = GetAge(DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString()));
                         }
                         catch (Exception)
                         {
