@@ -457,29 +457,31 @@ namespace SelfPaying
                     SQLlist.Add(tmpsql.GetUpdate());
                 }
 
+                //本次缴费的检查检验申请号
+                string paidAppoints = "(select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + "))";
                 //修改验血信息标志
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_master");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
                 tmpsql.SetWhere("patient_id", total, "=", "0");
-                tmpsql.SetWhere("test_no", "(select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + "))", "in", "3");
+                tmpsql.SetWhere("test_no", paidAppoints, "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + total + "' and test_no in (select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + ")))", "in", "3");
+                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + total + "' and test_no in " + paidAppoints + ")", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //修改检验红条表
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_appoints");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
                 tmpsql.SetWhere("patient_id", total, "=", "0");
-                tmpsql.SetWhere("exam_no", "(select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + "))", "in", "3");
+                tmpsql.SetWhere("exam_no", paidAppoints, "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + total + "' and exam_no in (select appoint_no from outp_treat_rec_t where serial_no in (" + cfh + ")))", "in", "3");
+                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + total + "' and exam_no in " + paidAppoints + ")", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //执行写入
                 AddLog.AddTxt(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "执行查询并操作", "BillAccountMz");
