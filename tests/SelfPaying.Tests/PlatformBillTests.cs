@@ -99,9 +99,7 @@ namespace SelfPaying.Tests
         public void BillAccountMzChargesThePrescriptions()
         {
             OutpatientBill();
-            var reply = Enc(Service.BillAccountMz, "<request>" + Invoker + "<requestdata><patientid>P1</patientid><prescriptions>"
-                + "<prescriptionrow><prescriptionid>S1</prescriptionid></prescriptionrow><prescriptionrow><prescriptionid>S2</prescriptionid></prescriptionrow>"
-                + "</prescriptions><totalamount>55</totalamount><paytype>1</paytype></requestdata></request>");
+            var reply = Enc(Service.BillAccountMz, Pay("55", "1", "S1", "S2"));
 
             Assert.Equal("1", Text(reply, "response/returnresult/returncode"));
             string rcpt = Text(reply, "response/hisinfo/pay_id");
