@@ -7,13 +7,6 @@ namespace DataDLL.PortHandle
     public class GetXml
     {
         /// <summary>
-        /// Every method assigns this field and then returns it. It is per thread, so two threads
-        /// calling different methods at the same moment each return their own template.
-        /// </summary>
-        [System.ThreadStatic]
-        private static string strRet;
-
-        /// <summary>
         /// 绑卡
         /// </summary>
         /// <returns></returns>
@@ -23,7 +16,7 @@ namespace DataDLL.PortHandle
             // declaration uses single quotes so the literal needs no escaped double quotes.
             // Callers that substitute by text search must match the Chinese placeholder text
             // exactly as written here.
-            strRet = @"<?xml version='1.0' encoding='UTF-8'?>
+            return @"<?xml version='1.0' encoding='UTF-8'?>
               <request>
                    <invoker>
                 <requestid>访问者id</requestid>
@@ -43,8 +36,6 @@ namespace DataDLL.PortHandle
               <ext3>手机号码</ext3>
               </requestdata>
               </request>";
-
-            return strRet;
         }
         /// <summary>
         /// 就诊卡查询   卡(新)
@@ -55,7 +46,7 @@ namespace DataDLL.PortHandle
             // The element names here are mixed case (cardNO, cardType). XML names are
             // case-sensitive, so keep them exactly as written and do not align them with the
             // lowercase names used in other templates.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                   <request>
                     <invoker>
                     <requestid>访问者id</requestid>
@@ -69,8 +60,6 @@ namespace DataDLL.PortHandle
                       <ext3>扩展信息</ext3>
                     </requestdata>
                   </request> ";
-
-            return strRet;
         }
 
 
@@ -83,7 +72,7 @@ namespace DataDLL.PortHandle
             // Unlike the other methods, this one is not static, so it can only be called on an
             // instance of GetXml. The request data holds filled values rather than placeholder
             // text. cardno is an empty self-closing element.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
               <request>
                        <invoker>
                  <requestid>访问者id</requestid>
@@ -102,8 +91,6 @@ namespace DataDLL.PortHandle
                            <mobile>13800000000</mobile>
                        </requestdata>
                        </request>";
-
-            return strRet;
         }
         /// <summary>
         /// 电子就诊卡注册申请
@@ -113,7 +100,7 @@ namespace DataDLL.PortHandle
         {
             // Registration sends no card number or card type. The mobile number travels in ext3,
             // as it does in the card-binding request.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                   <request>
                       <invoker>
                           <requestid>访问者id</requestid>
@@ -129,8 +116,6 @@ namespace DataDLL.PortHandle
                           <ext3>手机号码</ext3>
                       </requestdata>
                   </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -141,7 +126,7 @@ namespace DataDLL.PortHandle
         {
             // begindate takes the last-modified time, which the service uses as the lower bound
             // for returned hospital records.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                 <request>
                     <invoker>
                         <requestid>访问者id</requestid>
@@ -151,8 +136,6 @@ namespace DataDLL.PortHandle
                         <begindate>最后修改时间</begindate>
                     </requestdata>
                 </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -164,7 +147,7 @@ namespace DataDLL.PortHandle
             // Paging is fixed at page 1 with 100 rows per page, so a department list longer than
             // 100 rows returns only its first 100. begindate and deptcode are sent as empty
             // elements.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                         <request>
                             <invoker>
                                 <requestid>访问者id</requestid>
@@ -181,8 +164,6 @@ namespace DataDLL.PortHandle
                                 <deptcode></deptcode>
                             </retrieveargs>
                         </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -195,7 +176,7 @@ namespace DataDLL.PortHandle
             // content. A text replace of the placeholder alone leaves a leading and a trailing
             // space around the value. Paging is fixed at page 1, 1000 rows, with pageaction set to
             // firstpage.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
   <request>
       <invoker>
           <requestid> 访问者id </requestid>
@@ -212,8 +193,6 @@ namespace DataDLL.PortHandle
           <doctorno>CYZWH</doctorno>
       </retrieveargs>
   </request> ";
-
-            return strRet;
         }
 
         /// <summary>
@@ -224,7 +203,7 @@ namespace DataDLL.PortHandle
         {
             // Unlike the department and doctor lists, every paging field here is a placeholder, so
             // the caller supplies page number, rows per page, page action and target page.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                 <request>
                     <invoker>
                         <requestid>访问者id</requestid>
@@ -241,8 +220,6 @@ namespace DataDLL.PortHandle
                         <doctorno>医生编号</doctorno>
                     </retrieveargs>
                 </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -252,7 +229,7 @@ namespace DataDLL.PortHandle
         public static string GetDoctorSchedule()
         {
             // This request is filtered by doctor number only and carries no paging block.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                     <request>
                         <invoker>
                             <requestid>访问者id</requestid>
@@ -262,8 +239,6 @@ namespace DataDLL.PortHandle
                             <doctorno>医生编码</doctorno>
                         </requestdata>
                     </request>";
-
-            return strRet;
         }
 
 
@@ -275,7 +250,7 @@ namespace DataDLL.PortHandle
         {
             // The space before the closing bracket in the scheduleid start tag is still
             // well-formed XML.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                 <request>
                     <invoker>
                         <requestid>访问者id</requestid>
@@ -285,8 +260,6 @@ namespace DataDLL.PortHandle
                         <scheduleid >排班ID</scheduleid>
                     </requestdata>
                 </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -297,7 +270,7 @@ namespace DataDLL.PortHandle
         {
             // The date range is given by outpdate_start and outpdate_end. timeinterval, deptcode,
             // doctorno and specialty narrow the result further.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                         <request>
                             <invoker>
                                 <requestid>访问者id</requestid>
@@ -318,8 +291,6 @@ namespace DataDLL.PortHandle
                                 <specialty>专长</specialty>
                             </retrieveargs>
                         </request>";
-
-            return strRet;
         }
 
 
@@ -331,7 +302,7 @@ namespace DataDLL.PortHandle
         {
             // The scheduleid expected here is the daily schedule ID, the same kind of value that
             // goes into the booking request.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                 <request>
                     <invoker>
                         <requestid>访问者id</requestid>
@@ -341,8 +312,6 @@ namespace DataDLL.PortHandle
                         <scheduleid >日排班ID</scheduleid >
                     </requestdata>
                 </request>";
-
-            return strRet;
         }
 
 
@@ -354,7 +323,7 @@ namespace DataDLL.PortHandle
         {
             // payregfee is fixed at 1 and familyaddress is sent empty. scheduleid and parttimeid
             // together pick the exact time slot to book.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                     <request>
                         <invoker>
                             <requestid>访问者id</requestid>
@@ -376,8 +345,6 @@ namespace DataDLL.PortHandle
                             <payregfee>1</payregfee>
                         </requestdata>
                     </request> ";
-
-            return strRet;
         }
 
 
@@ -388,7 +355,7 @@ namespace DataDLL.PortHandle
         public static string CheckLock()
         {
             // The lock check is keyed only by the order number returned from booking.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                 <request>
                     <invoker>
                         <requestid>访问者id</requestid>
@@ -398,8 +365,6 @@ namespace DataDLL.PortHandle
                         <orderid>订单号</orderid>
                     </requestdata>
                 </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -411,7 +376,7 @@ namespace DataDLL.PortHandle
             // Cancellation sends both orderid and pinkey, the numeric order number. The
             // cancelreason placeholder ends with a space, so a text replace of the placeholder
             // without that space leaves it in the sent value.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                         <request>
                             <invoker>
                                 <requestid>访问者id</requestid>
@@ -424,8 +389,6 @@ namespace DataDLL.PortHandle
                                 <operator>操作人</operator>
                             </requestdata>
                         </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -436,7 +399,7 @@ namespace DataDLL.PortHandle
         {
             // The refund is identified by order ID alone. audopertor carries the reviewing
             // operator.
-            strRet = @"<?xml version='1.0' encoding='utf-8'?>
+            return @"<?xml version='1.0' encoding='utf-8'?>
                         <request>
                             <invoker>
                                 <requestid>访问者id</requestid>
@@ -447,8 +410,6 @@ namespace DataDLL.PortHandle
                                 <audopertor>审核人</audopertor>
                             </requestdata>
                         </request>";
-
-            return strRet;
         }
 
         #region  访问接口 -  Service门诊账单接口
@@ -461,7 +422,7 @@ namespace DataDLL.PortHandle
         {
             // The request data holds filled values rather than placeholder text. cardno is an
             // empty self-closing element, and the patient is identified by patientid.
-            strRet = @"<?xml version='1.0' encoding='UTF-8'?>
+            return @"<?xml version='1.0' encoding='UTF-8'?>
                   <request>
                       <invoker>
                           <requestid>访问者id</requestid>
@@ -477,8 +438,6 @@ namespace DataDLL.PortHandle
                                <mobile>13800000000</mobile>
                            </requestdata>
                        </request>";
-
-            return strRet;
         }
 
         /// <summary>
@@ -490,7 +449,7 @@ namespace DataDLL.PortHandle
             // The template holds exactly two prescriptionrow entries, so a bill with a different
             // number of prescriptions needs rows added or removed. The paytype text lists 1 for
             // WeChat and 2 for Alipay. totalamount is filled by the caller.
-            strRet = @"<?xml version='1.0' encoding='UTF-8'?>
+            return @"<?xml version='1.0' encoding='UTF-8'?>
                   <request>
                       <invoker>
                           <requestid>访问者id</requestid>
@@ -511,8 +470,6 @@ namespace DataDLL.PortHandle
                           <paytype>付款方式1微信2支付宝</paytype>
                       </requestdata>
                   </request>";
-
-            return strRet;
         }
 
 
