@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in database for the hospital's Oracle: starts MariaDB if it is not running (with
 # lower_case_table_names=1, on 127.0.0.1:3306), makes the database and user selfpaying anew, and
-# loads stubs/oracle-functions.sql and then 003_SelfPaying/Database/schema.sql in Oracle mode.
+# loads stubs/oracle-functions.sql and then SelfPaying/Database/schema.sql in Oracle mode.
 # It can run again on a running server; the database comes back empty.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
@@ -19,4 +19,4 @@ CREATE USER IF NOT EXISTS 'selfpaying'@'127.0.0.1' IDENTIFIED BY 'selfpaying';
 GRANT ALL ON selfpaying.* TO 'selfpaying'@'127.0.0.1';
 SQL
 mysql selfpaying < "$here/oracle-functions.sql"
-mysql --init-command="SET sql_mode='ORACLE,EMPTY_STRING_IS_NULL'" selfpaying < "$here/../003_SelfPaying/Database/schema.sql"
+mysql --init-command="SET sql_mode='ORACLE,EMPTY_STRING_IS_NULL'" selfpaying < "$here/../SelfPaying/Database/schema.sql"
