@@ -24,15 +24,15 @@ namespace SelfPaying
                     "方法进入BillAccountMz", "Log");
                 strXML = AESHelper.AesJieMi(strXML, strKey);
                 //再调用账户缴费方法
-                ToXML objJava = new ToXML();
-                objJava.CreatXml(strXML);
+                ToXML request = new ToXML();
+                request.CreatXml(strXML);
                 AddLog.AddTxt(Regex.Replace(strXML.ToString(), "<password>.*?</password>", "<password>******</password>", RegexOptions.Singleline), "参数", "BillAccountMz");
-                string requestId = objJava.GetFirstValue("request/invoker/requestid");                 //Requestid
-                string password = objJava.GetFirstValue("request/invoker/password");                 //password
-                string total = SqlText(objJava.GetFirstValue("request/requestdata/patientid"));   //卡号
-                string visited = objJava.GetFirstValue("request/requestdata/visited");
-                objJava.GetNodes("request/requestdata/prescriptions/prescriptionrow");
-                XmlNodeList list = objJava.objNodes;
+                string requestId = request.GetFirstValue("request/invoker/requestid");                 //Requestid
+                string password = request.GetFirstValue("request/invoker/password");                 //password
+                string patientId = SqlText(request.GetFirstValue("request/requestdata/patientid"));   //卡号
+                string visited = request.GetFirstValue("request/requestdata/visited");
+                request.GetNodes("request/requestdata/prescriptions/prescriptionrow");
+                XmlNodeList list = request.objNodes;
                 string cfh = "";
                 for (int i = 0; i < list.Count; i++)
                 {
@@ -47,8 +47,8 @@ namespace SelfPaying
                     }
                     catch (Exception) { }
                 }
-                string paytotal = objJava.GetFirstValue("request/requestdata/totalamount");                 //费用
-                string paytype = objJava.GetFirstValue("request/requestdata/paytype");
+                string paytotal = request.GetFirstValue("request/requestdata/totalamount");                 //费用
+                string paytype = request.GetFirstValue("request/requestdata/paytype");
 
 
                 if (!requestId.Equals(strID)
@@ -94,19 +94,18 @@ namespace SelfPaying
                 AddLog.AddTxt(cfh.ToString(), "处方号为：", "BillAccountMz");
 
                 //1、查询病人基本信息
-                string BaseSql = "select * from pat_master_index where patient_id='" + total + "'";
+                string BaseSql = "select * from pat_master_index where patient_id='" + patientId + "'";
                 DataTable baseDT = null;
                 baseDT = ToOracle.ExecuteSqlToDT(BaseSql);
 
                 #region 2：查询处方号对应的明细信息
-                string SQLStr = " select  a.dosage||';'||a.dosage_units||';'||a.administration||';'||a.frequency as pj,a.order_no,a.drug_code tc_item_code,a.drug_name tc_item_name,b.class_on_rcpt,a.REPETITION,a.abidance,a.dosage,a.dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,a.drug_code,a.drug_name,a.drug_spec,\r\n                                    a.units units1,a.presc_no as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*,'1' ttt\r\n                                     from outp_presc_t a  left  join outp_orders_costs b\r\n                                    on  (a.visit_no=b.visit_no and \r\n                                    a.serial_no=b.serial_no and \r\n                                    a.visit_date=b.visit_date and \r\n                                    a.drug_code = b.item_code)\r\n                                    where  a.serial_no  in (" + cfh + ")  and (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + total + "')  and a.charge_indicator='0'\r\n      union all\r\n                                     select '' pj,a.item_no order_no,a.item_code tc_item_code,a.item_name tc_item_name,b.class_on_rcpt,0 as REPETITION,0 as abidance,0 as dosage,'' as dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,\r\n                                    b.item_code,\r\n                                    b.item_name,\r\n                                    a.item_spec,\r\n                                    a.units units1,0 as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*,'0' ttt\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date and  a.item_no = b.order_no)\r\n                                    where  a.serial_no  in (" + cfh + ") and   (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + total + "') and a.charge_indicator='0' ";
+                string SQLStr = " select  a.dosage||';'||a.dosage_units||';'||a.administration||';'||a.frequency as pj,a.order_no,a.drug_code tc_item_code,a.drug_name tc_item_name,b.class_on_rcpt,a.REPETITION,a.abidance,a.dosage,a.dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,a.drug_code,a.drug_name,a.drug_spec,\r\n                                    a.units units1,a.presc_no as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*,'1' ttt\r\n                                     from outp_presc_t a  left  join outp_orders_costs b\r\n                                    on  (a.visit_no=b.visit_no and \r\n                                    a.serial_no=b.serial_no and \r\n                                    a.visit_date=b.visit_date and \r\n                                    a.drug_code = b.item_code)\r\n                                    where  a.serial_no  in (" + cfh + ")  and (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + patientId + "')  and a.charge_indicator='0'\r\n      union all\r\n                                     select '' pj,a.item_no order_no,a.item_code tc_item_code,a.item_name tc_item_name,b.class_on_rcpt,0 as REPETITION,0 as abidance,0 as dosage,'' as dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,\r\n                                    b.item_code,\r\n                                    b.item_name,\r\n                                    a.item_spec,\r\n                                    a.units units1,0 as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*,'0' ttt\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date and  a.item_no = b.order_no)\r\n                                    where  a.serial_no  in (" + cfh + ") and   (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + patientId + "') and a.charge_indicator='0' ";
 
-                DataTable djWcfDT = null;
-                djWcfDT = ToOracle.ExecuteSqlToDT(SQLStr);
-                djWcfDT.DefaultView.Sort = "serial_no ASC";
-                djWcfDT = djWcfDT.DefaultView.ToTable();
-                if (djWcfDT == null ||
-                 djWcfDT.Rows.Count <= 0)
+                DataTable unpaidItemsDT = ToOracle.ExecuteSqlToDT(SQLStr);
+                unpaidItemsDT.DefaultView.Sort = "serial_no ASC";
+                unpaidItemsDT = unpaidItemsDT.DefaultView.ToTable();
+                if (unpaidItemsDT == null ||
+                 unpaidItemsDT.Rows.Count <= 0)
                 {
                     ToXML objXML = new ToXML();
                     objXML.CreatXml();
@@ -133,7 +132,7 @@ namespace SelfPaying
                 RamnuDt = ToOracle.ExecuteSqlToDT(RamnuStr);
                 //4、查询maxvisitInfo
                 string maxvisitInfoStr;
-                maxvisitInfoStr = "select * from  clinic_master  where patient_id='" + total + "'　ORDER BY VISIT_DATE DESC ";
+                maxvisitInfoStr = "select * from  clinic_master  where patient_id='" + patientId + "'　ORDER BY VISIT_DATE DESC ";
                 DataTable maxvisitInfoDt = null;
                 maxvisitInfoDt = ToOracle.ExecuteSqlToDT(maxvisitInfoStr);
                 #region 处方费用共计　
@@ -152,7 +151,7 @@ namespace SelfPaying
                 #endregion
                 #region MyRegion 药品明细
                 String YPmxStr = "";
-                YPmxStr = "select  a.dosage||';'||a.dosage_units||';'||a.administration||';'||a.frequency as pj,a.order_no,a.drug_code tc_item_code,a.drug_name tc_item_name,b.class_on_rcpt,a.REPETITION,a.abidance,a.dosage,a.dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,a.drug_code,a.drug_name,a.drug_spec,a.FIRM_ID,\r\n                                    a.units,a.presc_no as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*\r\n                                     from outp_presc_t a  left  join outp_orders_costs b\r\n                                    on  (a.visit_no=b.visit_no and \r\n                                    a.serial_no=b.serial_no and \r\n                                    a.visit_date=b.visit_date and \r\n                                    a.drug_code = b.item_code)\r\n                                    where  a.serial_no  in (" + cfh + ")  and (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + total + "')  and a.charge_indicator='0'";
+                YPmxStr = "select  a.dosage||';'||a.dosage_units||';'||a.administration||';'||a.frequency as pj,a.order_no,a.drug_code tc_item_code,a.drug_name tc_item_name,b.class_on_rcpt,a.REPETITION,a.abidance,a.dosage,a.dosage_units,a.visit_date,a.visit_no,a.serial_no,0,\r\n                                    a.item_no,a.item_class,a.drug_code,a.drug_name,a.drug_spec,a.FIRM_ID,\r\n                                    a.units,a.presc_no as presc_no,'' as ADMINISTRATION,a.FREQUENCY as FREQUENCY,b.*\r\n                                     from outp_presc_t a  left  join outp_orders_costs b\r\n                                    on  (a.visit_no=b.visit_no and \r\n                                    a.serial_no=b.serial_no and \r\n                                    a.visit_date=b.visit_date and \r\n                                    a.drug_code = b.item_code)\r\n                                    where  a.serial_no  in (" + cfh + ")  and (b.visit_date,a.visit_no) in (select visit_date,visit_no from clinic_master where patient_id = '" + patientId + "')  and a.charge_indicator='0'";
 
                 DataTable ypmxDT = null;
                 ypmxDT = ToOracle.ExecuteSqlToDT(YPmxStr);
@@ -169,8 +168,8 @@ namespace SelfPaying
                 tmpsql.SetInsert("IDENTITY", baseDT.Rows[0]["identity"].ToString(), "0");
                 tmpsql.SetInsert("CHARGE_TYPE", baseDT.Rows[0]["charge_type"].ToString(), "0");
                 tmpsql.SetInsert("VISIT_DATE", "to_date('" + maxvisitInfoDt.Rows[0]["REGISTERING_DATE"].ToString() + "','yyyy/mm/dd hh24:mi:ss')", "2");
-                tmpsql.SetInsert("TOTAL_COSTS", GetJSJE(djWcfDT, "COSTS"), "0");
-                tmpsql.SetInsert("TOTAL_CHARGES", GetJSJE(djWcfDT, "CHARGES"), "0");
+                tmpsql.SetInsert("TOTAL_COSTS", GetJSJE(unpaidItemsDT, "COSTS"), "0");
+                tmpsql.SetInsert("TOTAL_CHARGES", GetJSJE(unpaidItemsDT, "CHARGES"), "0");
                 tmpsql.SetInsert("NAME_PHONETIC", Spell.GetSpell(baseDT.Rows[0]["name"].ToString()).ToUpper(), "0");
                 tmpsql.SetInsert("INSUR_FLAG", "0", "0");
                 tmpsql.SetInsert("CHARGE_INDICATOR", "1", "0");
@@ -279,22 +278,22 @@ namespace SelfPaying
                 string visit_noStr = string.Empty;
                 int visitIndicator = 0;
                 #region 门诊医嘱「DRUG_PRESC_DETAIL_TEMP」药品细节表「OUTP_ORDER_DESC
-                for (int i = 0; i < djWcfDT.Rows.Count; i++)
+                for (int i = 0; i < unpaidItemsDT.Rows.Count; i++)
                 {
-                    DataTable ppDt = null;
-                    if (lastSerialNo == djWcfDT.Rows[i]["serial_no"].ToString() && lastSerialNo != string.Empty)
+                    DataTable visitNoDt = null;
+                    if (lastSerialNo == unpaidItemsDT.Rows[i]["serial_no"].ToString() && lastSerialNo != string.Empty)
                     {
                         item_no++;
                     }
                     else
                     {
                         item_no = 1;
-                        lastSerialNo = djWcfDT.Rows[i]["serial_no"].ToString();
+                        lastSerialNo = unpaidItemsDT.Rows[i]["serial_no"].ToString();
                         String isViSql = "SELECT VISIT_NO.NEXTVAL FROM   DUAL";
-                        ppDt = ToOracle.ExecuteSqlToDT(isViSql);
-                        visit_noStr = ppDt.Rows[0]["NEXTVAL"].ToString();
+                        visitNoDt = ToOracle.ExecuteSqlToDT(isViSql);
+                        visit_noStr = visitNoDt.Rows[0]["NEXTVAL"].ToString();
 
-                        if (djWcfDT.Rows[i]["TTT"].ToString() == "1")
+                        if (unpaidItemsDT.Rows[i]["TTT"].ToString() == "1")
                         {
                             visitIndicator = 1;
                         }
@@ -311,14 +310,14 @@ namespace SelfPaying
 
                         dayInsert.SetInsert("PRESC_ATTR", visitIndicator == 1 ? "门诊处方" : "", "0");
 
-                        dayInsert.SetInsert("ORDERED_BY_DEPT", djWcfDT.Rows[i]["ORDERED_BY_DEPT"].ToString(), "0");
-                        dayInsert.SetInsert("ORDERED_BY_DOCTOR", djWcfDT.Rows[i]["ORDERED_BY_DOCTOR"].ToString(), "0");
+                        dayInsert.SetInsert("ORDERED_BY_DEPT", unpaidItemsDT.Rows[i]["ORDERED_BY_DEPT"].ToString(), "0");
+                        dayInsert.SetInsert("ORDERED_BY_DOCTOR", unpaidItemsDT.Rows[i]["ORDERED_BY_DOCTOR"].ToString(), "0");
                         dayInsert.SetInsert("RCPT_NO", RamnuDt.Rows[0]["rmnu"].ToString(), "0");
                         dayInsert.SetInsert("CLINIC_NO", DateTime.Parse(maxvisitInfoDt.Rows[0]["REGISTERING_DATE"].ToString()).ToString("yyyyMMdd") + maxvisitInfoDt.Rows[0]["VISIT_NO"].ToString(), "1");
                         SQLlist.Add(dayInsert.GetInsert());
                     }
 
-                    DataRow mdrow = djWcfDT.Rows[i];
+                    DataRow mdrow = unpaidItemsDT.Rows[i];
                     tmpsql = new ToOraclSql();
                     tmpsql.SetTableName("outp_bill_items");
                     tmpsql.SetInsert("visit_date", "to_date('" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");
@@ -381,9 +380,9 @@ namespace SelfPaying
                 tmpsql.SetInsert("REFUNDED_AMOUNT", "0.00", "1");
                 SQLlist.Add(tmpsql.GetInsert());
                 //修改处方表
-                for (int i = 0; i < djWcfDT.Rows.Count; i++)
+                for (int i = 0; i < unpaidItemsDT.Rows.Count; i++)
                 {
-                    DataRow tmprow = djWcfDT.Rows[i];
+                    DataRow tmprow = unpaidItemsDT.Rows[i];
                     if (tmprow["presc_no"].ToString().Length > 0)
                     {
                         tmpsql = new ToOraclSql();
@@ -397,9 +396,9 @@ namespace SelfPaying
                 }
 
                 //修改非药品已收费
-                for (int i = 0; i < djWcfDT.Rows.Count; i++)
+                for (int i = 0; i < unpaidItemsDT.Rows.Count; i++)
                 {
-                    DataRow tmprow = djWcfDT.Rows[i];
+                    DataRow tmprow = unpaidItemsDT.Rows[i];
                     if (tmprow["ITEM_CLASS"].ToString().Equals("A") || tmprow["ITEM_CLASS"].ToString().Equals("B"))
                     {
 
@@ -416,9 +415,9 @@ namespace SelfPaying
                 }
 
                 //修改项目表已收费
-                for (int i = 0; i < djWcfDT.Rows.Count; i++)
+                for (int i = 0; i < unpaidItemsDT.Rows.Count; i++)
                 {
-                    DataRow tmprow = djWcfDT.Rows[i];
+                    DataRow tmprow = unpaidItemsDT.Rows[i];
                     tmpsql = new ToOraclSql();
                     tmpsql.SetTableName("outp_orders_costs");
                     tmpsql.SetUpdate("charge_indicator", "1", "1");
@@ -431,7 +430,7 @@ namespace SelfPaying
                 }
 
                 //更改检查收费标致位
-                string checkSql = "select a.appoint_no,sum(b.costs) costs,sum(b.charges) charges\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date)\r\n                                    where  b.patient_id = '" + total + "' and a.serial_no in (" + cfh + ") and b.visit_date = (select max(visit_date) from clinic_master where patient_id = '" + total + "')\r\n                        and a.visit_no = (select max(visit_no) from clinic_master where visit_date = (select max(visit_date)\r\n                         from clinic_master where patient_id = '" + total + "')\r\n                        and patient_id = '" + total + "') group by a.appoint_no ";
+                string checkSql = "select a.appoint_no,sum(b.costs) costs,sum(b.charges) charges\r\n                                     from   outp_treat_rec_t a left  join outp_orders_costs b\r\n                                    on(a.visit_no = b.visit_no and\r\n                                    a.serial_no = b.serial_no and\r\n                                    a.visit_date = b.visit_date)\r\n                                    where  b.patient_id = '" + patientId + "' and a.serial_no in (" + cfh + ") and b.visit_date = (select max(visit_date) from clinic_master where patient_id = '" + patientId + "')\r\n                        and a.visit_no = (select max(visit_no) from clinic_master where visit_date = (select max(visit_date)\r\n                         from clinic_master where patient_id = '" + patientId + "')\r\n                        and patient_id = '" + patientId + "') group by a.appoint_no ";
                 DataTable checkDT = null;
                 checkDT = ToOracle.ExecuteSqlToDT(checkSql);
                 //修改检验信息表
@@ -463,25 +462,25 @@ namespace SelfPaying
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_master");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("patient_id", total, "=", "0");
+                tmpsql.SetWhere("patient_id", patientId, "=", "0");
                 tmpsql.SetWhere("test_no", paidAppoints, "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("lab_test_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + total + "' and test_no in " + paidAppoints + ")", "in", "3");
+                tmpsql.SetWhere("test_no", "(select test_no from lab_test_master  WHERE patient_id = '" + patientId + "' and test_no in " + paidAppoints + ")", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //修改检验红条表
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_appoints");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("patient_id", total, "=", "0");
+                tmpsql.SetWhere("patient_id", patientId, "=", "0");
                 tmpsql.SetWhere("exam_no", paidAppoints, "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 tmpsql = new ToOraclSql();
                 tmpsql.SetTableName("exam_items");
                 tmpsql.SetUpdate("billing_indicator", "1", "3");
-                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + total + "' and exam_no in " + paidAppoints + ")", "in", "3");
+                tmpsql.SetWhere("exam_no", "(select  exam_no from  exam_appoints WHERE patient_id = '" + patientId + "' and exam_no in " + paidAppoints + ")", "in", "3");
                 SQLlist.Add(tmpsql.GetUpdate());
                 //执行写入
                 AddLog.AddTxt(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "执行查询并操作", "BillAccountMz");
