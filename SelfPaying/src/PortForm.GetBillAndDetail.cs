@@ -27,7 +27,7 @@ namespace SelfPaying
                
                 tx.CreatXml(strXML);
                 string strRequestID = tx.GetFirstValue("request/invoker/requestid");    // 用户名    
-                string strPassWord = tx.GetFirstValue("request/invoker/password");    // 密码
+                string strRequestPassword = tx.GetFirstValue("request/invoker/password");    // 密码
                 string strCardType = tx.GetFirstValue("request/requestdata/cardtype");    // 患者证件类型 //01=身份证、02=护照、03=军官证,05=驾照，06=学生证 CARD_TYPE_DICT
                 string idcardnoinfo = tx.GetFirstValue("request/requestdata/cardno");    // 患者身份证号
                 string patientid = tx.GetFirstValue("request/requestdata/patientid");  // 诊疗卡号
@@ -37,7 +37,7 @@ namespace SelfPaying
                 string strMobilePhone = tx.GetFirstValue("request/requestdata/mobile");    // 患者手机号
 
 
-                if (!strRequestID.Equals(this.strID) || !strPassWord.Equals(this.strPassWord))
+                if (!strRequestID.Equals(this.strID) || !strRequestPassword.Equals(this.strPassWord))
                 {
                     ToXML tx1 = new ToXML();
                     tx1.CreatXml();
@@ -125,8 +125,7 @@ namespace SelfPaying
                     caoyao_fu 草药付数
                     note 处方备注
                      */
-                    DataTable dataTable2 = null;
-                    dataTable2 = ToOracle.ExecuteSqlToDT(sql2);
+                    DataTable dataTable2 = ToOracle.ExecuteSqlToDT(sql2);
                     AddLog.AddTxt("dataTable2" + sql2.ToString(), "查询sql记录", "GetBillAndDetail");
                     if (dataTable2 != null && dataTable2.Rows.Count > 0)
                     {
@@ -284,8 +283,8 @@ namespace SelfPaying
                                     pres_mc_charge_info_row.AppendChild(charge_price);
                                     XmlElement amounts = tx2.CreateNode("amount", tem_list[i]["amount"].ToString());
                                     pres_mc_charge_info_row.AppendChild(amounts);
-                                    XmlElement continues = tx2.CreateNode("persistDays", tem_list[i]["abidance"].ToString());
-                                    pres_mc_charge_info_row.AppendChild(continues);
+                                    XmlElement persistDays = tx2.CreateNode("persistDays", tem_list[i]["abidance"].ToString());
+                                    pres_mc_charge_info_row.AppendChild(persistDays);
                                     string adminsql = "select * from  ADMINISTRATION_DICT where administration_name='" + tem_list[i]["ADMINISTRATION"].ToString().Replace("'", "''") + "'";
                                     DataTable dataTableAdmin = ToOracle.ExecuteSqlToDT(adminsql);
                                     if (dataTableAdmin != null && dataTableAdmin.Rows.Count > 0)
@@ -327,8 +326,8 @@ namespace SelfPaying
                                     XmlElement note = tx2.CreateNode("note", "");
                                     XmlElement bill_code = tx2.CreateNode("bill_code", tem_list[i]["item_class"].ToString());
                                       pres_mc_charge_info_row.AppendChild(bill_code);
-                                    string pay="           select * from   BILL_ITEM_CLASS_DICT  where CLASS_CODE='"+ tem_list[i]["item_class"].ToString().Replace("'", "''")+"' ";
-                                    DataTable dataTablepay = ToOracle.ExecuteSqlToDT(pay);
+                                    string billClassSql="           select * from   BILL_ITEM_CLASS_DICT  where CLASS_CODE='"+ tem_list[i]["item_class"].ToString().Replace("'", "''")+"' ";
+                                    DataTable dataTablepay = ToOracle.ExecuteSqlToDT(billClassSql);
                                     if (dataTablepay != null && dataTablepay.Rows.Count>0)
                                     {
                                         XmlElement bill_name = tx2.CreateNode("billname", dataTablepay.Rows[0]["class_name"].ToString());
@@ -394,8 +393,7 @@ namespace SelfPaying
                         //收费大类
                         XmlElement sum_list = tx2.CreateNode("paysummarys");
                         string summaryType = "select * from  BILL_ITEM_CLASS_DICT ";
-                        DataTable summaryTypeTB = null;
-                        summaryTypeTB = ToOracle.ExecuteSqlToDT(summaryType);
+                        DataTable summaryTypeTB = ToOracle.ExecuteSqlToDT(summaryType);
                         if (summaryTypeTB != null && summaryTypeTB.Rows.Count > 0)
                         {
                             for (int i = 0; i < summaryTypeTB.Rows.Count; i++)
@@ -451,16 +449,16 @@ namespace SelfPaying
                         XmlElement visit = tx2.CreateNode("visit");
                         XmlElement visitid = tx2.CreateNode("visitid", "");
                         visit.AppendChild(visitid);
-                        XmlElement histype = tx2.CreateNode("visitdeptid", "");
-                        XmlElement visitdate = tx2.CreateNode("visitdeptname", "");
-                        XmlElement visitname = tx2.CreateNode("doctorcode", "");
-                        XmlElement visitauthor = tx2.CreateNode("doctorname", "");
-                        XmlElement visitdeptid = tx2.CreateNode("visitdate", "");
-                        visit.AppendChild(histype);
-                        visit.AppendChild(visitdate);
-                        visit.AppendChild(visitname);
-                        visit.AppendChild(visitauthor);
+                        XmlElement visitdeptid = tx2.CreateNode("visitdeptid", "");
+                        XmlElement visitdeptname = tx2.CreateNode("visitdeptname", "");
+                        XmlElement doctorcode = tx2.CreateNode("doctorcode", "");
+                        XmlElement doctorname = tx2.CreateNode("doctorname", "");
+                        XmlElement visitdate = tx2.CreateNode("visitdate", "");
                         visit.AppendChild(visitdeptid);
+                        visit.AppendChild(visitdeptname);
+                        visit.AppendChild(doctorcode);
+                        visit.AppendChild(doctorname);
+                        visit.AppendChild(visitdate);
                         XmlElement diag_list = tx2.CreateNode("diags");
                         for (int i = 0; i < 1; i++)
                         {
@@ -483,24 +481,24 @@ namespace SelfPaying
                         XmlElement med_record = tx2.CreateNode("medicalrecord");
                         XmlElement recordno = tx2.CreateNode("id", "");
                         med_record.AppendChild(recordno);
-                        XmlElement recordtype = tx2.CreateNode("zs", "");
-                        med_record.AppendChild(recordtype);
-                        XmlElement charge_type = tx2.CreateNode("xbs", "");
-                        med_record.AppendChild(charge_type);
-                        XmlElement bill_id = tx2.CreateNode("mzzd", "");
-                        med_record.AppendChild(bill_id);
-                        XmlElement his_pat_type = tx2.CreateNode("ywgms", "");
-                        med_record.AppendChild(his_pat_type);
-                        XmlElement his_payment_no = tx2.CreateNode("jws", "");
-                        med_record.AppendChild(his_payment_no);
-                        XmlElement his_charge_row_id = tx2.CreateNode("mzyz", "");
-                        med_record.AppendChild(his_charge_row_id);
-                        XmlElement his_charge_id = tx2.CreateNode("mzcl", "");
-                        med_record.AppendChild(his_charge_id);
-                        XmlElement Pat_SelfPayMark = tx2.CreateNode("grs", "");
-                        med_record.AppendChild(Pat_SelfPayMark);
-                        XmlElement self_pay_reason = tx2.CreateNode("blcontent", "");
-                        med_record.AppendChild(self_pay_reason);
+                        XmlElement zs = tx2.CreateNode("zs", "");
+                        med_record.AppendChild(zs);
+                        XmlElement xbs = tx2.CreateNode("xbs", "");
+                        med_record.AppendChild(xbs);
+                        XmlElement mzzd = tx2.CreateNode("mzzd", "");
+                        med_record.AppendChild(mzzd);
+                        XmlElement ywgms = tx2.CreateNode("ywgms", "");
+                        med_record.AppendChild(ywgms);
+                        XmlElement jws = tx2.CreateNode("jws", "");
+                        med_record.AppendChild(jws);
+                        XmlElement mzyz = tx2.CreateNode("mzyz", "");
+                        med_record.AppendChild(mzyz);
+                        XmlElement mzcl = tx2.CreateNode("mzcl", "");
+                        med_record.AppendChild(mzcl);
+                        XmlElement grs = tx2.CreateNode("grs", "");
+                        med_record.AppendChild(grs);
+                        XmlElement blcontent = tx2.CreateNode("blcontent", "");
+                        med_record.AppendChild(blcontent);
 
                         data_info.AppendChild(med_record);
 
@@ -509,10 +507,10 @@ namespace SelfPaying
                             XmlElement pres_row = tx2.CreateNode("prescriptionrow");
                             XmlElement pres_no = tx2.CreateNode("prescriptionid", "");
                             pres_row.AppendChild(pres_no);
-                            XmlElement his_pres_no = tx2.CreateNode("prescriptiontypecode", "");
-                            pres_row.AppendChild(his_pres_no);
-                            XmlElement Pres_CombNo = tx2.CreateNode("prescriptiontypename", "");
-                            pres_row.AppendChild(Pres_CombNo);
+                            XmlElement pres_type_code = tx2.CreateNode("prescriptiontypecode", "");
+                            pres_row.AppendChild(pres_type_code);
+                            XmlElement pres_type_name = tx2.CreateNode("prescriptiontypename", "");
+                            pres_row.AppendChild(pres_type_name);
                             XmlElement Doctor_Code = tx2.CreateNode("doctorcode", "");
                             pres_row.AppendChild(Doctor_Code);
                             XmlElement Doctor_Name = tx2.CreateNode("doctorname", "");
@@ -574,20 +572,20 @@ namespace SelfPaying
                         data_info.AppendChild(pres_list);
                         XmlElement sum_list = tx2.CreateNode("paysummarys");
                         XmlElement sum_row = tx2.CreateNode("summaryrow");
-                        XmlElement his_price_id = tx2.CreateNode("billcode", "");
-                        sum_row.AppendChild(his_price_id);
-                        XmlElement his_price_code = tx2.CreateNode("billname", "");
-                        sum_row.AppendChild(his_price_code);
-                        XmlElement price_his_fee_code = tx2.CreateNode("charge", "");
-                        sum_row.AppendChild(price_his_fee_code);
+                        XmlElement bill_code = tx2.CreateNode("billcode", "");
+                        sum_row.AppendChild(bill_code);
+                        XmlElement bill_name = tx2.CreateNode("billname", "");
+                        sum_row.AppendChild(bill_name);
+                        XmlElement charge = tx2.CreateNode("charge", "");
+                        sum_row.AppendChild(charge);
                         sum_list.AppendChild(sum_row);
                         data_info.AppendChild(sum_list);
-                        XmlElement met = tx2.CreateNode("payinfo");
+                        XmlElement pay_info = tx2.CreateNode("payinfo");
                         XmlElement total_amount = tx2.CreateNode("totalamount", "");
-                        met.AppendChild(total_amount);
+                        pay_info.AppendChild(total_amount);
                         XmlElement Self_Fee_Amount = tx2.CreateNode("amount", "");
-                        met.AppendChild(Self_Fee_Amount);
-                        data_info.AppendChild(met);
+                        pay_info.AppendChild(Self_Fee_Amount);
+                        data_info.AppendChild(pay_info);
 
                         tx2.SetNodeValue("response", data_info);
                         this.strRetXml = tx2.GetXmlString();
