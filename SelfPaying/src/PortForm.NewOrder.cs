@@ -107,24 +107,24 @@ namespace SelfPaying
 
                 if (dataTable != null && dataTable.Rows.Count > 0 && dataTablepat != null && dataTablepat.Rows.Count > 0)
                 {
-                    int x = 0;
-                    int y = 0;
-                    int z = 0;
-                    int s = 0;
-                    int t = 0;
-                    bool zbf = true;
+                    int registrationLimits = 0;
+                    int appointmentLimits = 0;
+                    int registrationNum = 0;
+                    int appointmentNum = 0;
+                    int currentNo = 0;
+                    bool hasLimits = true;
 
                     if (dataTable.Rows[0]["REGISTRATION_LIMITS"].ToString() == "" || dataTable.Rows[0]["APPOINTMENT_LIMITS"].ToString() == "")
                     {
-                        zbf = false;
+                        hasLimits = false;
                     }
-                    int.TryParse(dataTable.Rows[0]["REGISTRATION_LIMITS"].ToString(), out x);
-                    int.TryParse(dataTable.Rows[0]["APPOINTMENT_LIMITS"].ToString(), out y);
-                    int.TryParse(dataTable.Rows[0]["REGISTRATION_NUM"].ToString(), out z);
-                    int.TryParse(dataTable.Rows[0]["APPOINTMENT_NUM"].ToString(), out s);
-                    int.TryParse(dataTable.Rows[0]["CURRENT_NO"].ToString(), out t);
+                    int.TryParse(dataTable.Rows[0]["REGISTRATION_LIMITS"].ToString(), out registrationLimits);
+                    int.TryParse(dataTable.Rows[0]["APPOINTMENT_LIMITS"].ToString(), out appointmentLimits);
+                    int.TryParse(dataTable.Rows[0]["REGISTRATION_NUM"].ToString(), out registrationNum);
+                    int.TryParse(dataTable.Rows[0]["APPOINTMENT_NUM"].ToString(), out appointmentNum);
+                    int.TryParse(dataTable.Rows[0]["CURRENT_NO"].ToString(), out currentNo);
 
-                    if (x + y - t < 0 & zbf)
+                    if (registrationLimits + appointmentLimits - currentNo < 0 & hasLimits)
                     {
                         //判断已经挂号的数量不能超过总限号
                         SystemModel.DisposeModel.AddLog.AddTxt("" + strlop.ToString() + "=!=" + strlop5, "当前该排版已经超出限号", "newOrderAll");
@@ -159,8 +159,8 @@ namespace SelfPaying
                     }
                     else
                     {
-                        bool bb = dataTable.Rows[0]["TIME_DESC"].ToString().Equals("停诊");
-                        if (bb)
+                        bool isStopped = dataTable.Rows[0]["TIME_DESC"].ToString().Equals("停诊");
+                        if (isStopped)
                         {
                             SystemModel.DisposeModel.ToXML toxml = new SystemModel.DisposeModel.ToXML();
                             toxml.CreatXml(); ;
@@ -206,26 +206,26 @@ namespace SelfPaying
                             toOraclSql.SetInsert("name", dataTablepat.Rows[0]["name"].ToString(), "0");
                             toOraclSql.SetInsert("name_phonetic", dataTablepat.Rows[0]["name_phonetic"].ToString(), "0");
                             toOraclSql.SetInsert("sex", dataTablepat.Rows[0]["sex"].ToString(), "0");
-                            int yer = 0;
+                            int age = 0;
                             try
                             {
-                                yer = GetAge(DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString()));
-                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + yer, "入参", "newOrderAll");
+                                age = GetAge(DateTime.Parse(dataTablepat.Rows[0]["date_of_birth"].ToString()));
+                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + age, "入参", "newOrderAll");
 
                             }
                             catch (Exception ex)
                             {
-                                yer = 0;
-                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + yer, "入参" + ex.ToString(), "newOrderAll");
+                                age = 0;
+                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + age, "入参" + ex.ToString(), "newOrderAll");
                             }
-                            if (yer < 1)
+                            if (age < 1)
                             {
                                 SystemModel.IdCard idcard = new SystemModel.IdCard();
                                 SystemModel.IdCard.BirthdayAgeSex bir = idcard.GetBirthdayAgeSex(dataTablepat.Rows[0]["ID_NO"].ToString());
-                                yer = bir.Age;
-                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "实体获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + yer, "入参", "newOrderAll");
+                                age = bir.Age;
+                                SystemModel.DisposeModel.AddLog.AddTxt("" + strlop5 + "实体获取的生日" + dataTablepat.Rows[0]["date_of_birth"].ToString() + age, "入参", "newOrderAll");
                             }
-                            toOraclSql.SetInsert("age", yer.ToString(), "0");
+                            toOraclSql.SetInsert("age", age.ToString(), "0");
                             toOraclSql.SetInsert("identity", "一般人员", "0");
                             toOraclSql.SetInsert("charge_type", dataTablepat.Rows[0]["charge_type"].ToString(), "0");
                             toOraclSql.SetInsert("insurance_no", "", "0");
@@ -303,9 +303,9 @@ namespace SelfPaying
 
                             System.Data.DataTable dataTablevisit1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strlop6);
                             //当前的时间
-                            bool zx = DateTime.Parse(scheduleidarr[0]).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd"));
+                            bool isToday = DateTime.Parse(scheduleidarr[0]).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd"));
 
-                            if (zx)
+                            if (isToday)
                             {
                                 if (dataTablevisit1 != null && dataTablevisit1.Rows.Count > 0)
                                 {
@@ -344,16 +344,16 @@ namespace SelfPaying
                             toOraclSql.SetInsert("VISIT_TEXT", strParttimeid, "1");
                             lis.Add(toOraclSql.GetInsert());
 
-                            int alltreaon = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(lis);
+                            int affectedRows = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(lis);
 
-                            if (alltreaon > 0)
+                            if (affectedRows > 0)
                             {
                                 SystemModel.DisposeModel.ToXML toxml = new SystemModel.DisposeModel.ToXML();
                                 toxml.CreatXml(); ;
                                 System.Xml.XmlElement xmlconnectionNode00 = toxml.CreateNode("returnresult", null);
                                 System.Xml.XmlElement xmlNodediff00 = toxml.CreateNode("returncode", "1");
                                 xmlconnectionNode00.AppendChild(xmlNodediff00);
-                                System.Xml.XmlElement xmlNodediff01 = toxml.CreateNode("errormsg", "成功（影响条数" + alltreaon + lis[0] + lis[1] + lis[2] + strlop6 + "）");
+                                System.Xml.XmlElement xmlNodediff01 = toxml.CreateNode("errormsg", "成功（影响条数" + affectedRows + lis[0] + lis[1] + lis[2] + strlop6 + "）");
                                 xmlconnectionNode00.AppendChild(xmlNodediff01);
                                 toxml.SetNodeValue("response", xmlconnectionNode00);
 
@@ -383,7 +383,7 @@ namespace SelfPaying
                                 System.Xml.XmlElement xmlconnectionNode00 = toxml.CreateNode("returnresult", null);
                                 System.Xml.XmlElement xmlNodediff00 = toxml.CreateNode("returncode", "0");
                                 xmlconnectionNode00.AppendChild(xmlNodediff00);
-                                System.Xml.XmlElement xmlNodediff01 = toxml.CreateNode("errormsg", "失败，插入订单表失败" + alltreaon + lis[0] + lis[1] + strlop6);
+                                System.Xml.XmlElement xmlNodediff01 = toxml.CreateNode("errormsg", "失败，插入订单表失败" + affectedRows + lis[0] + lis[1] + strlop6);
                                 xmlconnectionNode00.AppendChild(xmlNodediff01);
                                 toxml.SetNodeValue("response", xmlconnectionNode00);
 
