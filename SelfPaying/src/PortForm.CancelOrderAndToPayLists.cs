@@ -33,9 +33,9 @@ namespace SelfPaying
                 string stroperator = strObj.GetFirstValue("request/requestdata/operator");
                 if (strrequestid.Equals(strID) && strpassword.Equals(strPassWord))
                 {
-                    string aa = stroderno.Substring(0, 8);
-                    string cc = stroderno.Substring(8, stroderno.Length - 8);
-                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}' and registration_status<>'4'", SqlText(aa), SqlText(cc));
+                    string strVisitDate = stroderno.Substring(0, 8);
+                    string strVisitNo = stroderno.Substring(8, stroderno.Length - 8);
+                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}' and registration_status<>'4'", SqlText(strVisitDate), SqlText(strVisitNo));
                     SystemModel.DisposeModel.AddLog.AddTxt("在退号表中增加一条记录" + sql, "先查询获取数据", "CancelOrder");
                     DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql);
                     if (gdt.Rows.Count > 0)
@@ -55,16 +55,16 @@ namespace SelfPaying
                         Insert.SetInsert("RETURNED_DATE", string.Format(" TO_DATE('{0}', 'yyyy-mm-dd hh24:mi:ss')", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")), "2");//退号日期
                         Insert.SetInsert("RETURNED_OPERATOR", "9328", "0");  //退号操作员
                         Insert.SetInsert("PAY_WAY", "微信", "1");//支付方式
-                        int aije = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(Insert.GetInsert());
-                        SystemModel.DisposeModel.AddLog.AddTxt("在退号表中增加一条记录" + Insert.GetInsert(), "添加退号记录" + aije.ToString(), "CancelOrder");
+                        int insertCount = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(Insert.GetInsert());
+                        SystemModel.DisposeModel.AddLog.AddTxt("在退号表中增加一条记录" + Insert.GetInsert(), "添加退号记录" + insertCount.ToString(), "CancelOrder");
 
                     }
 
-                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + SqlText(aa) + "','yyyy/mm/dd') and visit_no='" + SqlText(cc) + "' and registration_status<>'4' ";
+                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + SqlText(strVisitDate) + "','yyyy/mm/dd') and visit_no='" + SqlText(strVisitNo) + "' and registration_status<>'4' ";
                     SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号", "CancelOrder");
-                    int aa111 = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(sql_1);
-                    SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号" + aa111, "CancelOrder");
-                    if (aa111 > 0)
+                    int updateCount = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(sql_1);
+                    SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号" + updateCount, "CancelOrder");
+                    if (updateCount > 0)
                     {
                         SystemModel.DisposeModel.ToXML xml = new SystemModel.DisposeModel.ToXML();
                         xml.CreatXml();
