@@ -247,24 +247,24 @@ namespace SelfPaying
                             Item.AppendChild(PactCode);
                         }
                         //科室编码
-                        string str = "SELECT * FROM DEPT_DICT WHERE DEPT_CODE='" + SqlText(gdt.Rows[i]["VISIT_DEPT"].ToString()) + "'";
-                        DataTable gdt2 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(str);
-                        XmlElement DepartmentID = strXMLOUt.CreateNode("DepartmentID", gdt2.Rows[0]["DEPT_CODE"].ToString());
+                        string deptSql = "SELECT * FROM DEPT_DICT WHERE DEPT_CODE='" + SqlText(gdt.Rows[i]["VISIT_DEPT"].ToString()) + "'";
+                        DataTable dtDept = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(deptSql);
+                        XmlElement DepartmentID = strXMLOUt.CreateNode("DepartmentID", dtDept.Rows[0]["DEPT_CODE"].ToString());
                         Item.AppendChild(DepartmentID);
 
                         //科室名称
-                        XmlElement DepartmentName = strXMLOUt.CreateNode("DepartmentName", gdt2.Rows[0]["DEPT_NAME"].ToString());
+                        XmlElement DepartmentName = strXMLOUt.CreateNode("DepartmentName", dtDept.Rows[0]["DEPT_NAME"].ToString());
                         Item.AppendChild(DepartmentName);
 
-                        string str1 = "select * from STAFF_DICT where USER_NAME = '" + SqlText(gdt.Rows[i]["DOCTOR"].ToString()) + "' ";
-                        DataTable gdt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(str1);
-                        if (gdt1 != null && gdt1.Rows.Count > 0)
+                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + SqlText(gdt.Rows[i]["DOCTOR"].ToString()) + "' ";
+                        DataTable dtDoctor = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(doctorSql);
+                        if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
                             //医师代码 
-                            XmlElement DoctorID = strXMLOUt.CreateNode("DoctorID", gdt1.Rows[0]["USER_NAME"].ToString());
+                            XmlElement DoctorID = strXMLOUt.CreateNode("DoctorID", dtDoctor.Rows[0]["USER_NAME"].ToString());
                             Item.AppendChild(DoctorID);
                             //医师姓名 
-                            XmlElement DoctorName = strXMLOUt.CreateNode("DoctorName", gdt1.Rows[0]["NAME"].ToString());
+                            XmlElement DoctorName = strXMLOUt.CreateNode("DoctorName", dtDoctor.Rows[0]["NAME"].ToString());
                             Item.AppendChild(DoctorName);
                         }
                         else
@@ -285,7 +285,7 @@ namespace SelfPaying
                         XmlElement SeeTime = strXMLOUt.CreateNode("SeeTime", DateTime.Parse(gdt.Rows[i]["REGISTERING_DATE"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
                         Item.AppendChild(SeeTime);
 
-                        string str12 = @"select sum(round(CHARGES,2)) charges
+                        string chargeSql = @"select sum(round(CHARGES,2)) charges
                                       from (select sum(charges) charges
                                               from clinic_master
                                               left join outp_presc
@@ -303,11 +303,11 @@ namespace SelfPaying
                                              where charge_indicator = 0
                                                and patient_id = '" + SqlText(PatientID) + @"'
                                                and clinic_no = '" + SqlText(gdt.Rows[i]["CLINIC_NO"].ToString()) + @"')";
-                        DataTable gdt3 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(str12);
-                        if (gdt3 != null && gdt3.Rows.Count > 0)
+                        DataTable dtCharges = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(chargeSql);
+                        if (dtCharges != null && dtCharges.Rows.Count > 0)
                         {
                             //费用合计 
-                            XmlElement TotalCost = strXMLOUt.CreateNode("TotalCost", gdt3.Rows[0]["charges"].ToString());
+                            XmlElement TotalCost = strXMLOUt.CreateNode("TotalCost", dtCharges.Rows[0]["charges"].ToString());
                             Item.AppendChild(TotalCost);
                         }
                         else
