@@ -78,16 +78,16 @@ namespace SelfPaying
                 DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 // This query repeats the filters without the rn window. Its row count gives
                 // rowcountall and pagecountall.
-                string mysql2 = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn,job from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
+                string countSql = @"select DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,INPUT_CODE,NAME,TITLE,CREATE_DATE,rn,job from ( select STAFF_DICT.DEPT_CODE,DEPT_NAME,USER_NAME,EMP_NO,STAFF_DICT.INPUT_CODE,NAME,TITLE,CREATE_DATE
 ,rownum rn,job from   STAFF_DICT left join DEPT_DICT
                 on(STAFF_DICT.dept_code=DEPT_DICT.DEPT_CODE)
                    where   job='医生') where job='医生'";
                 if (doctorno != null && !doctorno.Equals(""))
                 {
-                    mysql2 += " and user_name='" + doctorno.Replace("'", "''") + "' ";
+                    countSql += " and user_name='" + doctorno.Replace("'", "''") + "' ";
                 }
-                mysql2 += " order by name";
-                DataTable dt2 = ToOracle.ExecuteSqlToDT(mysql2);
+                countSql += " order by name";
+                DataTable dt2 = ToOracle.ExecuteSqlToDT(countSql);
                 ToXML xmlModel1 = new ToXML();
                 xmlModel1.CreatXml();
 
@@ -175,11 +175,11 @@ namespace SelfPaying
                         // in to_date.
                         string sqlstr1 = @"select   * from V_STAFF_DICT_DR where  clinic_date=to_date('" + DateTime.Now.ToString("yyyy/MM/dd") + "','yyyy/mm/dd') and  doctor='" + dr["user_name"].ToString().Replace("'", "''") + "' ";
 
-                        DataTable dt211 = ToOracle.ExecuteSqlToDT(sqlstr1);
+                        DataTable dtTodaySchedule = ToOracle.ExecuteSqlToDT(sqlstr1);
 
                         // Any matching row for today marks the doctor with scheduleflag 1. No
                         // matching row gives 0.
-                        if (dt211 != null && dt211.Rows.Count > 0)
+                        if (dtTodaySchedule != null && dtTodaySchedule.Rows.Count > 0)
                         {
 
 
