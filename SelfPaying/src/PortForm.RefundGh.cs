@@ -24,7 +24,7 @@ namespace SelfPaying
                 string reqid = toXML.GetFirstValue("request/invoker/requestid");
                 string reqpas = toXML.GetFirstValue("request/invoker/password");
                 string orderid = toXML.GetFirstValue("request/requestdata/orderid");
-                string phoneid = toXML.GetFirstValue("request/requestdata/audopertor");
+                string auditOperator = toXML.GetFirstValue("request/requestdata/audopertor");
                 // Both account and password must match exactly and case-sensitively. If a lookup
                 // yields null, Equals throws and the catch block answers instead.
                 if (!reqid.Equals(strID) || !reqpas.Equals(strPassWord))
@@ -34,10 +34,10 @@ namespace SelfPaying
                     XmlElement returnresult3 = toXML1.CreateNode("returnresult", null);
                     // A returncode of "0" marks both a credential mismatch and a processing
                     // failure. Callers can tell them apart only by errormsg.
-                    XmlElement c3 = toXML1.CreateNode("returncode", "0");
-                    returnresult3.AppendChild(c3);
-                    XmlElement c6 = toXML1.CreateNode("errormsg", "访问用户名和密码不一致！");
-                    returnresult3.AppendChild(c6);
+                    XmlElement returncode = toXML1.CreateNode("returncode", "0");
+                    returnresult3.AppendChild(returncode);
+                    XmlElement errormsg = toXML1.CreateNode("errormsg", "访问用户名和密码不一致！");
+                    returnresult3.AppendChild(errormsg);
                     toXML1.SetNodeValue("response", returnresult3);
                     strRetXml = toXML1.GetXmlString();
                     // Every reply, errors included, is encrypted with strKey, so callers must
@@ -51,10 +51,10 @@ namespace SelfPaying
                     XmlElement returnresult3 = toXML2.CreateNode("returnresult", null);
                     // The success reply carries these literal texts as returncode and errormsg,
                     // whatever orderid or audopertor hold.
-                    XmlElement c3 = toXML2.CreateNode("returncode", "返回代码");
-                    returnresult3.AppendChild(c3);
-                    XmlElement c6 = toXML2.CreateNode("errormsg", "出错信息");
-                    returnresult3.AppendChild(c6);
+                    XmlElement returncode = toXML2.CreateNode("returncode", "返回代码");
+                    returnresult3.AppendChild(returncode);
+                    XmlElement errormsg = toXML2.CreateNode("errormsg", "出错信息");
+                    returnresult3.AppendChild(errormsg);
                     toXML2.SetNodeValue("response", returnresult3);
                     strRetXml = toXML2.GetXmlString();
                     return AESHelper.AesJiaMi(strRetXml, strKey);
@@ -65,10 +65,10 @@ namespace SelfPaying
                 ToXML toXML2 = new ToXML();
                 toXML2.CreatXml();
                 XmlElement returnresult3 = toXML2.CreateNode("returnresult", null);
-                XmlElement c3 = toXML2.CreateNode("returncode", "0");
-                returnresult3.AppendChild(c3);
-                XmlElement c6 = toXML2.CreateNode("errormsg", e.ToString());
-                returnresult3.AppendChild(c6);
+                XmlElement returncode = toXML2.CreateNode("returncode", "0");
+                returnresult3.AppendChild(returncode);
+                XmlElement errormsg = toXML2.CreateNode("errormsg", e.ToString());
+                returnresult3.AppendChild(errormsg);
                 toXML2.SetNodeValue("response", returnresult3);
                 strRetXml = toXML2.GetXmlString();
                 return AESHelper.AesJiaMi(strRetXml, strKey);
