@@ -31,11 +31,11 @@ namespace SelfPaying
                 txmlin.CreatXml(strXML);
 
                 string strAcceptID = txmlin.GetFirstValue("request/invoker/requestid");
-                string strspiKey = txmlin.GetFirstValue("request/invoker/password");
+                string strAcceptPassword = txmlin.GetFirstValue("request/invoker/password");
                 string strDoctNo = txmlin.GetFirstValue("request/requestdata/doctorno");
 
                 //检验访问用户及密钥，如果不相同返回访问错误
-                if (!strAcceptID.Equals(strID) || !strspiKey.Equals(strPassWord))
+                if (!strAcceptID.Equals(strID) || !strAcceptPassword.Equals(strPassWord))
                 {
                     ToXML txml = new ToXML();
                     txml.CreatXml();
@@ -53,12 +53,12 @@ namespace SelfPaying
 
                 DateTime dtNow = System.DateTime.Now;
                 DateTime dtEnd = dtNow.AddDays(14);
-                string strDoctorData = @"select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR) where USER_NAME='" + (strDoctNo ?? "").Replace("'", "''") + @"' 
+                string strDoctorSql = @"select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR) where USER_NAME='" + (strDoctNo ?? "").Replace("'", "''") + @"' 
                     and CLINIC_DATE>=TO_DATE('" + dtNow.ToString("yyyy/MM/dd") + @"','YYYY/MM/DD') and CLINIC_DATE<=TO_DATE('" + dtEnd.ToString("yyyy/MM/dd") + @"','YYYY/MM/DD')
                      order by CLINIC_DATE";
 
 
-                DataTable dt = ToOracle.ExecuteSqlToDT(strDoctorData);
+                DataTable dt = ToOracle.ExecuteSqlToDT(strDoctorSql);
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     ToXML txml = new ToXML();
@@ -207,11 +207,11 @@ namespace SelfPaying
                 txmlin.CreatXml(strXML);
 
                 string strAcceptID = txmlin.GetFirstValue("request/invoker/requestid");
-                string strspiKey = txmlin.GetFirstValue("request/invoker/password");
+                string strAcceptPassword = txmlin.GetFirstValue("request/invoker/password");
                 string scheduleid = txmlin.GetFirstValue("request/requestdata/scheduleid");
 
                 //检验访问用户及密钥，如果不相同返回访问错误
-                if (!strAcceptID.Equals(strID) || !strspiKey.Equals(strPassWord))
+                if (!strAcceptID.Equals(strID) || !strAcceptPassword.Equals(strPassWord))
                 {
                     ToXML txml = new ToXML();
                     txml.CreatXml();
@@ -227,11 +227,11 @@ namespace SelfPaying
                     return SystemModel.DisposeModel.AESHelper.AesJiaMi(strRetXml, strKey);
                 }
 
-                string[] Scheduleid = scheduleid.Split('_');
-                if (Scheduleid.Length < 3) Scheduleid = new string[] { "", "", "" };
+                string[] scheduleParts = scheduleid.Split('_');
+                if (scheduleParts.Length < 3) scheduleParts = new string[] { "", "", "" };
 
                 string strScheduleSql = @"select * from (SELECT V_STAFF_DICT_DR.*,rownum rn FROM V_STAFF_DICT_DR) 
-            where CLINIC_DATE=TO_DATE('" + Scheduleid[0].Replace("'", "''") + "','yyyy-mm-dd hh24:mi:ss') AND TIME_DESC='" + Scheduleid[1].Replace("'", "''") + @"' AND CLINIC_LABEL='" + Scheduleid[2].Replace("'", "''") + "' and TIME_DESC<>'停诊'";
+            where CLINIC_DATE=TO_DATE('" + scheduleParts[0].Replace("'", "''") + "','yyyy-mm-dd hh24:mi:ss') AND TIME_DESC='" + scheduleParts[1].Replace("'", "''") + @"' AND CLINIC_LABEL='" + scheduleParts[2].Replace("'", "''") + "' and TIME_DESC<>'停诊'";
 
 
                 DataTable dt = ToOracle.ExecuteSqlToDT(strScheduleSql);
