@@ -24,14 +24,14 @@ namespace SelfPaying
         /// <returns></returns>
         private string GetJSJE(DataTable dt, string strFlag)
         {
-            decimal f = 0;
+            decimal sum = 0;
             if (dt != null && dt.Rows.Count > 0)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     try
                     {
-                        f = f + decimal.Parse(dt.Rows[i][strFlag].ToString());
+                        sum = sum + decimal.Parse(dt.Rows[i][strFlag].ToString());
                     }
                     catch (Exception)
                     {
@@ -39,7 +39,7 @@ namespace SelfPaying
                     }
                 }
             }
-            return f.ToString();
+            return sum.ToString();
         }
 
         /// <summary>
