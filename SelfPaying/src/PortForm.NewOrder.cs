@@ -237,21 +237,21 @@ namespace SelfPaying
                             toOraclSql.SetInsert("registering_date", "to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");
 
                             DataRow[] dataRow = dataTable2.Select(" charge_item='挂号费' ");
-                            float fol = 0;
+                            float clinicCharge = 0;
                             string strGhFee = "0.00";
-                            string strfol = "0.00";
+                            string strClinicFee = "0.00";
                             if (dataRow != null && dataRow.Length > 0)
                             {
 
                                 toOraclSql.SetInsert("regist_fee", dataRow[0]["price"].ToString(), "0");
                                 try
                                 {
-                                    fol += float.Parse(dataRow[0]["price"].ToString());
+                                    clinicCharge += float.Parse(dataRow[0]["price"].ToString());
                                     strGhFee = dataRow[0]["price"].ToString();
                                 }
                                 catch (Exception)
                                 {
-                                    fol += 0;
+                                    clinicCharge += 0;
                                     strGhFee = "0.00";
                                 }
                             }
@@ -268,13 +268,13 @@ namespace SelfPaying
                                 try
                                 {
 
-                                    fol += float.Parse(dataRow3[0]["price"].ToString());
-                                    strfol = dataRow3[0]["price"].ToString();
+                                    clinicCharge += float.Parse(dataRow3[0]["price"].ToString());
+                                    strClinicFee = dataRow3[0]["price"].ToString();
                                 }
                                 catch (Exception)
                                 {
-                                    fol += 0;
-                                    strfol = "0.00";
+                                    clinicCharge += 0;
+                                    strClinicFee = "0.00";
                                 }
                             }
                             else
@@ -282,7 +282,7 @@ namespace SelfPaying
                                 toOraclSql.SetInsert("clinic_fee", "0.00", "0");
                             }
                             toOraclSql.SetInsert("other_fee", "0.00", "0");
-                            toOraclSql.SetInsert("clinic_charge", fol.ToString(), "0");
+                            toOraclSql.SetInsert("clinic_charge", clinicCharge.ToString(), "0");
                             toOraclSql.SetInsert("CLINIC_NO", DateTime.Parse(scheduleidarr[0]).ToString("yyyyMMdd") + dataTablevisit.Rows[0]["visit_no1"].ToString().PadLeft(4, '0'), "0");//这个是自编设定的挂号序列号
                             toOraclSql.SetInsert("operator", "9328", "0");
                             toOraclSql.SetInsert("mode_code", "Y", "0");
@@ -362,7 +362,7 @@ namespace SelfPaying
                                 xmlconnectionNode01.AppendChild(xmlNodediff10);
                                 System.Xml.XmlElement xmlNodediff11 = toxml.CreateNode("reservefee", "0.00");//诊金
                                 xmlconnectionNode01.AppendChild(xmlNodediff11);
-                                System.Xml.XmlElement xmlNodediff12 = toxml.CreateNode("clinicfee", strfol);//诊察费
+                                System.Xml.XmlElement xmlNodediff12 = toxml.CreateNode("clinicfee", strClinicFee);//诊察费
                                 xmlconnectionNode01.AppendChild(xmlNodediff12);
                                 System.Xml.XmlElement xmlNodediff13 = toxml.CreateNode("registrationfee", strGhFee);//挂号费
                                 xmlconnectionNode01.AppendChild(xmlNodediff13);
