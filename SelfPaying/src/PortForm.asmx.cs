@@ -168,15 +168,15 @@ namespace SelfPaying
                         if (isNum)
                         {
                             string jzDateStr = DateTime.Parse(sOldHisRegisterCode.Split('_')[0].ToString() + " 00:00:01").ToString("yyyy/MM/dd");
-                            string timeDesc = sOldHisRegisterCode.Split('_')[1].ToString();
-                            string deptName = sOldHisRegisterCode.Split('_')[2].ToString();
+                            string cancelClinicLabel = sOldHisRegisterCode.Split('_')[1].ToString();
+                            string cancelTimeDesc = sOldHisRegisterCode.Split('_')[2].ToString();
                             string returnstr = "";
 
                             string sqlCount = @"select *
                                   from clinic_for_regist
                                  where clinic_date = to_date('" + jzDateStr + @"', 'yyyy/mm/dd')
-                                   and clinic_label = '" + EscapeSqlText(timeDesc) + @"'
-                                   and time_desc = '" + EscapeSqlText(deptName) + @"'";
+                                   and clinic_label = '" + EscapeSqlText(cancelClinicLabel) + @"'
+                                   and time_desc = '" + EscapeSqlText(cancelTimeDesc) + @"'";
                             DataTable dt_count = null;
                             dt_count = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount);
                             if (dt_count != null && dt_count.Rows.Count > 0)
@@ -231,8 +231,8 @@ namespace SelfPaying
                             SystemModel.DisposeModel.ToOracleObj obj = new SystemModel.DisposeModel.ToOracleObj();
                             obj.InitDB(); int resultInsert = obj.ExecuteSqlIn(listSql);
                             obj.CloseDB();
-                            bool max = (resultInsert > 0);
-                            if (max)
+                            bool succeeded = (resultInsert > 0);
+                            if (succeeded)
                             {
                                 System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                                 state.SetAttribute("success", "true");
@@ -409,9 +409,9 @@ namespace SelfPaying
                         List<string> listSql = new List<string>();
                         SystemModel.DisposeModel.ToOraclSql oraclSQL = new SystemModel.DisposeModel.ToOraclSql();
                         oraclSQL = new SystemModel.DisposeModel.ToOraclSql();
-                        string ordernum = "Z" + dtTemp.Rows[0]["ORDERNUM"].ToString();
+                        string newPatientId = "Z" + dtTemp.Rows[0]["ORDERNUM"].ToString();
                         oraclSQL.SetTableName("pat_master_index");
-                        oraclSQL.SetInsert("patient_id", ordernum, "0");
+                        oraclSQL.SetInsert("patient_id", newPatientId, "0");
                         oraclSQL.SetInsert("name", username, "0");
                         oraclSQL.SetInsert("next_of_kin_phone", phons, "0");
                         oraclSQL.SetInsert("sex", sex, "0");
@@ -428,7 +428,7 @@ namespace SelfPaying
 
                         if (result >= 0)
                         {
-                            webPatid = ordernum;
+                            webPatid = newPatientId;
                         }
                         else
                         {
@@ -484,11 +484,11 @@ namespace SelfPaying
 
                     string jzDate = DateTime.Parse(sOldHisRegisterCode.Split('_')[0].ToString() + " 00:00:01").ToString("yyyy/MM/dd");
 
-                    string timeDesc1 = sOldHisRegisterCode.Split('_')[1].ToString();
-                    string deptName1 = sOldHisRegisterCode.Split('_')[2].ToString();
+                    string clinicLabel = sOldHisRegisterCode.Split('_')[1].ToString();
+                    string timeDesc = sOldHisRegisterCode.Split('_')[2].ToString();
                     //读取挂号限号情况
                     string returnVisitNo = "";
-                    string sqlCount1 = "select * from clinic_for_regist  where clinic_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(timeDesc1) + "' and time_desc='" + EscapeSqlText(deptName1) + "'";
+                    string sqlCount1 = "select * from clinic_for_regist  where clinic_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(clinicLabel) + "' and time_desc='" + EscapeSqlText(timeDesc) + "'";
                     DataTable dt_count1 = null;
                     dt_count1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount1);
                     string sqlDType = @"  select * from  CLINIC_INDEX a left join DEPT_DICT b               
@@ -537,10 +537,10 @@ namespace SelfPaying
                         SystemModel.DisposeModel.AddLog.AddTxt("接口名称：Register出参：" + xmlF.GetXmlString(), "接口出入参", "register");
                         return xmlF.GetXmlString();
                     }
-                    string sqlCount_names = @"SELECT  B.PRICE,A.CHARGE_ITEM,A.CLINIC_TYPE FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
+                    string sqlFee = @"SELECT  B.PRICE,A.CHARGE_ITEM,A.CLINIC_TYPE FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
                         ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlText(dt_DType.Rows[0]["CLINIC_TYPE"].ToString()) + "' and stop_date is null";
-                    DataTable dt_counts = null;
-                    dt_counts = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount_names);
+                    DataTable dt_fee = null;
+                    dt_fee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlFee);
                     if (dt_count1 != null && dt_count1.Rows.Count > 0)
                     {
                         //限号
@@ -597,8 +597,8 @@ namespace SelfPaying
                             SystemModel.DisposeModel.AddLog.AddTxt("接口名称：Register出参：" + xmlF.GetXmlString(), "接口出入参", "register");
                             return returnstr;
                         }
-                        bool isCheck = dt_count1.Rows[0]["TIME_DESC"].ToString().Equals("停诊");
-                        if (isCheck)
+                        bool isStopped = dt_count1.Rows[0]["TIME_DESC"].ToString().Equals("停诊");
+                        if (isStopped)
                         {
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                             state.SetAttribute("success", "false");
@@ -745,9 +745,9 @@ namespace SelfPaying
                         returnVisitNo = dt_visit_no.Rows[0]["visit_no1"].ToString();
 
                         oraclSQL1.SetInsert("visit_no", returnVisitNo, "2");
-                        oraclSQL1.SetInsert("clinic_label", timeDesc1, "0");
+                        oraclSQL1.SetInsert("clinic_label", clinicLabel, "0");
 
-                        oraclSQL1.SetInsert("visit_time_desc", deptName1, "0");
+                        oraclSQL1.SetInsert("visit_time_desc", timeDesc, "0");
 
                         oraclSQL1.SetInsert("serial_no", dt_count1.Rows[0]["current_no"].ToString(), "0");
                         oraclSQL1.SetInsert("patient_id", webPatid, "0");
@@ -755,16 +755,16 @@ namespace SelfPaying
                         oraclSQL1.SetInsert("name_phonetic", "", "0");
                         oraclSQL1.SetInsert("sex", dt1.Rows[0]["sex"].ToString(), "0");
 
-                        int performancexingming = 0;
+                        int age = 0;
                         try
                         {
-                            performancexingming = GetAge(DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString()));
+                            age = GetAge(DateTime.Parse(dt1.Rows[0]["date_of_birth"].ToString()));
                         }
                         catch (Exception)
                         {
-                            performancexingming = 0;
+                            age = 0;
                         }
-                        oraclSQL1.SetInsert("age", performancexingming.ToString(), "0");
+                        oraclSQL1.SetInsert("age", age.ToString(), "0");
                         oraclSQL1.SetInsert("identity", "一般人员", "0");
 
                         oraclSQL1.SetInsert("charge_type", dt1.Rows[0]["charge_type"].ToString(), "0");
@@ -775,7 +775,7 @@ namespace SelfPaying
                         oraclSQL1.SetInsert("doctor", dt_DType.Rows[0]["doctor"].ToString(), "0");
                         oraclSQL1.SetInsert("registering_date", "to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");
 
-                        DataRow[] dRow = dt_counts.Select(" charge_item='挂号费' ");
+                        DataRow[] dRow = dt_fee.Select(" charge_item='挂号费' ");
                         decimal dfee = 0, fee = 0;
                         if ((dRow != null) && (dRow.Length > 0))
                         {
@@ -796,7 +796,7 @@ namespace SelfPaying
                         {
                             oraclSQL1.SetInsert("regist_fee", "0.00", "0");
                         }
-                        DataRow[] dRow1 = dt_counts.Select(" charge_item='诊疗费' ");
+                        DataRow[] dRow1 = dt_fee.Select(" charge_item='诊疗费' ");
                         if ((dRow1 != null) && (dRow1.Length > 0))
                         {
                             oraclSQL1.SetInsert("clinic_fee", dRow1[0]["price"].ToString(), "0");
@@ -822,9 +822,9 @@ namespace SelfPaying
 
                         oraclSQL1.SetInsert("clinic_charge", fee.ToString(), "0");
 
-                        string he = DateTime.Parse(jzDate).ToString("yyyyMMdd") + dt_visit_no.Rows[0]["visit_no1"].ToString().PadLeft(4, '0');
+                        string clinicNo = DateTime.Parse(jzDate).ToString("yyyyMMdd") + dt_visit_no.Rows[0]["visit_no1"].ToString().PadLeft(4, '0');
 
-                        oraclSQL1.SetInsert("CLINIC_NO", he, "0");
+                        oraclSQL1.SetInsert("CLINIC_NO", clinicNo, "0");
                         oraclSQL1.SetInsert("operator", cName_Id, "0");
                         oraclSQL1.SetInsert("mode_code", "y", "0");
                         oraclSQL1.SetInsert("card_no", "", "0");
@@ -842,17 +842,17 @@ namespace SelfPaying
                         oraclSQL1.SetInsert("self_fee", "0.00", "0");
                         oraclSQL1.SetInsert("insur_flag", "0", "0");
                         string sql_orderyyNum = @"select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + jzDate + @"','yyyy/mm/dd')
-                    and clinic_label = '" + EscapeSqlText(timeDesc1) + "' and visit_time_desc = '" + EscapeSqlText(deptName1) + "'";
+                    and clinic_label = '" + EscapeSqlText(clinicLabel) + "' and visit_time_desc = '" + EscapeSqlText(timeDesc) + "'";
 
                         DataTable dt_orderyyNum = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql_orderyyNum);
                         bool isToday = (DateTime.Parse(jzDate).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd")));
                         if (isToday)
                         {
-                            bool max = (dt_orderyyNum != null && dt_orderyyNum.Rows.Count > 0);
-                            if (max)
+                            bool hasMaxSerial = (dt_orderyyNum != null && dt_orderyyNum.Rows.Count > 0);
+                            if (hasMaxSerial)
                             {
-                                bool nCount = dt_orderyyNum.Rows[0]["aa"].ToString().Equals("");
-                                if (nCount)
+                                bool isFirst = dt_orderyyNum.Rows[0]["aa"].ToString().Equals("");
+                                if (isFirst)
                                 {
                                     oraclSQL1.SetInsert("serial_no_actual", "1", "1");
                                 }
@@ -880,8 +880,8 @@ namespace SelfPaying
                         string sqlCount2 = @"select *
                                   from clinic_for_regist
                                  where clinic_date = to_date('" + jzDate + @"', 'yyyy/mm/dd')
-                                   and clinic_label = '" + EscapeSqlText(timeDesc1) + @"'
-                                   and time_desc = '" + EscapeSqlText(deptName1) + @"'";
+                                   and clinic_label = '" + EscapeSqlText(clinicLabel) + @"'
+                                   and time_desc = '" + EscapeSqlText(timeDesc) + @"'";
                         DataTable dt_count2 = null;
                         dt_count2 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount2);
                         if (dt_count2 != null && dt_count2.Rows.Count > 0)
@@ -921,7 +921,7 @@ namespace SelfPaying
                             {
                                 listSql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=APPOINTMENT_NUM+1,CURRENT_NO=CURRENT_NO+1
                                             where  clinic_date = to_date('" + jzDate + @"', 'YYYY-MM-DD')
-                                                   AND CLINIC_LABEL = '" + EscapeSqlText(timeDesc1) + @"' AND TIME_DESC = '" + EscapeSqlText(deptName1) + @"'");
+                                                   AND CLINIC_LABEL = '" + EscapeSqlText(clinicLabel) + @"' AND TIME_DESC = '" + EscapeSqlText(timeDesc) + @"'");
                             }
                             else
                             {
@@ -1013,7 +1013,7 @@ namespace SelfPaying
                         SystemModel.DisposeModel.ToOraclSql oraclSQL_ClinicReg = new SystemModel.DisposeModel.ToOraclSql();
                         oraclSQL_ClinicReg.SetTableName("TB_RegistrationResolve");
                         oraclSQL_ClinicReg.SetInsert("VISIT_DATE", "to_date('" + jzDate + "','YYYY/MM/DD')", "2");
-                        switch (deptName1)
+                        switch (timeDesc)
                         {
                             case "":
                             case "空":
@@ -1042,10 +1042,10 @@ namespace SelfPaying
                         obj.InitDB();
                         int resultInsert = obj.ExecuteSqlIn(listSql);
                         obj.CloseDB();
-                        bool max1 = (resultInsert >= 0);
-                        if (max1)
+                        bool succeeded = (resultInsert >= 0);
+                        if (succeeded)
                         {
-                            string sqlCount_names1 = "select  * from  clinic_master  where patient_id='" + EscapeSqlText(webPatid) + "' and visit_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(timeDesc1) + "' and visit_time_desc='" + EscapeSqlText(deptName1) + "'  and visit_no='" + EscapeSqlText(returnVisitNo) + "'";
+                            string sqlCount_names1 = "select  * from  clinic_master  where patient_id='" + EscapeSqlText(webPatid) + "' and visit_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(clinicLabel) + "' and visit_time_desc='" + EscapeSqlText(timeDesc) + "'  and visit_no='" + EscapeSqlText(returnVisitNo) + "'";
                             DataTable dtName1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount_names1);
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                             state.SetAttribute("success", "true");
