@@ -100,18 +100,18 @@ namespace SelfPaying
                 //获取明细项目
                 foreach (XmlNode node1 in txml.objNodes)//foreach遍历节点
                 {
-                    foreach (XmlNode xn2 in node1.ChildNodes[0].ChildNodes)//节点准备
+                    foreach (XmlNode fieldNode in node1.ChildNodes[0].ChildNodes)//节点准备
                     {
-                        string Ex2Name2 = xn2.Name;//获得Ex2的节点
-                        switch (Ex2Name2)
+                        string fieldName = fieldNode.Name;//获得Ex2的节点
+                        switch (fieldName)
                         {
                             case ("Amount"):
-                                fy += decimal.Parse(xn2.InnerXml.ToString());
+                                fy += decimal.Parse(fieldNode.InnerXml.ToString());
                                 break;
                             case ("PayTypeID"):
 
-                                PayTypeID1 = xn2.InnerXml.ToString();
-                                switch (xn2.InnerXml.ToString())
+                                PayTypeID1 = fieldNode.InnerXml.ToString();
+                                switch (fieldNode.InnerXml.ToString())
                                 {
                                     case "0"://0 –现金
                                         paytype = "自现金";
@@ -394,15 +394,15 @@ namespace SelfPaying
                     ToOraclSql1.SetTableName("clinic_master");
                     ToOraclSql1.SetInsert("visit_date", "to_date('" + sqlRegDate + "','YYYY/MM/DD')", "2");//挂号日期*
                     //获得診號
-                    string sql13 = @"select outpadm.visit_no.nextval  visit_no1 from dual";
-                    DataTable dt13 = null;
+                    string sqlVisitNo = @"select outpadm.visit_no.nextval  visit_no1 from dual";
+                    DataTable dtVisitNo = null;
                     for (int i = 0; i < 100; i++)
                     {
-                        dt13 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql13);
-                        string sql22 = " select  * from  clinic_master  where  visit_date=to_date('" + sqlRegDate + "','YYYY/MM/DD') and visit_no='" + dt13.Rows[0]["visit_no1"].ToString() + "'";
+                        dtVisitNo = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlVisitNo);
+                        string sql22 = " select  * from  clinic_master  where  visit_date=to_date('" + sqlRegDate + "','YYYY/MM/DD') and visit_no='" + dtVisitNo.Rows[0]["visit_no1"].ToString() + "'";
                         DataTable dt14 = null;
                         dt14 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql22);
-                        string sql23 = @"  select   * from   outp_counsel_patient_source where  visit_date=to_date('" + sqlRegDate + "','YYYY/MM/DD') and visit_no='" + dt13.Rows[0]["visit_no1"].ToString() + @"'";
+                        string sql23 = @"  select   * from   outp_counsel_patient_source where  visit_date=to_date('" + sqlRegDate + "','YYYY/MM/DD') and visit_no='" + dtVisitNo.Rows[0]["visit_no1"].ToString() + @"'";
                         DataTable dt24 = null;
                         dt24 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql23);
                         if ((dt14 != null && dt14.Rows.Count > 0) || (dt24 != null && dt24.Rows.Count > 0))
@@ -414,7 +414,7 @@ namespace SelfPaying
                             i = 100;
                         }
                     }
-                    regflow = dt13.Rows[0]["visit_no1"].ToString();
+                    regflow = dtVisitNo.Rows[0]["visit_no1"].ToString();
                     ToOraclSql1.SetInsert("visit_no", regflow, "2");//就诊号*
                     ToOraclSql1.SetInsert("clinic_label", regTypeID, "0");//号类
                     if (PayTypeID1.Equals("2"))
@@ -446,19 +446,19 @@ namespace SelfPaying
                     ToOraclSql1.SetInsert("visit_dept", DeptInfo.Rows[0]["clinic_dept"].ToString(), "0");//就诊科室*
                     ToOraclSql1.SetInsert("doctor", DeptInfo.Rows[0]["doctor"].ToString(), "0");//医生*
                     ToOraclSql1.SetInsert("registering_date", "to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");//操作日期
-                    DataRow[] dr11 = FeeInfo.Select(" charge_item='挂号费' ");
-                    float discount = 0;
+                    DataRow[] drRegFee = FeeInfo.Select(" charge_item='挂号费' ");
+                    float clinicCharge = 0;
                     string zhenliao = "0.00";
-                    if (dr11 != null && dr11.Length > 0)
+                    if (drRegFee != null && drRegFee.Length > 0)
                     {
-                        ToOraclSql1.SetInsert("regist_fee", dr11[0]["price"].ToString(), "0");//挂号费*
+                        ToOraclSql1.SetInsert("regist_fee", drRegFee[0]["price"].ToString(), "0");//挂号费*
                         try
                         {
-                            discount += float.Parse(dr11[0]["price"].ToString());
+                            clinicCharge += float.Parse(drRegFee[0]["price"].ToString());
                         }
                         catch (Exception e)
                         {
-                            discount += 0;
+                            clinicCharge += 0;
                         }
                     }
                     else
@@ -466,18 +466,18 @@ namespace SelfPaying
                         ToOraclSql1.SetInsert("regist_fee", "0.00", "0");//挂号费*
                     }
 
-                    DataRow[] dr12 = FeeInfo.Select(" charge_item='诊疗费' ");
-                    if (dr12 != null && dr12.Length > 0)
+                    DataRow[] drClinicFee = FeeInfo.Select(" charge_item='诊疗费' ");
+                    if (drClinicFee != null && drClinicFee.Length > 0)
                     {
-                        ToOraclSql1.SetInsert("clinic_fee", dr12[0]["price"].ToString(), "0");//诊疗费*
+                        ToOraclSql1.SetInsert("clinic_fee", drClinicFee[0]["price"].ToString(), "0");//诊疗费*
                         try
                         {
-                            discount += float.Parse(dr12[0]["price"].ToString());
-                            zhenliao = dr12[0]["price"].ToString();
+                            clinicCharge += float.Parse(drClinicFee[0]["price"].ToString());
+                            zhenliao = drClinicFee[0]["price"].ToString();
                         }
                         catch (Exception e)
                         {
-                            discount += 0;
+                            clinicCharge += 0;
                             zhenliao = "0.00";
                         }
                     }
@@ -573,12 +573,12 @@ namespace SelfPaying
                     #region 验证预交宝余额
                     string strSql = "";
                     List<string> lstSql = new List<string>();
-                    if (fy >= decimal.Parse(discount.ToString()))
+                    if (fy >= decimal.Parse(clinicCharge.ToString()))
                     {
                         ToOraclSql1.SetInsert("registration_status", "1", "0");//挂号状态*
                         ToOraclSql1.SetInsert("other_fee", "0.00", "0");//其他费用*
-                        ToOraclSql1.SetInsert("clinic_charge", discount.ToString(), "0");//应缴金额==卡内余额
-                        decimal xiaofei = decimal.Parse(discount.ToString());
+                        ToOraclSql1.SetInsert("clinic_charge", clinicCharge.ToString(), "0");//应缴金额==卡内余额
+                        decimal xiaofei = decimal.Parse(clinicCharge.ToString());
                         //扣除预交金
                         strSql = @" select  * from  prepayment_rcpt   where patient_id='" + sqlPatientID + "' and card_no='" + sqlCardNO + "'  and  amount>0 and used_flag='0' and   visit_id='0' order by  transact_date";
                         DataTable dt2 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strSql);
@@ -623,7 +623,7 @@ namespace SelfPaying
                             ToOraclSqlYJB.SetTableName("prepayment_rcpt");
                             ToOraclSqlYJB.SetInsert("PATIENT_ID", patientid, "0");
                             ToOraclSqlYJB.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(IDinfo.Rows[0]["rmnu"].ToString(), 6), "0");
-                            ToOraclSqlYJB.SetInsert("AMOUNT", "-" + discount.ToString(), "0");
+                            ToOraclSqlYJB.SetInsert("AMOUNT", "-" + clinicCharge.ToString(), "0");
                             ToOraclSqlYJB.SetInsert("TRANSACT_TYPE", "结算", "0");
                             ToOraclSqlYJB.SetInsert("PAY_WAY", paytype, "0");
                             ToOraclSqlYJB.SetInsert("TRANSACT_DATE", "SYSDATE", "2");
@@ -677,8 +677,8 @@ namespace SelfPaying
 
 
                     #region 挂号信息处理
-                    string SEE_NO_dispname = System.DateTime.Parse(regDate).ToString("yyyyMMdd") + dt13.Rows[0]["visit_no1"].ToString().PadLeft(4, '0');
-                    ToOraclSql1.SetInsert("CLINIC_NO", SEE_NO_dispname, "0");
+                    string clinicNo = System.DateTime.Parse(regDate).ToString("yyyyMMdd") + dtVisitNo.Rows[0]["visit_no1"].ToString().PadLeft(4, '0');
+                    ToOraclSql1.SetInsert("CLINIC_NO", clinicNo, "0");
                     ToOraclSql1.SetInsert("operator", userid, "0");
                     ToOraclSql1.SetInsert("mode_code", "Z", "0");
                     ToOraclSql1.SetInsert("card_name", "", "0");
@@ -753,19 +753,19 @@ namespace SelfPaying
                             ToOraclSql1.SetInsert("VISIT_TEXT", "0:00-0:00", "0");
                             break;
                     }
-                    ToOraclSql1.SetInsert("VISIT_NO", dt13.Rows[0]["visit_no1"].ToString(), "1");
+                    ToOraclSql1.SetInsert("VISIT_NO", dtVisitNo.Rows[0]["visit_no1"].ToString(), "1");
                     lstSql.Add(ToOraclSql1.GetInsert());
                     #endregion
                     ToOracleObj ToOracleObj1 = new ToOracleObj();
                     ToOracleObj1.InitDB();
-                    int iiii = ToOracleObj1.ExecuteSqlIn(lstSql);
+                    int rowsAffected = ToOracleObj1.ExecuteSqlIn(lstSql);
                     foreach (string reSql in lstSql)
                     {
                         AddLog.AddTxt("接口名称：DoReg挂号拼接：" + reSql, "语句记录", "挂号");
                     }
 
                     ToOracleObj1.CloseDB();
-                    if (iiii > 0)
+                    if (rowsAffected > 0)
                     {
                         #region 输出挂号结果
                         string strRegInfo = "select  * from  clinic_master  where patient_id='" + sqlPatientID + "' and visit_date=to_date('" + sqlRegDate + "','yyyy-mm-dd') and clinic_label='" + sqlRegTypeID + "' and visit_time_desc='" + sqlRegDesc + @"'  and visit_no='" + regflow + @"'";
@@ -808,13 +808,13 @@ namespace SelfPaying
                             XmlElement DepartmentAddress = newTXML.CreateNode("DepartmentAddress", "");
                             newTXML.SetNodeValue("response", DepartmentAddress);//科室地址
                         }
-                        string clinicsql222 = "select * from STAFF_DICT where USER_NAME = '" + dtCode.Rows[0]["DOCTOR"].ToString() + "' and dept_code = '" + dtCode.Rows[0]["VISIT_DEPT"].ToString() + "'";
-                        DataTable GetNurse22 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(clinicsql222);
-                        if (GetNurse22 != null && GetNurse22.Rows.Count > 0)
+                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + dtCode.Rows[0]["DOCTOR"].ToString() + "' and dept_code = '" + dtCode.Rows[0]["VISIT_DEPT"].ToString() + "'";
+                        DataTable dtDoctor = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(doctorSql);
+                        if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
-                            XmlElement DoctorID = newTXML.CreateNode("DoctorID", GetNurse22.Rows[0]["input_code"].ToString());
+                            XmlElement DoctorID = newTXML.CreateNode("DoctorID", dtDoctor.Rows[0]["input_code"].ToString());
                             newTXML.SetNodeValue("response", DoctorID);//医师编号
-                            XmlElement DoctorName = newTXML.CreateNode("DoctorName", GetNurse22.Rows[0]["NAME"].ToString());
+                            XmlElement DoctorName = newTXML.CreateNode("DoctorName", dtDoctor.Rows[0]["NAME"].ToString());
                             newTXML.SetNodeValue("response", DoctorName);//医师姓名
                         }
                         else
