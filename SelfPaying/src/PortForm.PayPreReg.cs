@@ -39,15 +39,15 @@ namespace SelfPaying
                 string password = objXMLIN.GetFirstValue("Request/Password");//就诊卡密码	否(16)	
                 string regFlow = objXMLIN.GetFirstValue("Request/RegFlow");//预约流水号	是(30)	
                 string doctorID = objXMLIN.GetFirstValue("Request/DoctorID");//预约医生ID	是(20)	
-                string menzhencode = objXMLIN.GetFirstValue("Request/UserID");//自助取号机编号	是(36)	自助取号机ID
+                string userID = objXMLIN.GetFirstValue("Request/UserID");//自助取号机编号	是(36)	自助取号机ID
                 //医保
                 string sipatientinfo = objXMLIN.GetFirstValue("Request/SITransInfo/SIPatientInfo");
                 string siinputinfo = objXMLIN.GetFirstValue("Request/SITransInfo/SIInputInfo");
                 string sioutput = objXMLIN.GetFirstValue("Request/SITransInfo/SIOutput");
                 //3.	验证该预约流水号在表clinic_master，是否存在（字段：CLINIC_NO  ）
-                string temp = "select * from clinic_master  WHERE CLINIC_NO='" + (regFlow ?? "").Replace("'", "''") + "' and registration_status<>1 ";
+                string regSql = "select * from clinic_master  WHERE CLINIC_NO='" + (regFlow ?? "").Replace("'", "''") + "' and registration_status<>1 ";
                 DataTable dt = null;
-                dt = ToOracle.ExecuteSqlToDT(temp);
+                dt = ToOracle.ExecuteSqlToDT(regSql);
                 objXMLIN.GetNodes("Request/List/Item");
                 string amount = "0";
                 string payway = "自微信";
@@ -243,7 +243,7 @@ namespace SelfPaying
                     #endregion
                     //先支付预交金
                     decimal amountPay = decimal.Parse(amount);//写入支付金额
-                    decimal amountsu = amountPay;
+                    decimal amountLeft = amountPay;
                     string sqlpre = " select  * from  prepayment_rcpt   where patient_id='" + (patientID ?? "").Replace("'", "''") + "' and card_no='" + (cardnno ?? "").Replace("'", "''") + "'  and  amount>0 and used_flag='0' and   visit_id='0' order by  transact_date";
                     DataTable dtpre = ToOracle.ExecuteSqlToDT(sqlpre);
                     for (int i = 0; i < dtpre.Rows.Count && paytypeid.Equals("2"); i++)
@@ -251,20 +251,20 @@ namespace SelfPaying
                         DataRow dtr = dtpre.Rows[i];
                         string temp2 = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
                         DataTable dt2 = ToOracle.ExecuteSqlToDT(temp2);
-                        if (decimal.Parse(dtpre.Rows[i]["amount"].ToString()) >= amountsu)
+                        if (decimal.Parse(dtpre.Rows[i]["amount"].ToString()) >= amountLeft)
                         {
                             sqlList.Add("update prepayment_rcpt  set used_flag='1' where rcpt_no='" + dtr["rcpt_no"].ToString() + "' and patient_id='" + dtr["patient_id"].ToString() + "' and   visit_id='0'");
-                            if (decimal.Parse(dtpre.Rows[i]["amount"].ToString()) > amountsu)
+                            if (decimal.Parse(dtpre.Rows[i]["amount"].ToString()) > amountLeft)
                             {
                                 ToOraclSql os2 = new ToOraclSql();
                                 os2.SetTableName("prepayment_rcpt");
                                 os2.SetInsert("PATIENT_ID", patientID, "0");
                                 os2.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(dt2.Rows[0]["rmnu"].ToString(), 6), "0");
-                                os2.SetInsert("AMOUNT", ((decimal.Parse(dtpre.Rows[i]["amount"].ToString())) - amountsu).ToString(), "0");
+                                os2.SetInsert("AMOUNT", ((decimal.Parse(dtpre.Rows[i]["amount"].ToString())) - amountLeft).ToString(), "0");
                                 os2.SetInsert("TRANSACT_TYPE", "结余", "0");
                                 os2.SetInsert("PAY_WAY", payway, "0");
                                 os2.SetInsert("TRANSACT_DATE", "SYSDATE", "2");
-                                os2.SetInsert("OPERATOR_NO", menzhencode, "0");
+                                os2.SetInsert("OPERATOR_NO", userID, "0");
                                 os2.SetInsert("VISIT_ID", "0", "0");
                                 os2.SetInsert("USED_FLAG", "0", "0");
                                 os2.SetInsert("CARD_NO", dtr["CARD_NO"].ToString(), "1");
@@ -274,7 +274,7 @@ namespace SelfPaying
                         }
                         else
                         {
-                            amountsu = (amountsu - decimal.Parse(dtr["AMOUNT"].ToString()));
+                            amountLeft = (amountLeft - decimal.Parse(dtr["AMOUNT"].ToString()));
                             sqlList.Add("update prepayment_rcpt  set used_flag='1' where rcpt_no='" + dtr["rcpt_no"].ToString() + "' and patient_id='" + dtr["patient_id"].ToString() + "' and   visit_id='0'");
                         }
                     }
@@ -290,7 +290,7 @@ namespace SelfPaying
                         os.SetInsert("TRANSACT_TYPE", "结算", "0");
                         os.SetInsert("PAY_WAY", payway, "0");
                         os.SetInsert("TRANSACT_DATE", "SYSDATE", "2");
-                        os.SetInsert("OPERATOR_NO", menzhencode, "0");
+                        os.SetInsert("OPERATOR_NO", userID, "0");
                         os.SetInsert("VISIT_ID", "0", "0");
                         os.SetInsert("USED_FLAG", "1", "0");
                         os.SetInsert("CARD_NO", cardnno, "1");
@@ -332,7 +332,7 @@ namespace SelfPaying
                     {
                         cardno2 = cardnno;
                     }
-                    string updateRegSql = "update clinic_master set registration_status = 2,operator='" + (menzhencode ?? "").Replace("'", "''") + "',SERIAL_NO_ACTUAL='" + serid + "' ,REGISTERING_DATE=to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss'), pay_way='" + payway + @"' WHERE CLINIC_NO='" + (regFlow ?? "").Replace("'", "''") + "'";
+                    string updateRegSql = "update clinic_master set registration_status = 2,operator='" + (userID ?? "").Replace("'", "''") + "',SERIAL_NO_ACTUAL='" + serid + "' ,REGISTERING_DATE=to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss'), pay_way='" + payway + @"' WHERE CLINIC_NO='" + (regFlow ?? "").Replace("'", "''") + "'";
                     sqlList.Add(updateRegSql);
                     ToOracleObj _Oracle = new ToOracleObj();
                     _Oracle.InitDB();
@@ -367,11 +367,11 @@ namespace SelfPaying
                         objXML.SetNodeValue("response", e13);
                         XmlElement e14 = objXML.CreateNode("FeeItem", dt0.Rows[0]["CLINIC_LABEL"].ToString());
                         objXML.SetNodeValue("response", e14);
-                        string temp00 = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + dt0.Rows[0]["CLINIC_LABEL"].ToString() + "'";
-                        DataTable dt00 = ToOracle.ExecuteSqlToDT(temp00);
-                        if (dt00 != null && dt00.Rows.Count > 0)
+                        string deptSql = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + dt0.Rows[0]["CLINIC_LABEL"].ToString() + "'";
+                        DataTable dtDept = ToOracle.ExecuteSqlToDT(deptSql);
+                        if (dtDept != null && dtDept.Rows.Count > 0)
                         {
-                            XmlElement e15 = objXML.CreateNode("DepartmentName", dt00.Rows[0]["CLINIC_POSITION"].ToString());
+                            XmlElement e15 = objXML.CreateNode("DepartmentName", dtDept.Rows[0]["CLINIC_POSITION"].ToString());
                             objXML.SetNodeValue("response", e15);
                             XmlElement e16 = objXML.CreateNode("DepartmentAddress", "");
                             objXML.SetNodeValue("response", e16);
@@ -383,14 +383,14 @@ namespace SelfPaying
                             XmlElement e16 = objXML.CreateNode("DepartmentAddress", "");
                             objXML.SetNodeValue("response", e16);
                         }
-                        string temp000 = @"select * from STAFF_DICT where USER_NAME = '" + dt0.Rows[0]["DOCTOR"].ToString() + @"' and dept_code = '" +
+                        string doctorSql = @"select * from STAFF_DICT where USER_NAME = '" + dt0.Rows[0]["DOCTOR"].ToString() + @"' and dept_code = '" +
                             dt0.Rows[0]["VISIT_DEPT"].ToString() + @"'";
-                        DataTable dt000 = ToOracle.ExecuteSqlToDT(temp000);
-                        if (dt000 != null && dt000.Rows.Count > 0)
+                        DataTable dtDoctor = ToOracle.ExecuteSqlToDT(doctorSql);
+                        if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
-                            XmlElement e17 = objXML.CreateNode("DoctorID", dt000.Rows[0]["input_code"].ToString());
+                            XmlElement e17 = objXML.CreateNode("DoctorID", dtDoctor.Rows[0]["input_code"].ToString());
                             objXML.SetNodeValue("response", e17);
-                            XmlElement e18 = objXML.CreateNode("DoctorName", dt000.Rows[0]["NAME"].ToString());
+                            XmlElement e18 = objXML.CreateNode("DoctorName", dtDoctor.Rows[0]["NAME"].ToString());
                             objXML.SetNodeValue("response", e18);
                         }
                         else
@@ -404,11 +404,11 @@ namespace SelfPaying
 
 
                         #region 查询预交金 余额
-                        string temp01 = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + (patientID ?? "").Replace("'", "''") + "' and card_no='" + (cardnno ?? "").Replace("'", "''") + "' and used_flag='0' and   visit_id='0'";
-                        DataTable dt01 = ToOracle.ExecuteSqlToDT(temp01);
-                        if (dt01 != null && dt01.Rows.Count > 0)
+                        string balanceSql = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + (patientID ?? "").Replace("'", "''") + "' and card_no='" + (cardnno ?? "").Replace("'", "''") + "' and used_flag='0' and   visit_id='0'";
+                        DataTable dtBalance = ToOracle.ExecuteSqlToDT(balanceSql);
+                        if (dtBalance != null && dtBalance.Rows.Count > 0)
                         {
-                            XmlElement e18 = objXML.CreateNode("Balance", dt01.Rows[0]["amount"].ToString());
+                            XmlElement e18 = objXML.CreateNode("Balance", dtBalance.Rows[0]["amount"].ToString());
                             objXML.SetNodeValue("response", e18);
                         }
                         else
