@@ -94,12 +94,12 @@ namespace SelfPaying
                         var feeItem = outputxml.CreateNode("FeeItem", dr["CLINIC_LABEL"].ToString());
                         row.AppendChild(feeItem);
                         //根据收费项目 查询基础数据表取值
-                        string sql1 = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + SqlText(dr["CLINIC_LABEL"].ToString()) + @"' ";
-                        var dt1 = ToOracle.ExecuteSqlToDT(sql1);
-                        if (dt1 != null && dt1.Rows.Count > 0)
+                        string deptSql = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + SqlText(dr["CLINIC_LABEL"].ToString()) + @"' ";
+                        var dtDept = ToOracle.ExecuteSqlToDT(deptSql);
+                        if (dtDept != null && dtDept.Rows.Count > 0)
                         {
                             //挂号科室名称
-                            var deptname = outputxml.CreateNode("DepartmentName", dt1.Rows[0]["CLINIC_POSITION"].ToString());
+                            var deptname = outputxml.CreateNode("DepartmentName", dtDept.Rows[0]["CLINIC_POSITION"].ToString());
                             row.AppendChild(deptname);
 
                             //挂号科室位置（未处理：未知）
@@ -118,15 +118,15 @@ namespace SelfPaying
                             row.AppendChild(deptaddress);
                         }
                         //医生代码（未处理：未知）
-                        string sql2 = "select * from STAFF_DICT where USER_NAME = '" + SqlText(dr["DOCTOR"].ToString()) + @"' and dept_code = '" + SqlText(dr["VISIT_DEPT"].ToString())+ @"'";
-                        var dt2 = ToOracle.ExecuteSqlToDT(sql2);
-                        if (dt2 != null && dt2.Rows.Count > 0)
+                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + SqlText(dr["DOCTOR"].ToString()) + @"' and dept_code = '" + SqlText(dr["VISIT_DEPT"].ToString())+ @"'";
+                        var dtDoctor = ToOracle.ExecuteSqlToDT(doctorSql);
+                        if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
-                            var docid = outputxml.CreateNode("DoctorID", dt2.Rows[0]["user_name"].ToString());
+                            var docid = outputxml.CreateNode("DoctorID", dtDoctor.Rows[0]["user_name"].ToString());
                             row.AppendChild(docid);
 
                             //医生姓名
-                            var docname = outputxml.CreateNode("DoctorName", dt2.Rows[0]["name"].ToString());
+                            var docname = outputxml.CreateNode("DoctorName", dtDoctor.Rows[0]["name"].ToString());
                             row.AppendChild(docname);
                         }
                         else
@@ -139,12 +139,12 @@ namespace SelfPaying
                             row.AppendChild(docname);
                         }
                         //总金额
-                        string Sql1 = @"select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt 
+                        string balanceSql = @"select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt 
                             where patient_id='" + SqlText(dr["PATIENT_ID"].ToString()) + @"'  and used_flag='0' and   visit_id='0'";
-                        var dtTable = ToOracle.ExecuteSqlToDT(Sql1);
-                        if (dtTable !=null && dtTable.Rows.Count>0)
+                        var dtBalance = ToOracle.ExecuteSqlToDT(balanceSql);
+                        if (dtBalance !=null && dtBalance.Rows.Count>0)
                         {
-                            var paytotal = outputxml.CreateNode("TotalCost", dtTable.Rows[0]["amount"].ToString());
+                            var paytotal = outputxml.CreateNode("TotalCost", dtBalance.Rows[0]["amount"].ToString());
                             row.AppendChild(paytotal);
                         }
                         else
