@@ -137,11 +137,11 @@ namespace SelfPaying
                                 break;
                         }
                         //获取剩余号量
-                        string ssqls = "select * from  clinic_for_regist  where clinic_date=to_date('" + DateTime.Parse(dr["clinic_date"].ToString()).ToString("yyyy-MM-dd") + "','yyyy-mm-dd') and clinic_label = '" + EscapeSqlLiteral(dr["clinic_label"].ToString()) + "' and time_desc = '" + EscapeSqlLiteral(dr["time_desc"].ToString()) + "'";
-                        DataTable dts = ToOracle.ExecuteSqlToDT(ssqls);
+                        string quotaSql = "select * from  clinic_for_regist  where clinic_date=to_date('" + DateTime.Parse(dr["clinic_date"].ToString()).ToString("yyyy-MM-dd") + "','yyyy-mm-dd') and clinic_label = '" + EscapeSqlLiteral(dr["clinic_label"].ToString()) + "' and time_desc = '" + EscapeSqlLiteral(dr["time_desc"].ToString()) + "'";
+                        DataTable dtQuota = ToOracle.ExecuteSqlToDT(quotaSql);
                         // Only the first matching clinic_for_regist row is read. The match is on
                         // date, clinic label and shift, not on doctor.
-                        if (dts != null && dts.Rows.Count > 0)
+                        if (dtQuota != null && dtQuota.Rows.Count > 0)
                         {
                             //已挂号数 挂号限额+预约限额
                             int RegistrationLimits = 0;
@@ -151,11 +151,11 @@ namespace SelfPaying
                             int CurrentNo = 0;
                             // A value that fails to parse, including DB null, leaves the out
                             // variable at 0 and does not throw.
-                            Int32.TryParse(dts.Rows[0]["REGISTRATION_LIMITS"].ToString(), out RegistrationLimits);
-                            Int32.TryParse(dts.Rows[0]["APPOINTMENT_LIMITS"].ToString(), out AppointmentLimits);
-                            Int32.TryParse(dts.Rows[0]["REGISTRATION_NUM"].ToString(), out RegistrationNum);
-                            Int32.TryParse(dts.Rows[0]["APPOINTMENT_NUM"].ToString(), out AppointmentNum);
-                            Int32.TryParse(dts.Rows[0]["CURRENT_NO"].ToString(), out CurrentNo);
+                            Int32.TryParse(dtQuota.Rows[0]["REGISTRATION_LIMITS"].ToString(), out RegistrationLimits);
+                            Int32.TryParse(dtQuota.Rows[0]["APPOINTMENT_LIMITS"].ToString(), out AppointmentLimits);
+                            Int32.TryParse(dtQuota.Rows[0]["REGISTRATION_NUM"].ToString(), out RegistrationNum);
+                            Int32.TryParse(dtQuota.Rows[0]["APPOINTMENT_NUM"].ToString(), out AppointmentNum);
+                            Int32.TryParse(dtQuota.Rows[0]["CURRENT_NO"].ToString(), out CurrentNo);
                             // RegCount carries the total quota, registration plus appointment
                             // limits, not the number already registered.
                             XmlElement RegCount = stringxml.CreateNode("RegCount", (RegistrationLimits + AppointmentLimits).ToString());
@@ -203,12 +203,12 @@ namespace SelfPaying
                         XmlElement DoctorLevel = stringxml.CreateNode("DoctorLevel", dr["title"].ToString());
                         Item.AppendChild(DoctorLevel);
                         //总费用
-                        string ssql1 = @"SELECT  sum(B.price) price FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
+                        string priceSql = @"SELECT  sum(B.price) price FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
                             ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(dr["clinic_type"].ToString()) + "' and stop_date is null";
-                        DataTable dttable = ToOracle.ExecuteSqlToDT(ssql1);
-                        if (dttable != null && dttable.Rows.Count > 0)
+                        DataTable dtPrice = ToOracle.ExecuteSqlToDT(priceSql);
+                        if (dtPrice != null && dtPrice.Rows.Count > 0)
                         {
-                            XmlElement TotalCost = stringxml.CreateNode("TotalCost", dttable.Rows[0]["price"].ToString());
+                            XmlElement TotalCost = stringxml.CreateNode("TotalCost", dtPrice.Rows[0]["price"].ToString());
                             Item.AppendChild(TotalCost);
                         }
                         else
