@@ -186,11 +186,11 @@ namespace SelfPaying
         {
             XmlElement element2 = xmlRes.CreateNode("Item", null);
 
-            string Sql = @"select  * from  DEPT_DICT where dept_code='" + SqlText(drow["VISIT_DEPT"].ToString()) + @"'";
-            DataTable dt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(Sql);
-            if (dt1 != null && dt1.Rows.Count > 0)
+            string deptSql = @"select  * from  DEPT_DICT where dept_code='" + SqlText(drow["VISIT_DEPT"].ToString()) + @"'";
+            DataTable dtDept = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(deptSql);
+            if (dtDept != null && dtDept.Rows.Count > 0)
             {
-                XmlElement element3 = xmlRes.CreateNode("DepartmentName", dt1.Rows[0]["DEPT_NAME"].ToString());//科室名称
+                XmlElement element3 = xmlRes.CreateNode("DepartmentName", dtDept.Rows[0]["DEPT_NAME"].ToString());//科室名称
                 element2.AppendChild(element3);
             }
             else
@@ -205,11 +205,11 @@ namespace SelfPaying
             XmlElement element6 = xmlRes.CreateNode("Noon", drow["VISIT_TIME_DESC"].ToString());//午别
             element2.AppendChild(element6);
 
-            string Sql1 = @"SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + SqlText(drow["DOCTOR"].ToString()) + @"'";
-            DataTable dt2 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(Sql1);
-            if (dt2 != null && dt2.Rows.Count > 0)
+            string doctorSql = @"SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + SqlText(drow["DOCTOR"].ToString()) + @"'";
+            DataTable dtDoctor = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(doctorSql);
+            if (dtDoctor != null && dtDoctor.Rows.Count > 0)
             {
-                XmlElement element7 = xmlRes.CreateNode("DoctorName", dt2.Rows[0]["NAME"].ToString());//医生姓名
+                XmlElement element7 = xmlRes.CreateNode("DoctorName", dtDoctor.Rows[0]["NAME"].ToString());//医生姓名
                 element2.AppendChild(element7);
             }
             else
@@ -221,12 +221,12 @@ namespace SelfPaying
             XmlElement element8 = xmlRes.CreateNode("RegLevelName", drow["CLINIC_TYPE"].ToString());//挂号级别
             element2.AppendChild(element8);
 
-            string Sql2 = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
+            string regFeeSql = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
                             ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlText(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='挂号费' and stop_date is null"; ;
-            DataTable dt3 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(Sql2);
-            if (dt3 != null && dt3.Rows.Count > 0)
+            DataTable dtRegFee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(regFeeSql);
+            if (dtRegFee != null && dtRegFee.Rows.Count > 0)
             {
-                XmlElement element9 = xmlRes.CreateNode("RegCost", dt3.Rows[0]["PRICE"].ToString());//挂号费
+                XmlElement element9 = xmlRes.CreateNode("RegCost", dtRegFee.Rows[0]["PRICE"].ToString());//挂号费
                 element2.AppendChild(element9);
             }
             else
@@ -235,12 +235,12 @@ namespace SelfPaying
                 element2.AppendChild(element9);
             }
 
-            string Sql3 = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
+            string diagFeeSql = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
                             ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlText(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='诊疗费' and stop_date is null";
-            DataTable dt4 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(Sql3);
-            if (dt4 != null && dt4.Rows.Count > 0)
+            DataTable dtDiagFee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(diagFeeSql);
+            if (dtDiagFee != null && dtDiagFee.Rows.Count > 0)
             {
-                XmlElement element10 = xmlRes.CreateNode("DiagCost", dt4.Rows[0]["PRICE"].ToString());//诊疗费
+                XmlElement element10 = xmlRes.CreateNode("DiagCost", dtDiagFee.Rows[0]["PRICE"].ToString());//诊疗费
                 element2.AppendChild(element10);
             }
             else
