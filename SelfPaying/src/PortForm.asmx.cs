@@ -77,26 +77,26 @@ namespace SelfPaying
                 try
                 {
                     SystemModel.DisposeModel.AddLog.AddTxt("接口名称：Register入参：" + strXML, "接口出入参", "register");
-                    SystemModel.DisposeModel.ToXML xmlToDoctor = new SystemModel.DisposeModel.ToXML();
-                    xmlToDoctor.CreatXml(strXML);
+                    SystemModel.DisposeModel.ToXML xmlRequest = new SystemModel.DisposeModel.ToXML();
+                    xmlRequest.CreatXml(strXML);
                     //入参节点  3.2.     
-                    string username = xmlToDoctor.GetFirstValue("root/input/info/ResidentInfo/name");
-                    string sex = xmlToDoctor.GetFirstValue("root/input/info/ResidentInfo/sex");
-                    string idcard = xmlToDoctor.GetFirstValue("root/input/info/ResidentInfo/id");
-                    string phons = xmlToDoctor.GetFirstValue("root/input/info/ResidentInfo/phone");
-                    string nation = xmlToDoctor.GetFirstValue("root/input/info/ResidentInfo/nation");
-                    string channelCode = xmlToDoctor.GetFirstValue("root/input/info/channelCode");
-                    string sHolderNum = xmlToDoctor.GetFirstValue("root/input/info/holderNum");
-                    string sHisRegisterCode = xmlToDoctor.GetFirstValue("root/input/info/hisRegisterCode");
-                    string platCode = xmlToDoctor.GetFirstValue("root/input/info/platCode");
-                    string sPlatNum = xmlToDoctor.GetFirstValue("root/input/info/platNum");
-                    string sChannelNum = xmlToDoctor.GetFirstValue("root/input/info/channelNum");
-                    string sRegState = xmlToDoctor.GetFirstValue("root/input/info/regState");
-                    string date = xmlToDoctor.GetFirstValue("root/input/info/date");
-                    string timeSegment = xmlToDoctor.GetFirstValue("root/input/info/timeSegment");
-                    string detailTime = xmlToDoctor.GetFirstValue("root/input/info/detailTime");
-                    string sOldPlatNum = xmlToDoctor.GetFirstValue("root/input/info/oldPlatNum");
-                    string sOldChannelNum = xmlToDoctor.GetFirstValue("root/input/info/oldChannelNum");
+                    string username = xmlRequest.GetFirstValue("root/input/info/ResidentInfo/name");
+                    string sex = xmlRequest.GetFirstValue("root/input/info/ResidentInfo/sex");
+                    string idcard = xmlRequest.GetFirstValue("root/input/info/ResidentInfo/id");
+                    string phons = xmlRequest.GetFirstValue("root/input/info/ResidentInfo/phone");
+                    string nation = xmlRequest.GetFirstValue("root/input/info/ResidentInfo/nation");
+                    string channelCode = xmlRequest.GetFirstValue("root/input/info/channelCode");
+                    string sHolderNum = xmlRequest.GetFirstValue("root/input/info/holderNum");
+                    string sHisRegisterCode = xmlRequest.GetFirstValue("root/input/info/hisRegisterCode");
+                    string platCode = xmlRequest.GetFirstValue("root/input/info/platCode");
+                    string sPlatNum = xmlRequest.GetFirstValue("root/input/info/platNum");
+                    string sChannelNum = xmlRequest.GetFirstValue("root/input/info/channelNum");
+                    string sRegState = xmlRequest.GetFirstValue("root/input/info/regState");
+                    string date = xmlRequest.GetFirstValue("root/input/info/date");
+                    string timeSegment = xmlRequest.GetFirstValue("root/input/info/timeSegment");
+                    string detailTime = xmlRequest.GetFirstValue("root/input/info/detailTime");
+                    string sOldPlatNum = xmlRequest.GetFirstValue("root/input/info/oldPlatNum");
+                    string sOldChannelNum = xmlRequest.GetFirstValue("root/input/info/oldChannelNum");
 
 
                     string rePlatNum = sPlatNum; string reChannelNum = sChannelNum;
