@@ -467,9 +467,9 @@ namespace SelfPaying
                 ToOraclSql sql = new ToOraclSql();
                 List<string> strList = new List<string>();
                 string RtnResult = "";
-                string UserCardRcptNo = "";
-                string strCardNO = "   select  * from  medical_card_memo  where patient_id='" + EscapeSqlLiteral(PatientID) + "' and card_no='" + EscapeSqlLiteral(CardNO) + "'  and card_type='" + EscapeSqlLiteral(CardType) + "' AND ACCOUNT_STATUS='0'";
-                DataTable dt_CardMsg = ToOracle.ExecuteSqlToDT(strCardNO);
+                string PayWay = "";
+                string strCardSql = "   select  * from  medical_card_memo  where patient_id='" + EscapeSqlLiteral(PatientID) + "' and card_no='" + EscapeSqlLiteral(CardNO) + "'  and card_type='" + EscapeSqlLiteral(CardType) + "' AND ACCOUNT_STATUS='0'";
+                DataTable dt_CardMsg = ToOracle.ExecuteSqlToDT(strCardSql);
                 if (dt_CardMsg != null && dt_CardMsg.Rows.Count > 0)
                 {
                     objTo.GetNodes("Request/List");
@@ -512,7 +512,7 @@ namespace SelfPaying
                                         break;
                                 }
                             }
-                            UserCardRcptNo = PayType;
+                            PayWay = PayType;
                             if (strItemName.Equals("Amount"))
                             {
                                 PayAmount = strItemValue;
@@ -531,7 +531,7 @@ namespace SelfPaying
                         sql.SetInsert("RCPT_NO", "ZZ" + dtGetOrder.Rows[0]["ORDERNUM"].ToString(), "0");
                         RtnResult = RtnResult+ "ZZ" + dtGetOrder.Rows[0]["ORDERNUM"].ToString()+",";
                         sql.SetInsert("AMOUNT", PayAmount, "0");
-                        sql.SetInsert("PAY_WAY", UserCardRcptNo, "0");
+                        sql.SetInsert("PAY_WAY", PayWay, "0");
                         sql.SetInsert("BANK", PayType, "0");
                         sql.SetInsert("CHECK_NO", "", "0");
                         if (decimal.Parse(PayAmount) > 0)
