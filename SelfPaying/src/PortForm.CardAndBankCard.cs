@@ -179,8 +179,8 @@ namespace SelfPaying
                     {
                         DataRow dr = dt_PatientCardMsg.Rows[i];
                         XmlElement Item = objReturn.CreateNode("Item");
-                        XmlElement CardNWO = objReturn.CreateNode("CardNO", dr["card_no"].ToString());
-                        Item.AppendChild(CardNWO);
+                        XmlElement CardNO = objReturn.CreateNode("CardNO", dr["card_no"].ToString());
+                        Item.AppendChild(CardNO);
                         XmlElement CardStatus = objReturn.CreateNode("CardStatus", dr["account_status"].ToString());
                         Item.AppendChild(CardStatus);
                         List.AppendChild(Item);
@@ -196,8 +196,8 @@ namespace SelfPaying
                     XmlElement exResultMsg = objReturn.CreateNode("ErrorMsg", "该患者还未发卡！");
                     objReturn.SetNodeValue("response", exResultMsg);
                     XmlElement Item = objReturn.CreateNode("Item");
-                    XmlElement CardNWO = objReturn.CreateNode("CardNO", "");
-                    Item.AppendChild(CardNWO);
+                    XmlElement CardNO = objReturn.CreateNode("CardNO", "");
+                    Item.AppendChild(CardNO);
                     XmlElement CardStatus = objReturn.CreateNode("CardStatus", "");
                     Item.AppendChild(CardStatus);
                     objReturn.SetNodeValue("response", Item);
@@ -212,8 +212,8 @@ namespace SelfPaying
                 XmlElement exResultMsg = objReturn.CreateNode("ErrorMsg", "系统错误：" + ex.ToString());
                 objReturn.SetNodeValue("response", exResultMsg);
                 XmlElement Item = objReturn.CreateNode("Item");
-                XmlElement CardNWO = objReturn.CreateNode("CardNO", "");
-                Item.AppendChild(CardNWO);
+                XmlElement CardNO = objReturn.CreateNode("CardNO", "");
+                Item.AppendChild(CardNO);
                 XmlElement CardStatus = objReturn.CreateNode("CardStatus", "");
                 Item.AppendChild(CardStatus);
                 objReturn.SetNodeValue("response", Item);
