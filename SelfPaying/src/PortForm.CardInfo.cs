@@ -83,7 +83,7 @@ namespace SelfPaying
                 string PhoneNO = toxmlReq.GetFirstValue("Request/PhoneNO");              //手机号
                 string IDCardNO = toxmlReq.GetFirstValue("Request/IDCardNO");             //身份证号
                 string DocumentType = toxmlReq.GetFirstValue("Request/DocumentType");       //证件类型
-                string cardTypeIDs = Enum.GetName(typeof(clsEnum.CardTypeID), int.Parse(DocumentType));                                           //卡类型
+                string cardType = Enum.GetName(typeof(clsEnum.CardTypeID), int.Parse(DocumentType));                                           //卡类型
                 string password = toxmlReq.GetFirstValue("Request/Password");            //密码
                 string UserID = toxmlReq.GetFirstValue("Request/UserID");               //请求系统ID
 
@@ -109,18 +109,18 @@ namespace SelfPaying
                         toxmlTempRes.SetNodeValue("response", XmlEle);
                         XmlEle = toxmlTempRes.CreateNode("IDCardNO", dr["ID_NO"].ToString());
                         toxmlTempRes.SetNodeValue("response", XmlEle);
-                        string sqls = "select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where card_no='" + dr["card_no"].ToString().Replace("'", "''") + "' and patient_id='" + dr["PATIENT_ID"].ToString().Replace("'", "''") + "' and used_flag='0'";
-                        DataTable dts = ToOracle.ExecuteSqlToDT(sqls);
-                        if (null != dts && dts.Rows.Count>0)
+                        string sqlBalance = "select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where card_no='" + dr["card_no"].ToString().Replace("'", "''") + "' and patient_id='" + dr["PATIENT_ID"].ToString().Replace("'", "''") + "' and used_flag='0'";
+                        DataTable dtBalance = ToOracle.ExecuteSqlToDT(sqlBalance);
+                        if (null != dtBalance && dtBalance.Rows.Count>0)
                         {
-                            if (null != dts.Rows[0]["amount"].ToString() && dts.Rows[0]["amount"].ToString().Equals(""))
+                            if (null != dtBalance.Rows[0]["amount"].ToString() && dtBalance.Rows[0]["amount"].ToString().Equals(""))
                             {
                                 XmlEle = toxmlTempRes.CreateNode("Balance", "0.00");
                                 toxmlTempRes.SetNodeValue("response", XmlEle);
                             }
                             else
                             {
-                                XmlEle = toxmlTempRes.CreateNode("Balance", dts.Rows[0]["amount"].ToString());
+                                XmlEle = toxmlTempRes.CreateNode("Balance", dtBalance.Rows[0]["amount"].ToString());
                                 toxmlTempRes.SetNodeValue("response", XmlEle);
                             }
                           
