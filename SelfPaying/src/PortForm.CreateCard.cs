@@ -24,7 +24,7 @@ namespace SelfPaying
         {
             ToXML objXML = new ToXML();
             objXML.CreatXml();
-            string jsonXML;
+            string strResultXml;
             try
             {
                 ToXML objPaamterXML = new ToXML();
@@ -64,11 +64,11 @@ namespace SelfPaying
                     DataTable dtMedical = ToOracle.ExecuteSqlToDT(strSqlMedical);
                     if (dtMedical != null && dtMedical.Rows.Count > 0)
                     {
-                        string strBalance = @"select max(patient_id) patient_id, wm_concat(t.rcpt_no) rcpt_no,
+                        string strBalanceSql = @"select max(patient_id) patient_id, wm_concat(t.rcpt_no) rcpt_no,
                                                 sum(amount) amount,max(transact_date) transact_date   from  prepayment_rcpt t
                                                  where patient_id = '" +
                                             dtMedical.Rows[0]["patient_id"] + "'";
-                        DataTable dtBalance = ToOracle.ExecuteSqlToDT(strBalance);
+                        DataTable dtBalance = ToOracle.ExecuteSqlToDT(strBalanceSql);
                         DataRow dr = dtBalance.Rows[0];
                         XmlElement objElement = objXML.CreateNode("ResultCode", "-1");
                         objXML.SetNodeValue("response", objElement);
@@ -84,9 +84,9 @@ namespace SelfPaying
                         objXML.SetNodeValue("response", objElement);
                         objElement = objXML.CreateNode("Balance", dr["amount"].ToString());
                         objXML.SetNodeValue("response", objElement);
-                        jsonXML = objXML.GetXmlString();
-                        AddLog.AddTxt("接口名称：CheckCardPassword入参：" + MaskPassword(strXML) + "出参：" + jsonXML, "接口出入参", "Log");
-                        return jsonXML;
+                        strResultXml = objXML.GetXmlString();
+                        AddLog.AddTxt("接口名称：CheckCardPassword入参：" + MaskPassword(strXML) + "出参：" + strResultXml, "接口出入参", "Log");
+                        return strResultXml;
                     }
 
                     strPatientNumber = dt.Rows[0]["PATIENT_ID"].ToString();
@@ -448,10 +448,10 @@ namespace SelfPaying
                 objToOracleObj.CloseDB();
                 if (intSuss >= 0)
                 {
-                    string strBalance = @"select max(patient_id) patient_id, wm_concat(t.rcpt_no) rcpt_no,
+                    string strBalanceSql = @"select max(patient_id) patient_id, wm_concat(t.rcpt_no) rcpt_no,
                                                 sum(amount) amount,max(transact_date) transact_date   from  prepayment_rcpt t
                                                  where patient_id = '" + strPatientNumber + "'";
-                    DataTable dtBalance = ToOracle.ExecuteSqlToDT(strBalance);
+                    DataTable dtBalance = ToOracle.ExecuteSqlToDT(strBalanceSql);
 
                     if (dtBalance != null && dtBalance.Rows.Count > 0)
                     {
@@ -534,9 +534,9 @@ namespace SelfPaying
                 objElement = objXML.CreateNode("Balance", "");
                 objXML.SetNodeValue("response", objElement);
             }
-            jsonXML = objXML.GetXmlString();
-            AddLog.AddTxt("接口名称：CreateCardInfo入参：" + MaskPassword(strXML) + "出参：" + jsonXML, "接口出入参", "Log");
-            return jsonXML;
+            strResultXml = objXML.GetXmlString();
+            AddLog.AddTxt("接口名称：CreateCardInfo入参：" + MaskPassword(strXML) + "出参：" + strResultXml, "接口出入参", "Log");
+            return strResultXml;
         }
 
 
