@@ -53,9 +53,8 @@ namespace SelfPaying
                 string strTransSerialNum = "";
                 string strPatientNumber = "";
                 string strSql = "SELECT  *  FROM pat_card_memo   where card_no='" + EscapeSqlLiteral(strCardNO) + "' and id_no='" + EscapeSqlLiteral(strIDCardNO) + "' and name='" + EscapeSqlLiteral(strPatientName) + "'";
-                DataTable dt = null;
 
-                dt = ToOracle.ExecuteSqlToDT(strSql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(strSql);
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -247,9 +246,8 @@ namespace SelfPaying
                 else
                 {
                     string strTotalSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),8,'0') ORDERNUM FROM DUAL  ";
-                    DataTable dtTotalNum = null;
 
-                    dtTotalNum = ToOracle.ExecuteSqlToDT(strTotalSql);
+                    DataTable dtTotalNum = ToOracle.ExecuteSqlToDT(strTotalSql);
 
                     bllOracl = new ToOraclSql();
                     bllOracl.SetTableName("pat_card_memo");
@@ -560,9 +558,8 @@ namespace SelfPaying
 
 
                 string strSql = @"select  sysdate as systemdate from dual";
-                DataTable dt = null;
 
-                dt = ToOracle.ExecuteSqlToDT(strSql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(strSql);
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
