@@ -111,9 +111,9 @@ namespace SelfPaying
                     ToOraclSql tosql = new ToOraclSql();
                     tosql = new ToOraclSql();
                     //病人不存在
-                    string strnum = "Z" + dt1.Rows[0]["ORDERNUM"].ToString();
+                    string strPatientID = "Z" + dt1.Rows[0]["ORDERNUM"].ToString();
                     tosql.SetTableName("pat_master_index");
-                    tosql.SetInsert("patient_id", strnum, "0");
+                    tosql.SetInsert("patient_id", strPatientID, "0");
                     tosql.SetInsert("name", PatientName, "0");
                     tosql.SetInsert("next_of_kin_phone", Mobile, "0");
                     tosql.SetInsert("sex", PatientSexID, "0");
@@ -126,11 +126,11 @@ namespace SelfPaying
                     tosql.SetInsert("create_date", "to_date('" + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + "','yyyy-mm-dd hh24:mi:ss')", "3");
                     strsqllist.Add(tosql.GetInsert());
 
-                    int retur = ToOracle.ExecuteSqlIn(strsqllist);
-                    if (retur >= 0)
+                    int intResult = ToOracle.ExecuteSqlIn(strsqllist);
+                    if (intResult >= 0)
                     {
 
-                        dt = ToOracle.ExecuteSqlToDT("select * from  pat_master_index where  patient_id = '" + strnum + "'");
+                        dt = ToOracle.ExecuteSqlToDT("select * from  pat_master_index where  patient_id = '" + strPatientID + "'");
                         
                         XmlElement RES1 = response.CreateNode("ResultCode", "0");
                         response.SetNodeValue("response", RES1);
