@@ -52,8 +52,7 @@ namespace SelfPaying
 
 
                 string str_Sql = "select * from  pat_master_index where  id_no = '"+ (IDCardNO ?? "").Replace("'", "''") + "'";
-                DataTable dt = null;
-                dt = ToOracle.ExecuteSqlToDT(str_Sql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(str_Sql);
                 if (dt!=null&&dt.Rows.Count>0) {
                     //病人存在
 
@@ -80,7 +79,7 @@ namespace SelfPaying
                     if (result)
                     {
 
-                        if ((object)dt1.Rows[0]["amount"].ToString() != null && dt1.Rows[0]["amount"].ToString().Equals(""))
+                        if (dt1.Rows[0]["amount"].ToString() != null && dt1.Rows[0]["amount"].ToString().Equals(""))
                         {
                             XmlElement INF = response.CreateNode("Balance", "0.00");
                             response.SetNodeValue("response", INF);
@@ -104,8 +103,7 @@ namespace SelfPaying
 
 
                     string strsql1 = "SELECT  LPAD(TO_CHAR(sq_patid.nextval),8,'0') ORDERNUM FROM DUAL  ";
-                    DataTable dt1 = null;
-                    dt1 = ToOracle.ExecuteSqlToDT(strsql1);
+                    DataTable dt1 = ToOracle.ExecuteSqlToDT(strsql1);
 
                     List<string> strsqllist = new List<string>();
                     ToOraclSql tosql = new ToOraclSql();
@@ -153,7 +151,7 @@ namespace SelfPaying
                         bool result = dt2 != null && dt2.Rows.Count > 0;
                         if (result)
                         {
-                            if ((object)dt2.Rows[0]["amount"].ToString() != null && dt2.Rows[0]["amount"].ToString().Equals(""))
+                            if (dt2.Rows[0]["amount"].ToString() != null && dt2.Rows[0]["amount"].ToString().Equals(""))
                             {
                                 XmlElement INF = response.CreateNode("Balance", "0.00");
                                 response.SetNodeValue("response", INF);
