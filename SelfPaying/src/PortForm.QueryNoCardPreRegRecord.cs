@@ -74,17 +74,17 @@ namespace SelfPaying
 
                 string strSql = @" select * from clinic_master WHERE PATIENT_ID in (select  patient_id from  pat_card_memo  where  id_no='"+ SqlEscape(CardID) + "') AND VISIT_DATE>=TO_DATE('"+SqlEscape(StartDate)+"','yyyy-mm-dd') and VISIT_DATE<= TO_DATE('"+SqlEscape(EndDate)+ "', 'yyyy-mm-dd') and mode_code='Z' and registration_status='0'";
                 
-                DataTable dtChuShang = ToOracle.ExecuteSqlToDT(strSql);
-                if (dtChuShang != null && dtChuShang.Rows.Count > 0)
+                DataTable dtClinicMaster = ToOracle.ExecuteSqlToDT(strSql);
+                if (dtClinicMaster != null && dtClinicMaster.Rows.Count > 0)
                 {
                     XmlElement xn = tx.CreateNode("ResultCode", "0");
                     tx.SetNodeValue("response", xn);
                     XmlElement msg = tx.CreateNode("ErrorMsg", "预约挂号查询成功！");
                     tx.SetNodeValue("response", msg);
                     XmlElement list = tx.CreateNode("List", null);
-                    for (int i = 0; i < dtChuShang.Rows.Count; i++)
+                    for (int i = 0; i < dtClinicMaster.Rows.Count; i++)
                     {
-                        DataRow dr = dtChuShang.Rows[i];
+                        DataRow dr = dtClinicMaster.Rows[i];
                         XmlElement item = tx.CreateNode("Item", null);
                         string sql = "select  * from  DEPT_DICT where dept_code='" + SqlEscape(dr["VISIT_DEPT"].ToString()) + "'";
                         DataTable dt = ToOracle.ExecuteSqlToDT(sql);
