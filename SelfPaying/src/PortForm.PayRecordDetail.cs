@@ -30,13 +30,13 @@ namespace SelfPaying
             toXML.CreatXml();
             try
             {
-                ToXML outToXml = new ToXML();
-                outToXml.CreatXml(strXML);
+                ToXML requestXml = new ToXML();
+                requestXml.CreatXml(strXML);
 
-                string TransCode = outToXml.GetFirstValue("Request/TransCode");
-                string InvoiceNO = outToXml.GetFirstValue("Request/InvoiceNO");
-                string RegisterNO = outToXml.GetFirstValue("Request/RegisterNO");
-                string UserID = outToXml.GetFirstValue("Request/UserID");
+                string TransCode = requestXml.GetFirstValue("Request/TransCode");
+                string InvoiceNO = requestXml.GetFirstValue("Request/InvoiceNO");
+                string RegisterNO = requestXml.GetFirstValue("Request/RegisterNO");
+                string UserID = requestXml.GetFirstValue("Request/UserID");
 
                 //查询信息
                 string sql = "select * from OUTP_BILL_ITEMS   where rcpt_no='" + (InvoiceNO ?? "").Replace("'", "''") + "'";
@@ -155,13 +155,13 @@ namespace SelfPaying
             toXML.CreatXml();
             try
             {
-                ToXML outToXml = new ToXML();
-                outToXml.CreatXml(strXML);
+                ToXML requestXml = new ToXML();
+                requestXml.CreatXml(strXML);
 
-                string TransCode = outToXml.GetFirstValue("Request/TransCode");
-                string RecipeDate = outToXml.GetFirstValue("Request/RecipeDate");
-                string RecipeSEQ = outToXml.GetFirstValue("Request/RecipeSEQ");
-                string UserID = outToXml.GetFirstValue("Request/UserID");
+                string TransCode = requestXml.GetFirstValue("Request/TransCode");
+                string RecipeDate = requestXml.GetFirstValue("Request/RecipeDate");
+                string RecipeSEQ = requestXml.GetFirstValue("Request/RecipeSEQ");
+                string UserID = requestXml.GetFirstValue("Request/UserID");
 
                 //查询信息
                 string sql = "select  sysdate as systemdate from dual";
@@ -339,13 +339,13 @@ namespace SelfPaying
             toXML.CreatXml();
             try
             {
-                ToXML outToXml = new ToXML();
-                outToXml.CreatXml(strXML);
+                ToXML requestXml = new ToXML();
+                requestXml.CreatXml(strXML);
 
-                string TransCode = outToXml.GetFirstValue("Request/TransCode");
-                string CardNO = outToXml.GetFirstValue("Request/CardNO");
-                string CardTypeID = outToXml.GetFirstValue("Request/CardTypeID");
-                string UserID = outToXml.GetFirstValue("Request/UserID");
+                string TransCode = requestXml.GetFirstValue("Request/TransCode");
+                string CardNO = requestXml.GetFirstValue("Request/CardNO");
+                string CardTypeID = requestXml.GetFirstValue("Request/CardTypeID");
+                string UserID = requestXml.GetFirstValue("Request/UserID");
 
                 //查询信息
                 string sql = "                              \r\n" +
