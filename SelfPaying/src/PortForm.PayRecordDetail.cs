@@ -404,8 +404,7 @@ namespace SelfPaying
                     string sql_sum = "" +
                                   " select   sum(charges) charges   from  inp_bill_detail  where    patient_id='"+dr["PATIENT_ID"].ToString().Replace("'", "''") +"'   and    visit_id='"+ dr["VISIT_ID"].ToString().Replace("'", "''") + "' and     rcpt_no is  null";
 
-                    DataTable dt_sum = null;
-                    dt_sum= ToOracle.ExecuteSqlToDT(sql_sum);
+                    DataTable dt_sum = ToOracle.ExecuteSqlToDT(sql_sum);
                     decimal  dec_sum = 0;
                     if (dt_sum != null && dt_sum.Rows.Count > 0)
                     { 
