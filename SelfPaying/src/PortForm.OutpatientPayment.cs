@@ -212,8 +212,8 @@ namespace SelfPaying
                 string strUserID = objInXml.GetFirstValue("request/UserID");
 
 
-                string strTypeSQL = "select  sysdate as systemdate from dual";
-                DataTable dtresult = ToOracle.ExecuteSqlToDT(strTypeSQL);
+                string strSql = "select  sysdate as systemdate from dual";
+                DataTable dtresult = ToOracle.ExecuteSqlToDT(strSql);
                 if (dtresult != null && dtresult.Rows.Count > 0)
                 {
 
@@ -298,8 +298,8 @@ namespace SelfPaying
                     string strCost = objXmlNode.Attributes["Cost"].Value.ToString();
                 }
 
-                string strTypeSQL = "select  sysdate as systemdate from dual";
-                DataTable dtresult = ToOracle.ExecuteSqlToDT(strTypeSQL);
+                string strSql = "select  sysdate as systemdate from dual";
+                DataTable dtresult = ToOracle.ExecuteSqlToDT(strSql);
                 if (dtresult != null && dtresult.Rows.Count > 0)
                 {
                     //查询职工折扣计算
