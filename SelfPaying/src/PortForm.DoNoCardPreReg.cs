@@ -237,22 +237,22 @@ namespace SelfPaying
                         return strReturn;
                     }
 
-                    ToOraclSql mysql2 = new ToOraclSql();
+                    ToOraclSql insertSql = new ToOraclSql();
 
-                    mysql2.SetTableName("clinic_master");
-                    mysql2.SetInsert("visit_date", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
+                    insertSql.SetTableName("clinic_master");
+                    insertSql.SetInsert("visit_date", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
                     string str3 = "select outpadm.visit_no.nextval  visit_no1 from dual";
                     DataTable dt3 = null;
                     dt3 = ToOracle.ExecuteSqlToDT(str3);
                     visit_noT = dt3.Rows[0]["visit_no1"].ToString();
-                    mysql2.SetInsert("visit_no", visit_noT, "2");
-                    mysql2.SetInsert("clinic_label", strLabel, "0");
-                    mysql2.SetInsert("visit_time_desc", strDesc, "0");
-                    mysql2.SetInsert("serial_no", dt1.Rows[0]["current_no"].ToString(), "0");
-                    mysql2.SetInsert("patient_id", strPatientID, "0");
-                    mysql2.SetInsert("name", dtt.Rows[0]["name"].ToString(), "0");
-                    mysql2.SetInsert("name_phonetic", "", "0");
-                    mysql2.SetInsert("sex", dtt.Rows[0]["sex"].ToString(), "0");
+                    insertSql.SetInsert("visit_no", visit_noT, "2");
+                    insertSql.SetInsert("clinic_label", strLabel, "0");
+                    insertSql.SetInsert("visit_time_desc", strDesc, "0");
+                    insertSql.SetInsert("serial_no", dt1.Rows[0]["current_no"].ToString(), "0");
+                    insertSql.SetInsert("patient_id", strPatientID, "0");
+                    insertSql.SetInsert("name", dtt.Rows[0]["name"].ToString(), "0");
+                    insertSql.SetInsert("name_phonetic", "", "0");
+                    insertSql.SetInsert("sex", dtt.Rows[0]["sex"].ToString(), "0");
                     int age = 0;
                     try
                     {
@@ -262,22 +262,22 @@ namespace SelfPaying
                     {
                         age = 0;
                     }
-                    mysql2.SetInsert("age", age.ToString(), "0");
-                    mysql2.SetInsert("identity", "一般人员", "0");
-                    mysql2.SetInsert("charge_type", dtt.Rows[0]["charge_type"].ToString(), "0");
+                    insertSql.SetInsert("age", age.ToString(), "0");
+                    insertSql.SetInsert("identity", "一般人员", "0");
+                    insertSql.SetInsert("charge_type", dtt.Rows[0]["charge_type"].ToString(), "0");
 
-                    mysql2.SetInsert("insurance_no", "", "0");
-                    mysql2.SetInsert("clinic_type", dt0.Rows[0]["CLINIC_TYPE"].ToString(), "0");
-                    mysql2.SetInsert("first_visit_indicator", "1", "0");
-                    mysql2.SetInsert("visit_dept", dt0.Rows[0]["clinic_dept"].ToString(), "0");
-                    mysql2.SetInsert("doctor", dt0.Rows[0]["doctor"].ToString(), "0");
-                    mysql2.SetInsert("registering_date", "to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");
+                    insertSql.SetInsert("insurance_no", "", "0");
+                    insertSql.SetInsert("clinic_type", dt0.Rows[0]["CLINIC_TYPE"].ToString(), "0");
+                    insertSql.SetInsert("first_visit_indicator", "1", "0");
+                    insertSql.SetInsert("visit_dept", dt0.Rows[0]["clinic_dept"].ToString(), "0");
+                    insertSql.SetInsert("doctor", dt0.Rows[0]["doctor"].ToString(), "0");
+                    insertSql.SetInsert("registering_date", "to_date('" + GetNowDate("yyyy/MM/dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss')", "2");
                     //注册费
                     DataRow[] drs = dt2.Select(" charge_item='挂号费' ");
                     float temp = 0f;
                     if (drs != null && drs.Length > 0)
                     {
-                        mysql2.SetInsert("regist_fee", drs[0]["price"].ToString(), "0");
+                        insertSql.SetInsert("regist_fee", drs[0]["price"].ToString(), "0");
                         try
                         {
                             temp += float.Parse(drs[0]["price"].ToString());
@@ -292,7 +292,7 @@ namespace SelfPaying
                     }
                     else
                     {
-                        mysql2.SetInsert("regist_fee", "0.00", "0");
+                        insertSql.SetInsert("regist_fee", "0.00", "0");
                     }
 
 
@@ -301,7 +301,7 @@ namespace SelfPaying
                     DataRow[] drs1 = dt2.Select(" charge_item='诊疗费' ");
                     if (drs1 != null && drs1.Length > 0)
                     {
-                        mysql2.SetInsert("clinic_fee", drs1[0]["price"].ToString(), "0");
+                        insertSql.SetInsert("clinic_fee", drs1[0]["price"].ToString(), "0");
                         try
                         {
                             temp += float.Parse(drs1[0]["price"].ToString());
@@ -316,28 +316,28 @@ namespace SelfPaying
                     }
                     else
                     {
-                        mysql2.SetInsert("clinic_fee", "0.00", "0");
+                        insertSql.SetInsert("clinic_fee", "0.00", "0");
                     }
 
-                    mysql2.SetInsert("registration_status", "0", "0");
-                    mysql2.SetInsert("other_fee", "0.00", "0");
-                    mysql2.SetInsert("clinic_charge", numberfee.ToString(), "0");
+                    insertSql.SetInsert("registration_status", "0", "0");
+                    insertSql.SetInsert("other_fee", "0.00", "0");
+                    insertSql.SetInsert("clinic_charge", numberfee.ToString(), "0");
                     string clinic_no = DateTime.Parse(strDate).ToString("yyyyMMdd") + dt3.Rows[0]["visit_no1"].ToString().PadLeft(4, '0');
-                    mysql2.SetInsert("CLINIC_NO", clinic_no, "0");
-                    mysql2.SetInsert("operator", strUserID, "0");
-                    mysql2.SetInsert("mode_code", "Z", "0");
-                    mysql2.SetInsert("card_name", "", "0");
-                    mysql2.SetInsert("mr_provided_indicator", "0", "0");
-                    mysql2.SetInsert("patient_source", "无", "0");
-                    mysql2.SetInsert("media_source", "无", "0");
+                    insertSql.SetInsert("CLINIC_NO", clinic_no, "0");
+                    insertSql.SetInsert("operator", strUserID, "0");
+                    insertSql.SetInsert("mode_code", "Z", "0");
+                    insertSql.SetInsert("card_name", "", "0");
+                    insertSql.SetInsert("mr_provided_indicator", "0", "0");
+                    insertSql.SetInsert("patient_source", "无", "0");
+                    insertSql.SetInsert("media_source", "无", "0");
 
-                    mysql2.SetInsert("clinic_self", "1", "0");
-                    mysql2.SetInsert("PAY_WAY", type, "0");
-                    mysql2.SetInsert("trade_no", "", "0");
-                    mysql2.SetInsert("fund_fee", "0.00", "0");
-                    mysql2.SetInsert("cash_fee", "0.00", "0");
-                    mysql2.SetInsert("self_fee", "0.00", "0");
-                    mysql2.SetInsert("insur_flag", "0", "0");
+                    insertSql.SetInsert("clinic_self", "1", "0");
+                    insertSql.SetInsert("PAY_WAY", type, "0");
+                    insertSql.SetInsert("trade_no", "", "0");
+                    insertSql.SetInsert("fund_fee", "0.00", "0");
+                    insertSql.SetInsert("cash_fee", "0.00", "0");
+                    insertSql.SetInsert("self_fee", "0.00", "0");
+                    insertSql.SetInsert("insur_flag", "0", "0");
                     string sqle = "select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + EscapeSql(strDate) + @"','yyyy/mm/dd')
                     and clinic_label = '" + EscapeSql(strLabel) + "' and visit_time_desc = '" + EscapeSql(strDesc) + @"'";
                     DataTable dte = ToOracle.ExecuteSqlToDT(sqle);
@@ -347,26 +347,26 @@ namespace SelfPaying
                         {
                             if (dte.Rows[0]["aa"].ToString().Equals(""))
                             {
-                                mysql2.SetInsert("serial_no_actual", "1", "1");
+                                insertSql.SetInsert("serial_no_actual", "1", "1");
                             }
                             else
                             {
-                                mysql2.SetInsert("serial_no_actual", dte.Rows[0]["aa"].ToString(), "1");
+                                insertSql.SetInsert("serial_no_actual", dte.Rows[0]["aa"].ToString(), "1");
                             }
                         }
                         else
                         {
-                            mysql2.SetInsert("serial_no_actual", "1", "1");
+                            insertSql.SetInsert("serial_no_actual", "1", "1");
                         }
                     }
                     else
                     {
-                        mysql2.SetInsert("serial_no_actual", "", "1");
+                        insertSql.SetInsert("serial_no_actual", "", "1");
                     }
 
 
                     List<string> listsql = new List<string>();
-                    listsql.Add(mysql2.GetInsert());
+                    listsql.Add(insertSql.GetInsert());
 
                     string sqlq1 = @"select *
                   from clinic_for_regist
@@ -460,34 +460,34 @@ namespace SelfPaying
                     }
 
                     //插入clinicResolve表优化挂号，加快查询速度
-                    mysql2 = new ToOraclSql();
-                    mysql2.SetTableName("TB_RegistrationResolve");
-                    mysql2.SetInsert("VISIT_DATE", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
+                    insertSql = new ToOraclSql();
+                    insertSql.SetTableName("TB_RegistrationResolve");
+                    insertSql.SetInsert("VISIT_DATE", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
                     switch (strDesc)
                     {
                         case "":
                         case "空":
-                            mysql2.SetInsert("VISIT_TEXT", "", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "", "0");
                             break;
                         case "昼夜":
-                            mysql2.SetInsert("VISIT_TEXT", "7:00-24:00", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "7:00-24:00", "0");
                             break;
                         case "上午":
-                            mysql2.SetInsert("VISIT_TEXT", "7:00-12:00", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "7:00-12:00", "0");
                             break;
                         case "白天":
-                            mysql2.SetInsert("VISIT_TEXT", "7:00-17:00", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "7:00-17:00", "0");
                             break;
                         case "下午":
-                            mysql2.SetInsert("VISIT_TEXT", "14:00-17:00", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "14:00-17:00", "0");
                             break;
                         case "停诊":
-                            mysql2.SetInsert("VISIT_TEXT", "0:00-0:00", "0");
+                            insertSql.SetInsert("VISIT_TEXT", "0:00-0:00", "0");
                             break;
                     }
 
-                    mysql2.SetInsert("VISIT_NO", dt3.Rows[0]["visit_no1"].ToString(), "1");
-                    listsql.Add(mysql2.GetInsert());
+                    insertSql.SetInsert("VISIT_NO", dt3.Rows[0]["visit_no1"].ToString(), "1");
+                    listsql.Add(insertSql.GetInsert());
 
                     ToOracleObj helper = new ToOracleObj();
                     //开始事务管理
