@@ -114,9 +114,9 @@ namespace SelfPaying
 
                     if (dt1.Rows[0]["registration_limits"] != null && dt1.Rows[0]["registration_limits"].ToString().Length > 0)
                     {
-                        string rn = dt1.Rows[0]["registration_num"].ToString();
-                        if (string.IsNullOrWhiteSpace(rn)) rn = "0";
-                        if (int.Parse(rn) >= int.Parse(dt1.Rows[0]["registration_limits"].ToString()))
+                        string registrationNum = dt1.Rows[0]["registration_num"].ToString();
+                        if (string.IsNullOrWhiteSpace(registrationNum)) registrationNum = "0";
+                        if (int.Parse(registrationNum) >= int.Parse(dt1.Rows[0]["registration_limits"].ToString()))
                         {
                             XmlElement resultCode = mytoXmlD.CreateNode("ResultCode", "-1");
                             mytoXmlD.SetNodeValue("response", resultCode);
@@ -379,10 +379,10 @@ namespace SelfPaying
                     {
 
 
-                        string ss = dt11.Rows[0]["APPOINTMENT_LIMITS"].ToString();
-                        string qq = dt11.Rows[0]["APPOINTMENT_NUM"].ToString();
-                        if (string.IsNullOrWhiteSpace(qq)) qq = "0";
-                        if (string.IsNullOrWhiteSpace(ss) || int.Parse(ss) > int.Parse(qq))
+                        string appointmentLimits = dt11.Rows[0]["APPOINTMENT_LIMITS"].ToString();
+                        string appointmentNum = dt11.Rows[0]["APPOINTMENT_NUM"].ToString();
+                        if (string.IsNullOrWhiteSpace(appointmentNum)) appointmentNum = "0";
+                        if (string.IsNullOrWhiteSpace(appointmentLimits) || int.Parse(appointmentLimits) > int.Parse(appointmentNum))
                         {
                             listsql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=nvl(APPOINTMENT_NUM,0)+1 
                     where  clinic_date = to_date('" + EscapeSql(strDate) + @"', 'YYYY-MM-DD')
@@ -556,11 +556,11 @@ namespace SelfPaying
                             XmlElement DoctorName = mytoXmlD.CreateNode("DoctorName", "");
                             mytoXmlD.SetNodeValue("response", DoctorName);
                         }
-                        string sqlq1000 = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + EscapeSql(strPatientID) + "' and card_no='" + EscapeSql(strCardNO) + "' and used_flag='0' and   visit_id='0'";
-                        DataTable dtqq1000 = ToOracle.ExecuteSqlToDT(sqlq1000);
-                        if (dtqq1000 != null && dtqq1000.Rows.Count > 0)
+                        string sqlBalance = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + EscapeSql(strPatientID) + "' and card_no='" + EscapeSql(strCardNO) + "' and used_flag='0' and   visit_id='0'";
+                        DataTable dtBalance = ToOracle.ExecuteSqlToDT(sqlBalance);
+                        if (dtBalance != null && dtBalance.Rows.Count > 0)
                         {
-                            XmlElement Balance = mytoXmlD.CreateNode("Balance", dtqq1000.Rows[0]["amount"].ToString());
+                            XmlElement Balance = mytoXmlD.CreateNode("Balance", dtBalance.Rows[0]["amount"].ToString());
                             mytoXmlD.SetNodeValue("response", Balance);
                         }
                         else
