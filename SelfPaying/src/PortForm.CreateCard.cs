@@ -176,10 +176,10 @@ namespace SelfPaying
                         bllOracl = new ToOraclSql();
                         bllOracl.SetTableName("prepayment_rcpt");
                         bllOracl.SetInsert("PATIENT_ID", dt.Rows[0]["PATIENT_ID"].ToString(), "0");
-                        string strTotalSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),6,'0') ORDERNUM FROM DUAL ";
-                        DataTable dtTotalNum = ToOracle.ExecuteSqlToDT(strTotalSql);
-                        bllOracl.SetInsert("RCPT_NO", "ZZ" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
-                        strTransSerialNum += "ZZ" + dtTotalNum.Rows[0]["ORDERNUM"] + ",";
+                        string strRcptNumSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),6,'0') ORDERNUM FROM DUAL ";
+                        DataTable dtRcptNum = ToOracle.ExecuteSqlToDT(strRcptNumSql);
+                        bllOracl.SetInsert("RCPT_NO", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "0");
+                        strTransSerialNum += "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"] + ",";
                         bllOracl.SetInsert("AMOUNT", strPayAmount, "0");
                         bllOracl.SetInsert("PAY_WAY", strPayType, "0");
                         bllOracl.SetInsert("BANK", strOpenBank, "0");
@@ -237,22 +237,22 @@ namespace SelfPaying
                                 bllOracl.SetInsert("PRE1_TIME", strResultList[7], "0");
                             }
 
-                            bllOracl.SetInsert("PRE1_RCPT_NO", "ZZ" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
-                            bllOracl.SetInsert("PRE1_ID", "ZZ" + dtTotalNum.Rows[0]["ORDERNUM"], "1");
+                            bllOracl.SetInsert("PRE1_RCPT_NO", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "0");
+                            bllOracl.SetInsert("PRE1_ID", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "1");
                             lstSql.Add(bllOracl.GetInsert());
                         }
                     }
                 }
                 else
                 {
-                    string strTotalSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),8,'0') ORDERNUM FROM DUAL  ";
+                    string strPatientNumSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),8,'0') ORDERNUM FROM DUAL  ";
 
-                    DataTable dtTotalNum = ToOracle.ExecuteSqlToDT(strTotalSql);
+                    DataTable dtPatientNum = ToOracle.ExecuteSqlToDT(strPatientNumSql);
 
                     bllOracl = new ToOraclSql();
                     bllOracl.SetTableName("pat_card_memo");
-                    bllOracl.SetInsert("PATIENT_ID", "Z" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
-                    strPatientNumber = "Z" + dtTotalNum.Rows[0]["ORDERNUM"];
+                    bllOracl.SetInsert("PATIENT_ID", "Z" + dtPatientNum.Rows[0]["ORDERNUM"], "0");
+                    strPatientNumber = "Z" + dtPatientNum.Rows[0]["ORDERNUM"];
                     bllOracl.SetInsert("CARD_NO", strCardNO, "0");
                     bllOracl.SetInsert("CARD_TYPE", strCardTypeValue, "0");
                     bllOracl.SetInsert("EXPIRATION_DATE", "sysdate", "2");
@@ -271,7 +271,7 @@ namespace SelfPaying
 
                     bllOracl = new ToOraclSql();
                     bllOracl.SetTableName("pat_master_index");
-                    bllOracl.SetInsert("patient_id", "Z" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
+                    bllOracl.SetInsert("patient_id", "Z" + dtPatientNum.Rows[0]["ORDERNUM"], "0");
                     bllOracl.SetInsert("name", strPatientName, "0");
                     bllOracl.SetInsert("next_of_kin_phone", strMobile, "0");
                     bllOracl.SetInsert("sex", strPatientSexValue, "0");
@@ -287,7 +287,7 @@ namespace SelfPaying
 
                     bllOracl = new ToOraclSql();
                     bllOracl.SetTableName("medical_card_memo");
-                    bllOracl.SetInsert("PATIENT_ID", "Z" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
+                    bllOracl.SetInsert("PATIENT_ID", "Z" + dtPatientNum.Rows[0]["ORDERNUM"], "0");
                     bllOracl.SetInsert("CARD_NO", strCardNO, "0");
                     bllOracl.SetInsert("CARD_TYPE", strCardTypeValue, "0");
                     bllOracl.SetInsert("EXPIRATION_DATE", "TO_DATE('2099-01-01','yyyy-MM-dd')",
@@ -372,11 +372,11 @@ namespace SelfPaying
 
                         bllOracl = new ToOraclSql();
                         bllOracl.SetTableName("prepayment_rcpt");
-                        bllOracl.SetInsert("PATIENT_ID", "Z" + dtTotalNum.Rows[0]["ORDERNUM"], "0");
-                        string strTotalSql1 = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),6,'0') ORDERNUM FROM DUAL ";
-                        DataTable dtTotalNum1 = ToOracle.ExecuteSqlToDT(strTotalSql1);
-                        bllOracl.SetInsert("RCPT_NO", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "0");
-                        strTransSerialNum += "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"] + ",";
+                        bllOracl.SetInsert("PATIENT_ID", "Z" + dtPatientNum.Rows[0]["ORDERNUM"], "0");
+                        string strRcptNumSql = @"SELECT  LPAD(TO_CHAR(sq_patid.nextval),6,'0') ORDERNUM FROM DUAL ";
+                        DataTable dtRcptNum = ToOracle.ExecuteSqlToDT(strRcptNumSql);
+                        bllOracl.SetInsert("RCPT_NO", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "0");
+                        strTransSerialNum += "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"] + ",";
                         bllOracl.SetInsert("AMOUNT", strPayAmount, "0");
                         bllOracl.SetInsert("PAY_WAY", strPayType, "0");
                         bllOracl.SetInsert("BANK", strOpenBank, "0");
@@ -433,8 +433,8 @@ namespace SelfPaying
                                 bllOracl.SetInsert("PRE1_DATE", strResultList[6], "0");
                                 bllOracl.SetInsert("PRE1_TIME", strResultList[7], "0");
                             }
-                            bllOracl.SetInsert("PRE1_RCPT_NO", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "0");
-                            bllOracl.SetInsert("PRE1_ID", "ZZ" + dtTotalNum1.Rows[0]["ORDERNUM"], "1");
+                            bllOracl.SetInsert("PRE1_RCPT_NO", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "0");
+                            bllOracl.SetInsert("PRE1_ID", "ZZ" + dtRcptNum.Rows[0]["ORDERNUM"], "1");
                             lstSql.Add(bllOracl.GetInsert());
                         }
                     }
