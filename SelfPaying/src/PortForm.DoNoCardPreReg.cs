@@ -58,13 +58,11 @@ namespace SelfPaying
                 string str1 = " select * from clinic_for_regist " +
                                  " where clinic_date=to_date('" + EscapeSql(strDate) + "','yyyy-mm-dd') and clinic_label='"
                                  + EscapeSql(strLabel) + "' and time_desc='" + EscapeSql(strDesc) + "'";
-                DataTable dt1 = null;
-                dt1 = ToOracle.ExecuteSqlToDT(str1);
+                DataTable dt1 = ToOracle.ExecuteSqlToDT(str1);
                 string sqlq0 = @"  select * from  CLINIC_INDEX a left join DEPT_DICT b
                             on(a.clinic_dept = b.dept_code)
                             where clinic_label = '" + EscapeSql(strLabel) + @"'";
-                DataTable dt0 = null;
-                dt0 = ToOracle.ExecuteSqlToDT(sqlq0);
+                DataTable dt0 = ToOracle.ExecuteSqlToDT(sqlq0);
 
                 if (dt0 == null || dt0.Rows.Count <= 0)
                 {
@@ -106,8 +104,7 @@ namespace SelfPaying
                 string sqlq2 = @"SELECT  B.PRICE,A.CHARGE_ITEM,A.CLINIC_TYPE FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
                             ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSql(dt0.Rows[0]["CLINIC_TYPE"].ToString()) + @"' 
                             and stop_date is null";
-                DataTable dt2 = null;
-                dt2 = ToOracle.ExecuteSqlToDT(sqlq2);
+                DataTable dt2 = ToOracle.ExecuteSqlToDT(sqlq2);
                 if (dt1 != null && dt1.Rows.Count > 0)
                 {
                     //返回值
@@ -194,8 +191,7 @@ namespace SelfPaying
                         return strReturn;
                     }
                     string str = "select  * from pat_card_memo  where patient_id='" + EscapeSql(strPatientID) + "'";
-                    DataTable dtt = null;
-                    dtt = ToOracle.ExecuteSqlToDT(str);
+                    DataTable dtt = ToOracle.ExecuteSqlToDT(str);
                     if (dtt == null || dtt.Rows.Count <= 0)
                     {
 
@@ -242,8 +238,7 @@ namespace SelfPaying
                     insertSql.SetTableName("clinic_master");
                     insertSql.SetInsert("visit_date", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
                     string str3 = "select outpadm.visit_no.nextval  visit_no1 from dual";
-                    DataTable dt3 = null;
-                    dt3 = ToOracle.ExecuteSqlToDT(str3);
+                    DataTable dt3 = ToOracle.ExecuteSqlToDT(str3);
                     visit_noT = dt3.Rows[0]["visit_no1"].ToString();
                     insertSql.SetInsert("visit_no", visit_noT, "2");
                     insertSql.SetInsert("clinic_label", strLabel, "0");
@@ -373,8 +368,7 @@ namespace SelfPaying
                  where clinic_date = to_date('" + EscapeSql(strDate) + @"', 'yyyy/mm/dd')
                    and clinic_label = '" + EscapeSql(strLabel) + @"'
                    and time_desc = '" + EscapeSql(strDesc) + @"'";
-                    DataTable dt11 = null;
-                    dt11 = ToOracle.ExecuteSqlToDT(sqlq1);
+                    DataTable dt11 = ToOracle.ExecuteSqlToDT(sqlq1);
                     if (dt11 != null && dt11.Rows.Count > 0)
                     {
 
