@@ -53,7 +53,7 @@ namespace SelfPaying
                 XmlNodeList xmlRecList = classRecXml.GetNodes("Request/List/Item");
 
                 //金额
-                string payTypeName = "0";
+                string amount = "0";
 
                 string remark = "自微信";
 
@@ -63,7 +63,7 @@ namespace SelfPaying
                 {
                     if (node.Name.ToString().Equals("Amount"))
                     {
-                        payTypeName = node.InnerText.ToString();
+                        amount = node.InnerText.ToString();
                     }
                     if (node.Name.ToString() == "PayTypeID")
                     {
@@ -100,9 +100,9 @@ namespace SelfPaying
                     }
                 }
 
-                if (decimal.Parse(payTypeName) <= 0)
+                if (decimal.Parse(amount) <= 0)
                 {
-                    throw new ArgumentOutOfRangeException("Amount", payTypeName, "金额必须大于零！");
+                    throw new ArgumentOutOfRangeException("Amount", amount, "金额必须大于零！");
                 }
 
                 //检索患者信息
@@ -120,17 +120,16 @@ namespace SelfPaying
                 if (patlist != null && patlist.Rows.Count > 0)
                 {
                     //检测卡剩余余额
-                    var sql1 = $@" select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt   where patient_id='{patlist.Rows[0]["patient_id"].ToString()}' and card_no='{cardNOSql}'  and used_flag='0' and   visit_id='0'";
-                    DataTable accountbalance = ToOracle.ExecuteSqlToDT(sql1);
-                    if (accountbalance != null && accountbalance.Rows.Count > 0 && decimal.Parse(accountbalance.Rows[0]["amount"].ToString()) >= decimal.Parse(payTypeName))
+                    var balanceSql = $@" select  (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt   where patient_id='{patlist.Rows[0]["patient_id"].ToString()}' and card_no='{cardNOSql}'  and used_flag='0' and   visit_id='0'";
+                    DataTable accountbalance = ToOracle.ExecuteSqlToDT(balanceSql);
+                    if (accountbalance != null && accountbalance.Rows.Count > 0 && decimal.Parse(accountbalance.Rows[0]["amount"].ToString()) >= decimal.Parse(amount))
                     {
                         var sqlArr = new List<string>();
-                        var totalcost = decimal.Parse(payTypeName);
-                        var CostTotal = totalcost;
+                        var remainingCost = decimal.Parse(amount);
 
                         //检测数据
-                        var sql2 = $@" select  * from  prepayment_rcpt   where patient_id='{patlist.Rows[0]["patient_id"].ToString()}' and card_no='{cardNOSql}'  and  amount>0 and used_flag='0' and   visit_id='0' order by  transact_date";
-                        DataTable Accountlist = ToOracle.ExecuteSqlToDT(sql2);
+                        var prepaySql = $@" select  * from  prepayment_rcpt   where patient_id='{patlist.Rows[0]["patient_id"].ToString()}' and card_no='{cardNOSql}'  and  amount>0 and used_flag='0' and   visit_id='0' order by  transact_date";
+                        DataTable Accountlist = ToOracle.ExecuteSqlToDT(prepaySql);
 
                         //预缴金
                         if (payTypeID.Equals("2"))
@@ -138,10 +137,10 @@ namespace SelfPaying
                             for (int i = 0; i < Accountlist.Rows.Count; i++)
                             {
                                 DataRow dr = Accountlist.Rows[i];
-                                if (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) >= CostTotal)
+                                if (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) >= remainingCost)
                                 {
                                     sqlArr.Add("update prepayment_rcpt  set used_flag='1' where rcpt_no='" + dr["rcpt_no"].ToString() + "' and patient_id='" + dr["patient_id"].ToString() + "'  and   visit_id='0'");
-                                    if (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) > CostTotal)
+                                    if (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) > remainingCost)
                                     {
                                         var numberBegin = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
                                         DataTable numRcptBegin = ToOracle.ExecuteSqlToDT(numberBegin);
@@ -150,7 +149,7 @@ namespace SelfPaying
                                         insertPayBa.SetTableName("prepayment_rcpt");     //设置数据库表名
                                         insertPayBa.SetInsert("PATIENT_ID", patlist.Rows[0]["patient_id"].ToString(), "0");
                                         insertPayBa.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(numRcptBegin.Rows[0]["rmnu"].ToString(), 6), "0");
-                                        insertPayBa.SetInsert("AMOUNT", (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) - CostTotal).ToString(), "0");
+                                        insertPayBa.SetInsert("AMOUNT", (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) - remainingCost).ToString(), "0");
                                         insertPayBa.SetInsert("TRANSACT_TYPE", "结余", "0");
                                         insertPayBa.SetInsert("pay_way", remark, "0");   //收款方式
                                         insertPayBa.SetInsert("TRANSACT_DATE", "SYSDATE", "2");  //收款日期
@@ -164,7 +163,7 @@ namespace SelfPaying
                                 }
                                 else
                                 {
-                                    CostTotal = CostTotal - decimal.Parse(dr["AMOUNT"].ToString());
+                                    remainingCost = remainingCost - decimal.Parse(dr["AMOUNT"].ToString());
                                     sqlArr.Add("update prepayment_rcpt  set used_flag='1' where rcpt_no='" + dr["rcpt_no"].ToString() + "' and patient_id='" + dr["patient_id"].ToString() + "' and   visit_id='0'");
                                 }
                             }
@@ -176,7 +175,7 @@ namespace SelfPaying
                             insertConsume.SetTableName("prepayment_rcpt");     //设置数据库表名
                             insertConsume.SetInsert("PATIENT_ID", patlist.Rows[0]["patient_id"].ToString(), "0");
                             insertConsume.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(numRcptFY.Rows[0]["rmnu"].ToString(), 6), "0");
-                            insertConsume.SetInsert("AMOUNT", "-" + payTypeName, "0");
+                            insertConsume.SetInsert("AMOUNT", "-" + amount, "0");
                             insertConsume.SetInsert("TRANSACT_TYPE", "结算", "0"); //销账
                             insertConsume.SetInsert("PAY_WAY", remark, "0");
                             insertConsume.SetInsert("TRANSACT_DATE", "SYSDATE", "2");  //收款日期
@@ -200,8 +199,8 @@ namespace SelfPaying
                         insertRcpt.SetInsert("CHARGE_TYPE", patlist.Rows[0]["CHARGE_TYPE"].ToString(), "0");
                         insertRcpt.SetInsert("UNIT_IN_CONTRACT", "1", "0");
                         insertRcpt.SetInsert("VISIT_DATE", "TO_DATE('" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + "','yyyy/MM/dd hh24:mi:ss')", "2");  //收款日期
-                        insertRcpt.SetInsert("TOTAL_COSTS", payTypeName, "0");
-                        insertRcpt.SetInsert("TOTAL_CHARGES", payTypeName, "0");
+                        insertRcpt.SetInsert("TOTAL_COSTS", amount, "0");
+                        insertRcpt.SetInsert("TOTAL_CHARGES", amount, "0");
                         insertRcpt.SetInsert("OPERATOR_NO", userID, "1"); //收款员
                         sqlArr.Add(insertRcpt.GetInsert());
 
@@ -210,7 +209,7 @@ namespace SelfPaying
                         insertRcpt.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(numRcpt.Rows[0]["rmnu"].ToString(), 6), "0");
                         insertRcpt.SetInsert("PAYMENT_NO", "1", "0");
                         insertRcpt.SetInsert("MONEY_TYPE", remark, "0");
-                        insertRcpt.SetInsert("PAYMENT_AMOUNT", payTypeName, "0");
+                        insertRcpt.SetInsert("PAYMENT_AMOUNT", amount, "0");
                         insertRcpt.SetInsert("REFUNDED_AMOUNT", "0.00", "0");
                         insertRcpt.SetInsert("PREPAY_NO", "", "0");
                         insertRcpt.SetInsert("YJ_FLAG", "", "0");
@@ -231,8 +230,8 @@ namespace SelfPaying
                         insertRcpt.SetInsert("AMOUNT", "1.00", "0");
                         insertRcpt.SetInsert("UNITS", "本", "0");
                         insertRcpt.SetInsert("PERFORMED_BY", "0107", "0");
-                        insertRcpt.SetInsert("COSTS", payTypeName, "0");
-                        insertRcpt.SetInsert("CHARGES", payTypeName, "0");
+                        insertRcpt.SetInsert("COSTS", amount, "0");
+                        insertRcpt.SetInsert("CHARGES", amount, "0");
                         insertRcpt.SetInsert("CONFIRMED_OPERATOR", "", "0");
                         insertRcpt.SetInsert("CONFIRMED_DATETIME", "", "0");
                         insertRcpt.SetInsert("INVOICE_NO", "", "0");
@@ -241,7 +240,7 @@ namespace SelfPaying
                         insertRcpt.SetInsert("CLASS_ON_RECKONING", "028", "0");
                         insertRcpt.SetInsert("SUBJ_CODE", "220", "0");
                         insertRcpt.SetInsert("PRICE_QUOTIETY", "1.0000", "0");
-                        insertRcpt.SetInsert("ITEM_PRICE", payTypeName, "0");
+                        insertRcpt.SetInsert("ITEM_PRICE", amount, "0");
                         insertRcpt.SetInsert("ORDER_NO", "", "0");
                         insertRcpt.SetInsert("SUB_ORDER_NO", "", "0");
                         insertRcpt.SetInsert("PRINTED_RCPT_NO", "", "0");
@@ -301,7 +300,7 @@ namespace SelfPaying
                             classXml.SetNodeValue("response", DoctorID2);
                             XmlElement DoctortName2 = classXml.CreateNode("DoctortName", "");
                             classXml.SetNodeValue("response", DoctortName2);
-                            DataTable Accountlist2 = ToOracle.ExecuteSqlToDT(sql1);
+                            DataTable Accountlist2 = ToOracle.ExecuteSqlToDT(balanceSql);
                             if (Accountlist2 != null && Accountlist2.Rows.Count > 0)
                             {
                                 XmlElement Cost = classXml.CreateNode("Cost", Accountlist2.Rows[0]["amount"].ToString());
