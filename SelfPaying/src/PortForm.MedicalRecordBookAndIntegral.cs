@@ -432,9 +432,9 @@ namespace SelfPaying
                 //收费员
                 string userID = classRecXml.GetFirstValue("request/UserID");
                 string sql = $@"select  sysdate as systemdate from dual";
-                DataTable patlist = ToOracle.ExecuteSqlToDT(sql);
+                DataTable dtTime = ToOracle.ExecuteSqlToDT(sql);
 
-                if (patlist != null && patlist.Rows.Count > 0)
+                if (dtTime != null && dtTime.Rows.Count > 0)
                 {
                     XmlElement ResultCode = classXml.CreateNode("ResultCode", "0");
                     classXml.SetNodeValue("response", ResultCode);
@@ -500,9 +500,9 @@ namespace SelfPaying
                 //收费员
                 string userID = classRecXml.GetFirstValue("request/UserID");
                 string sql = $@"select  sysdate as systemdate from dual";
-                DataTable patlist = ToOracle.ExecuteSqlToDT(sql);
+                DataTable dtTime = ToOracle.ExecuteSqlToDT(sql);
 
-                if (patlist != null && patlist.Rows.Count > 0)
+                if (dtTime != null && dtTime.Rows.Count > 0)
                 {
                     XmlElement ResultCode = classXml.CreateNode("ResultCode", "0");
                     classXml.SetNodeValue("response", ResultCode);
@@ -529,7 +529,7 @@ namespace SelfPaying
                     XmlElement totCost = classXml.CreateNode("totCost", "");
                     classXml.SetNodeValue("response", totCost);
                     XmlElement List = classXml.CreateNode("List", null);
-                    for (int i = 0; i < patlist.Rows.Count; i++)
+                    for (int i = 0; i < dtTime.Rows.Count; i++)
                     {
                         XmlElement Item = classXml.CreateNode("Item", null);
 
