@@ -503,9 +503,9 @@ namespace SelfPaying
                 // End is the page length and both bounds are inclusive, so Start=1 and End=10
                 // select rows numbered 1 through 10. A non-numeric or missing Start or
                 // End makes int.Parse throw, which the catch block turns into a -1 reply.
-                string endss = (int.Parse(Start) + int.Parse(End) - 1).ToString();
+                string endRow = (int.Parse(Start) + int.Parse(End) - 1).ToString();
 
-                string countTimeStan;
+                string pageSql;
                 // Type "1" selects items of class A or B. Any other value, including a missing
                 // one, selects every class except A and B. Type.Equals throws if the Type element
                 // is absent, and the catch block then reports a system error.
@@ -514,32 +514,32 @@ namespace SelfPaying
                     // rownum is assigned inside the subquery before the outer filter runs.
                     // Filtering on rownum directly with a lower bound above 1 would return no
                     // rows, which is why the numbering is wrapped and filtered on RN outside.
-                    countTimeStan = "select  * from (   SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS='A' or  ITEM_CLASS='B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL)  where rn>=" + Start + " and rn<=" + endss + "";
+                    pageSql = "select  * from (   SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS='A' or  ITEM_CLASS='B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL)  where rn>=" + Start + " and rn<=" + endRow + "";
                 }
                 else
                 {
-                    countTimeStan = "select  * from (   SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS<>'A' AND  ITEM_CLASS<>'B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL)  where rn>=" + Start + " and rn<=" + endss + "";
+                    pageSql = "select  * from (   SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS<>'A' AND  ITEM_CLASS<>'B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL)  where rn>=" + Start + " and rn<=" + endRow + "";
                 }
-                DataTable TimeStan = ToOracle.ExecuteSqlToDT(countTimeStan);
-                string countTime;
+                DataTable dtPage = ToOracle.ExecuteSqlToDT(pageSql);
+                string countSql;
                 // The count query branches on Type as the page query above does.
                 if (Type.Equals("1"))
                 {
-                    countTime = "  SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS='A' or  ITEM_CLASS='B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL";
+                    countSql = "  SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS='A' or  ITEM_CLASS='B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL";
                 }
                 else
                 {
-                    countTime = "SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS<>'A' AND  ITEM_CLASS<>'B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL";
+                    countSql = "SELECT   price_list.*,rownum RN FROM  price_list  WHERE  (ITEM_CLASS<>'A' AND  ITEM_CLASS<>'B') AND INPUT_CODE LIKE '%" + PYCode + "%' AND STOP_DATE IS NULL";
                 }
                 // This query has no row bounds, so Count reports every matching item while
                 // ReturnQty reports only the rows on the requested page.
-                DataTable Time = ToOracle.ExecuteSqlToDT(countTime);
+                DataTable dtAll = ToOracle.ExecuteSqlToDT(countSql);
 
 
 
 
                 ///0:成功    -1:没有
-                if (TimeStan != null && TimeStan.Rows.Count > 0)
+                if (dtPage != null && dtPage.Rows.Count > 0)
                 {
                     XmlElement TransCodes = x.CreateNode("TransCode", "7001");
                     x.SetNodeValue("response", TransCodes);
@@ -547,40 +547,40 @@ namespace SelfPaying
                     x.SetNodeValue("response", ResultCodes);
                     XmlElement ErrorMsges = x.CreateNode("ErrorMsg", "成功查询医院收费项目信息！");
                     x.SetNodeValue("response", ErrorMsges);
-                    // Time is read without a null check. A null result from the count query throws
+                    // dtAll is read without a null check. A null result from the count query throws
                     // here and falls into the catch block.
-                    XmlElement Counts = x.CreateNode("Count", Time.Rows.Count.ToString());
+                    XmlElement Counts = x.CreateNode("Count", dtAll.Rows.Count.ToString());
                     x.SetNodeValue("response", Counts);
-                    XmlElement ReturnQty = x.CreateNode("ReturnQty", TimeStan.Rows.Count.ToString());
+                    XmlElement ReturnQty = x.CreateNode("ReturnQty", dtPage.Rows.Count.ToString());
                     x.SetNodeValue("response", ReturnQty);
                     XmlElement ListElement = x.CreateNode("List");
-                    for (int i = 0; i < TimeStan.Rows.Count; i++)
+                    for (int i = 0; i < dtPage.Rows.Count; i++)
                     {
                         XmlElement Item2 = x.CreateNode("Item");
-                        XmlElement Code = x.CreateNode("Code", TimeStan.Rows[i]["ITEM_CODE"].ToString());
+                        XmlElement Code = x.CreateNode("Code", dtPage.Rows[i]["ITEM_CODE"].ToString());
                         Item2.AppendChild(Code);
 
-                        XmlElement Name = x.CreateNode("Name", TimeStan.Rows[i]["ITEM_NAME"].ToString());
+                        XmlElement Name = x.CreateNode("Name", dtPage.Rows[i]["ITEM_NAME"].ToString());
                         Item2.AppendChild(Name);
 
-                        XmlElement NameInitials = x.CreateNode("NameInitials", TimeStan.Rows[i]["INPUT_CODE"].ToString());
+                        XmlElement NameInitials = x.CreateNode("NameInitials", dtPage.Rows[i]["INPUT_CODE"].ToString());
                         Item2.AppendChild(NameInitials);
 
                         // Factory and Specification are both filled from ITEM_SPEC.
-                        XmlElement Factory = x.CreateNode("Factory", TimeStan.Rows[i]["ITEM_SPEC"].ToString());
+                        XmlElement Factory = x.CreateNode("Factory", dtPage.Rows[i]["ITEM_SPEC"].ToString());
                         Item2.AppendChild(Factory);
 
                         // DrugType is always the fixed text 无, whatever row is read.
                         XmlElement DrugType = x.CreateNode("DrugType", "无");
                         Item2.AppendChild(DrugType);
 
-                        XmlElement Unit = x.CreateNode("Unit", TimeStan.Rows[i]["UNITS"].ToString());
+                        XmlElement Unit = x.CreateNode("Unit", dtPage.Rows[i]["UNITS"].ToString());
                         Item2.AppendChild(Unit);
 
-                        XmlElement Specification = x.CreateNode("Specification", TimeStan.Rows[i]["ITEM_SPEC"].ToString());
+                        XmlElement Specification = x.CreateNode("Specification", dtPage.Rows[i]["ITEM_SPEC"].ToString());
                         Item2.AppendChild(Specification);
 
-                        XmlElement Price = x.CreateNode("Price", TimeStan.Rows[i]["PRICE"].ToString());
+                        XmlElement Price = x.CreateNode("Price", dtPage.Rows[i]["PRICE"].ToString());
                         Item2.AppendChild(Price);
 
                         ListElement.AppendChild(Item2);
