@@ -34,15 +34,15 @@ namespace SelfPaying
             x.CreatXml();
             try
             {
-                ToXML x7000 = new ToXML();
+                ToXML xmlRequest = new ToXML();
                 // Request paths here are lowercase "request/", while QueryDrugList reads
                 // "Request/". XPath matching is case-sensitive, so the two operations expect
                 // different root names.
-                x7000.CreatXml(strXML);
-                string TransCode = x7000.GetFirstValue("request/TransCode");
-                string ReportID = x7000.GetFirstValue("request/ReportID");
-                string ReportNum = x7000.GetFirstValue("request/ReportNum");
-                string UserID = x7000.GetFirstValue("request/UserID");
+                xmlRequest.CreatXml(strXML);
+                string TransCode = xmlRequest.GetFirstValue("request/TransCode");
+                string ReportID = xmlRequest.GetFirstValue("request/ReportID");
+                string ReportNum = xmlRequest.GetFirstValue("request/ReportNum");
+                string UserID = xmlRequest.GetFirstValue("request/UserID");
 
 
                 // This query only checks that the database answers. Its one row decides whether
@@ -281,11 +281,11 @@ namespace SelfPaying
             x.CreatXml();
             try
             {
-                ToXML x7001 = new ToXML();
-                x7001.CreatXml(strXML);
-                string TransCode = x7001.GetFirstValue("request/TransCode");
-                string ReportID = x7001.GetFirstValue("request/ReportID");
-                string UserID = x7001.GetFirstValue("request/UserID");
+                ToXML xmlRequest = new ToXML();
+                xmlRequest.CreatXml(strXML);
+                string TransCode = xmlRequest.GetFirstValue("request/TransCode");
+                string ReportID = xmlRequest.GetFirstValue("request/ReportID");
+                string UserID = xmlRequest.GetFirstValue("request/UserID");
                 string SQL = "select  sysdate as systemdate from dual";
 
                 // Success depends only on the database answering the time query. ReportID and
@@ -333,16 +333,16 @@ namespace SelfPaying
             x.CreatXml();
             try
             {
-                ToXML x7002 = new ToXML();
-                x7002.CreatXml(strXML);
-                string TransCode = x7002.GetFirstValue("request/TransCode");
-                string RecordDate = x7002.GetFirstValue("request/RecordDate");
+                ToXML xmlRequest = new ToXML();
+                xmlRequest.CreatXml(strXML);
+                string TransCode = xmlRequest.GetFirstValue("request/TransCode");
+                string RecordDate = xmlRequest.GetFirstValue("request/RecordDate");
                 // GetNodes is called for its side effect of filling objNodes, which the loop below
                 // iterates.
-                x7002.GetNodes("request/List");
+                xmlRequest.GetNodes("request/List");
                 // The values read in each iteration are local to that pass and are not stored, so
                 // an empty or absent List still reaches the reply below.
-                foreach (XmlNode node in x7002.objNodes)
+                foreach (XmlNode node in xmlRequest.objNodes)
                 {
                     // Each attribute is read through the indexer. A List element missing any of
                     // these attributes yields null, so .Value throws and the whole upload is
@@ -419,19 +419,19 @@ namespace SelfPaying
             x.CreatXml();
             try
             {
-                ToXML x7003 = new ToXML();
-                x7003.CreatXml(strXML);
-                string TransCode = x7003.GetFirstValue("request/TransCode");
+                ToXML xmlRequest = new ToXML();
+                xmlRequest.CreatXml(strXML);
+                string TransCode = xmlRequest.GetFirstValue("request/TransCode");
 
-                string TransNO = x7003.GetFirstValue("request/TransNO");
-                string TransDate = x7003.GetFirstValue("request/TransDate");
-                string PaperType = x7003.GetFirstValue("request/PaperType");
-                string PrintType = x7003.GetFirstValue("request/PrintType");
-                string OperType = x7003.GetFirstValue("request/OperType");
-                string OperCode = x7003.GetFirstValue("request/OperCode");
-                string BussType = x7003.GetFirstValue("request/BussType");
-                string FileUrl = x7003.GetFirstValue("request/FileUrl");
-                string UserID = x7003.GetFirstValue("request/UserID");
+                string TransNO = xmlRequest.GetFirstValue("request/TransNO");
+                string TransDate = xmlRequest.GetFirstValue("request/TransDate");
+                string PaperType = xmlRequest.GetFirstValue("request/PaperType");
+                string PrintType = xmlRequest.GetFirstValue("request/PrintType");
+                string OperType = xmlRequest.GetFirstValue("request/OperType");
+                string OperCode = xmlRequest.GetFirstValue("request/OperCode");
+                string BussType = xmlRequest.GetFirstValue("request/BussType");
+                string FileUrl = xmlRequest.GetFirstValue("request/FileUrl");
+                string UserID = xmlRequest.GetFirstValue("request/UserID");
 
                 // The request values read above are not used. The outcome depends only on whether
                 // the time query returns a row.
@@ -487,14 +487,14 @@ namespace SelfPaying
             x.CreatXml();
             try
             {
-                ToXML x7004 = new ToXML();
-                x7004.CreatXml(strXML);
-                string TransCode = x7004.GetFirstValue("Request/TransCode");
-                string PYCode = x7004.GetFirstValue("Request/PYCode");
-                string Type = x7004.GetFirstValue("Request/Type");
-                string Start = x7004.GetFirstValue("Request/Start");
-                string End = x7004.GetFirstValue("Request/End");
-                string UserID = x7004.GetFirstValue("Request/UserID");
+                ToXML xmlRequest = new ToXML();
+                xmlRequest.CreatXml(strXML);
+                string TransCode = xmlRequest.GetFirstValue("Request/TransCode");
+                string PYCode = xmlRequest.GetFirstValue("Request/PYCode");
+                string Type = xmlRequest.GetFirstValue("Request/Type");
+                string Start = xmlRequest.GetFirstValue("Request/Start");
+                string End = xmlRequest.GetFirstValue("Request/End");
+                string UserID = xmlRequest.GetFirstValue("Request/UserID");
 
                 // Each single quote is doubled because PYCode is placed inside a quoted SQL
                 // literal below. A missing PYCode becomes an empty string, so LIKE '%%' matches
