@@ -43,10 +43,10 @@ namespace SelfPaying
 
                 // This query returns the database system date, normally one row. That row count
                 // sets how many Item elements follow. No column of the result is read.
-                string sqlPatQuery =
+                string sqlTime =
                     "select  sysdate as systemdate from dual";
-                DataTable dtPat = ToOracle.ExecuteSqlToDT(sqlPatQuery);
-                if (dtPat != null && dtPat.Rows.Count > 0)
+                DataTable dtTime = ToOracle.ExecuteSqlToDT(sqlTime);
+                if (dtTime != null && dtTime.Rows.Count > 0)
                 {
                     
                     
@@ -62,7 +62,7 @@ namespace SelfPaying
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
                     // One Item is written per result row. Its child elements carry empty values;
                     // no row data is copied into them.
-                    for(int i = 0; i < dtPat.Rows.Count; i++)
+                    for(int i = 0; i < dtTime.Rows.Count; i++)
                     {
                         System.Xml.XmlElement AccLogendata = toXML.CreateNode("Item", "");
                         System.Xml.XmlElement InvoiceNO = toXML.CreateNode("InvoiceNO", "");
