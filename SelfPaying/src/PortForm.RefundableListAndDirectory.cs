@@ -226,8 +226,7 @@ namespace SelfPaying
                                      and CLINIC_DATE <=
                                          to_date('" + DateTime.Parse(EndDate).ToString("yyyy/MM/dd") + @"', 'yyyy/mm/dd')
                                      and doctor is not null";
-                DataTable dt = null;
-                dt = ToOracle.ExecuteSqlToDT(sql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 // An empty result is reported as "-1" with a failure message, not as a successful
                 // empty list.
                 if (dt != null && dt.Rows.Count > 0)
@@ -359,8 +358,7 @@ namespace SelfPaying
                 // Only rows with outp_or_inp equal to '0' are returned; per the success message,
                 // these are the outpatient departments.
                 string sql = @"    select  * from  DEPT_DICT  where outp_or_inp='0'";
-                DataTable dt = null;
-                dt = ToOracle.ExecuteSqlToDT(sql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 // With no matching department, the answer is "-1" plus one Item with empty
                 // DepartmentID and DepartmentName.
                 if (dt != null && dt.Rows.Count > 0)
@@ -454,8 +452,7 @@ namespace SelfPaying
                              select * from STAFF_DICT left join DEPT_DICT
                              on  (STAFF_DICT.Dept_Code=DEPT_DICT.DEPT_CODE)
                                where job='医生'  and user_name is not null ";
-                DataTable dt = null;
-                dt = ToOracle.ExecuteSqlToDT(sql);
+                DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     System.Xml.XmlElement responseCode = toXML.CreateNode("ResultCode", "1");
