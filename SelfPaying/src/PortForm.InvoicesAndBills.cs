@@ -27,7 +27,7 @@ namespace SelfPaying
                 // Parsing happens inside the try block, so malformed request XML ends up in the
                 // catch handler and is reported as a system error, not as a SOAP fault.
                 objXml.CreatXml(strXML);
-                string srtTransCode = objXml.GetFirstValue("request/TransCode");
+                string strTransCode = objXml.GetFirstValue("request/TransCode");
                 //交易编码
 
                 string strPatientId = objXml.GetFirstValue("request/PatientID");
@@ -285,7 +285,7 @@ namespace SelfPaying
             {
                 ToXML objXml = new ToXML();
                 objXml.CreatXml(strXML);
-                string srtTransCode = objXml.GetFirstValue("request/TransCode");
+                string strTransCode = objXml.GetFirstValue("request/TransCode");
                 //交易编码
                 string strPatientId = objXml.GetFirstValue("request/PatientID");
                 //病人标识
@@ -357,7 +357,7 @@ namespace SelfPaying
             {
                 ToXML objXml = new ToXML();
                 objXml.CreatXml(strXML);
-                string srtTransCode = objXml.GetFirstValue("request/TransCode");
+                string strTransCode = objXml.GetFirstValue("request/TransCode");
                 //交易编码
                 string strZ001 = objXml.GetFirstValue("request/Z001");
                 //账套编码
@@ -429,7 +429,7 @@ namespace SelfPaying
             {
                 ToXML objXml = new ToXML();
                 objXml.CreatXml(strXML);
-                string srtTransCode = objXml.GetFirstValue("request/TransCode");
+                string strTransCode = objXml.GetFirstValue("request/TransCode");
                 //交易编码
                 string billDate = objXml.GetFirstValue("request/BillDate");
                 //交易日期
@@ -537,7 +537,7 @@ namespace SelfPaying
             {
                 ToXML objXml = new ToXML();
                 objXml.CreatXml(strXML);
-                string srtTransCode = objXml.GetFirstValue("request/TransCode");
+                string strTransCode = objXml.GetFirstValue("request/TransCode");
                 //交易编码
 
                 string billDate = objXml.GetFirstValue("request/BillDate");
