@@ -57,11 +57,11 @@ namespace SelfPaying
                     // ResultCode "0" means success and "-1" means failure or exception. The kiosk
                     // relies on these codes, and ErrorMsg is placed right after ResultCode in
                     // every branch.
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "0");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "0");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "成功查询患者未打印门诊清单的详细信息！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "成功查询患者未打印门诊清单的详细信息！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                     // List is built fully in memory and attached to response only after all Items
                     // are filled, so it follows ResultCode and ErrorMsg in the output.
@@ -166,11 +166,11 @@ namespace SelfPaying
                 {
                     // This branch runs when the database check returns nothing. It still sends one
                     // Item with empty children so the reply keeps the same structure as a success.
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "查询患者未打印门诊清单的详细信息失败！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "查询患者未打印门诊清单的详细信息失败！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                     // This template mirrors the success Item field for field. It keeps a -1 reply
                     // valid for a client that always reads List/Item.
@@ -262,13 +262,13 @@ namespace SelfPaying
                 // Any exception, including bad request XML, ends here. The reply uses the same
                 // code as the database failure, so callers can only tell the two apart by
                 // ErrorMsg.
-                XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                startXML.SetNodeValue("response", itemCode);
+                XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                startXML.SetNodeValue("response", resultCode);
 
                 // exp.ToString() adds the exception type, message and stack trace to the reply
                 // text, which can make ErrorMsg long.
-                XmlElement itemValue = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
-                startXML.SetNodeValue("response", itemValue);
+                XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
+                startXML.SetNodeValue("response", errorMsg);
 
                 // The empty Item is repeated here so that even an exception reply has the full
                 // List/Item shape.
@@ -386,20 +386,20 @@ namespace SelfPaying
                 if ((dt != null) && (dt.Rows.Count > 0))
                 {
 
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "0");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "0");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "成功更新门诊病历打印状态！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "成功更新门诊病历打印状态！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                 }
                 else
                 {
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "更新门诊病历打印状态失败！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "更新门诊病历打印状态失败！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                 }
 
@@ -409,11 +409,11 @@ namespace SelfPaying
 
                 // An exception produces ResultCode -1 with the full exception text, the same
                 // convention as the other methods.
-                XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                startXML.SetNodeValue("response", itemCode);
+                XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                startXML.SetNodeValue("response", resultCode);
 
-                XmlElement itemValue = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
-                startXML.SetNodeValue("response", itemValue);
+                XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
+                startXML.SetNodeValue("response", errorMsg);
 
             }
 
@@ -448,11 +448,11 @@ namespace SelfPaying
                 if ((dt != null) && (dt.Rows.Count > 0))
                 {
 
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "0");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "0");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "成功获取发票打印列表！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "成功获取发票打印列表！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                     // List follows ResultCode and ErrorMsg. The dual check returns one row, so on
                     // success the List holds exactly one Item.
@@ -483,11 +483,11 @@ namespace SelfPaying
                 }
                 else
                 {
-                    XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                    startXML.SetNodeValue("response", itemCode);
+                    XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                    startXML.SetNodeValue("response", resultCode);
 
-                    XmlElement itemValue = startXML.CreateNode("ErrorMsg", "获取发票打印列表失败！");
-                    startXML.SetNodeValue("response", itemValue);
+                    XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "获取发票打印列表失败！");
+                    startXML.SetNodeValue("response", errorMsg);
 
                     // This failure reply keeps one empty Item with the five invoice fields so the
                     // structure matches the success reply.
@@ -514,11 +514,11 @@ namespace SelfPaying
             catch (Exception exp)
             {
 
-                XmlElement itemCode = startXML.CreateNode("ResultCode", "-1");
-                startXML.SetNodeValue("response", itemCode);
+                XmlElement resultCode = startXML.CreateNode("ResultCode", "-1");
+                startXML.SetNodeValue("response", resultCode);
 
-                XmlElement itemValue = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
-                startXML.SetNodeValue("response", itemValue);
+                XmlElement errorMsg = startXML.CreateNode("ErrorMsg", "系统错误：" + exp.ToString());
+                startXML.SetNodeValue("response", errorMsg);
 
                 // On an exception, the same empty Item template is sent so the List/Item path
                 // exists in every reply.
