@@ -142,8 +142,8 @@ namespace SelfPaying
                                     sqlArr.Add("update prepayment_rcpt  set used_flag='1' where rcpt_no='" + dr["rcpt_no"].ToString() + "' and patient_id='" + dr["patient_id"].ToString() + "'  and   visit_id='0'");
                                     if (decimal.Parse(Accountlist.Rows[i]["amount"].ToString()) > remainingCost)
                                     {
-                                        var numberBegin = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
-                                        DataTable numRcptBegin = ToOracle.ExecuteSqlToDT(numberBegin);
+                                        var balanceSeqSql = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
+                                        DataTable numRcptBegin = ToOracle.ExecuteSqlToDT(balanceSeqSql);
 
                                         ToOraclSql insertPayBa = new ToOraclSql(); //新建对象
                                         insertPayBa.SetTableName("prepayment_rcpt");     //设置数据库表名
@@ -168,8 +168,8 @@ namespace SelfPaying
                                 }
                             }
 
-                            var numberFY = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
-                            DataTable numRcptFY = ToOracle.ExecuteSqlToDT(numberFY);
+                            var consumeSeqSql = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
+                            DataTable numRcptFY = ToOracle.ExecuteSqlToDT(consumeSeqSql);
 
                             ToOraclSql insertConsume = new ToOraclSql();
                             insertConsume.SetTableName("prepayment_rcpt");     //设置数据库表名
@@ -187,8 +187,8 @@ namespace SelfPaying
                         }
 
                         //获取RCPT_NO
-                        var number = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
-                        DataTable numRcpt = ToOracle.ExecuteSqlToDT(number);
+                        var rcptSeqSql = "SELECT  SEQ_RCPT_ZZJ.NEXTVAL rmnu from dual";
+                        DataTable numRcpt = ToOracle.ExecuteSqlToDT(rcptSeqSql);
                         ToOraclSql insertRcpt = new ToOraclSql(); //新建对象
                         insertRcpt.SetTableName("outp_rcpt_master");     //设置数据库表名
                         insertRcpt.SetInsert("RCPT_NO", "ZA" + SystemGetID.Get36Coding(numRcpt.Rows[0]["rmnu"].ToString(), 6), "0");
