@@ -29,7 +29,7 @@ namespace SelfPaying
                 AddLog.AddTxt(Regex.Replace(strXML.ToString(), "<password>.*?</password>", "<password>******</password>", RegexOptions.Singleline), "参数", "BillAccountMz");
                 string requestId = request.GetFirstValue("request/invoker/requestid");                 //Requestid
                 string password = request.GetFirstValue("request/invoker/password");                 //password
-                string patientId = SqlText(request.GetFirstValue("request/requestdata/patientid"));   //卡号
+                string patientId = EscapeSqlLiteral(request.GetFirstValue("request/requestdata/patientid"));   //卡号
                 string visited = request.GetFirstValue("request/requestdata/visited");
                 request.GetNodes("request/requestdata/prescriptions/prescriptionrow");
                 XmlNodeList list = request.objNodes;
@@ -40,9 +40,9 @@ namespace SelfPaying
                     try
                     {
                         if (cfh.Equals(""))
-                            cfh = cfh + "'" + SqlText(node1.FirstChild.FirstChild.Value.ToString()) + "'";
+                            cfh = cfh + "'" + EscapeSqlLiteral(node1.FirstChild.FirstChild.Value.ToString()) + "'";
                         else
-                            cfh = cfh + ",'" + SqlText(node1.FirstChild.FirstChild.Value.ToString()) + "'";
+                            cfh = cfh + ",'" + EscapeSqlLiteral(node1.FirstChild.FirstChild.Value.ToString()) + "'";
 
                     }
                     catch (Exception) { }
@@ -200,7 +200,7 @@ namespace SelfPaying
                         tmpsql.SetInsert("COSTS", tmprow["COSTS"].ToString(), "0");
                         tmpsql.SetInsert("PAYMENTS", tmprow["CHARGES"].ToString(), "0");
                         tmpsql.SetInsert("ORDERED_BY", tmprow["ordered_by_dept"].ToString(), "0");
-                        string ysHftSql = "select* from STAFF_DICT where name = '" + SqlText(tmprow["ordered_by_doctor"].ToString()) + "'";
+                        string ysHftSql = "select* from STAFF_DICT where name = '" + EscapeSqlLiteral(tmprow["ordered_by_doctor"].ToString()) + "'";
                         DataTable tsDt = null;
                         tsDt = ToOracle.ExecuteSqlToDT(ysHftSql);
                         if (tsDt != null && tsDt.Rows.Count > 0)
@@ -337,7 +337,7 @@ namespace SelfPaying
                     tmpsql.SetInsert("flag", "0", "0");
                     tmpsql.SetInsert("repetition", "1", "0");
                     string ppsql = " SELECT  * FROM    PRICE_LIST  where (sysdate <= STOP_DATE Or STOP_DATE Is null) and SYSDATE >= START_DATE " +
-                        string.Format("  and item_code='{0}' and item_spec='{1}' and units = '{2}'", SqlText(mdrow["drug_code"].ToString()), SqlText(mdrow["item_spec"].ToString()), SqlText(mdrow["units"].ToString()));
+                        string.Format("  and item_code='{0}' and item_spec='{1}' and units = '{2}'", EscapeSqlLiteral(mdrow["drug_code"].ToString()), EscapeSqlLiteral(mdrow["item_spec"].ToString()), EscapeSqlLiteral(mdrow["units"].ToString()));
                     DataTable ppDTable = null;
                     ppDTable = ToOracle.ExecuteSqlToDT(ppsql);
                     if (ppDTable != null &&

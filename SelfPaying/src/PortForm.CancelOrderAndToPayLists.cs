@@ -35,7 +35,7 @@ namespace SelfPaying
                 {
                     string strVisitDate = stroderno.Substring(0, 8);
                     string strVisitNo = stroderno.Substring(8, stroderno.Length - 8);
-                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}' and registration_status<>'4'", SqlText(strVisitDate), SqlText(strVisitNo));
+                    string sql = string.Format(" select * from    clinic_master where visit_date = to_date('{0}', 'yyyy/mm/dd') and VISIT_NO = '{1}' and registration_status<>'4'", EscapeSqlLiteral(strVisitDate), EscapeSqlLiteral(strVisitNo));
                     SystemModel.DisposeModel.AddLog.AddTxt("在退号表中增加一条记录" + sql, "先查询获取数据", "CancelOrder");
                     DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql);
                     if (gdt.Rows.Count > 0)
@@ -60,7 +60,7 @@ namespace SelfPaying
 
                     }
 
-                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + SqlText(strVisitDate) + "','yyyy/mm/dd') and visit_no='" + SqlText(strVisitNo) + "' and registration_status<>'4' ";
+                    string sql_1 = "update clinic_master set registration_status='4', RETURNED_DATE= to_date('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','yyyy/mm/dd hh24:mi:ss') where visit_date=to_date('" + EscapeSqlLiteral(strVisitDate) + "','yyyy/mm/dd') and visit_no='" + EscapeSqlLiteral(strVisitNo) + "' and registration_status<>'4' ";
                     SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号", "CancelOrder");
                     int updateCount = SystemModel.DisposeModel.ToOracle.ExecuteSqlIn(sql_1);
                     SystemModel.DisposeModel.AddLog.AddTxt("修改clinic_master表语句" + sql_1, "取消挂号" + updateCount, "CancelOrder");
@@ -193,7 +193,7 @@ namespace SelfPaying
                         on (clinic_master.visit_date = outp_presc.visit_date and
                            clinic_master.visit_no = outp_presc.visit_no)
                      where charge_indicator = 0
-                       and patient_id = '" + SqlText(PatientID) + @"'
+                       and patient_id = '" + EscapeSqlLiteral(PatientID) + @"'
                     union 
                     select distinct clinic_master.*
                       from clinic_master
@@ -201,7 +201,7 @@ namespace SelfPaying
                         on (clinic_master.visit_date = outp_treat_rec.visit_date and
                            clinic_master.visit_no = outp_treat_rec.visit_no)
                      where charge_indicator = 0
-                       and patient_id = '" + SqlText(PatientID) + @"'";
+                       and patient_id = '" + EscapeSqlLiteral(PatientID) + @"'";
 
                 DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(StrSql);
                 //查询到了数据
@@ -247,7 +247,7 @@ namespace SelfPaying
                             Item.AppendChild(PactCode);
                         }
                         //科室编码
-                        string deptSql = "SELECT * FROM DEPT_DICT WHERE DEPT_CODE='" + SqlText(gdt.Rows[i]["VISIT_DEPT"].ToString()) + "'";
+                        string deptSql = "SELECT * FROM DEPT_DICT WHERE DEPT_CODE='" + EscapeSqlLiteral(gdt.Rows[i]["VISIT_DEPT"].ToString()) + "'";
                         DataTable dtDept = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(deptSql);
                         XmlElement DepartmentID = strXMLOUt.CreateNode("DepartmentID", dtDept.Rows[0]["DEPT_CODE"].ToString());
                         Item.AppendChild(DepartmentID);
@@ -256,7 +256,7 @@ namespace SelfPaying
                         XmlElement DepartmentName = strXMLOUt.CreateNode("DepartmentName", dtDept.Rows[0]["DEPT_NAME"].ToString());
                         Item.AppendChild(DepartmentName);
 
-                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + SqlText(gdt.Rows[i]["DOCTOR"].ToString()) + "' ";
+                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + EscapeSqlLiteral(gdt.Rows[i]["DOCTOR"].ToString()) + "' ";
                         DataTable dtDoctor = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(doctorSql);
                         if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
@@ -292,8 +292,8 @@ namespace SelfPaying
                                                 on (clinic_master.visit_date = outp_presc.visit_date and
                                                    clinic_master.visit_no = outp_presc.visit_no)
                                              where charge_indicator = 0
-                                               and patient_id = '" + SqlText(PatientID) + @"'
-                                               and clinic_no = '" + SqlText(gdt.Rows[i]["CLINIC_NO"].ToString()) + @"'
+                                               and patient_id = '" + EscapeSqlLiteral(PatientID) + @"'
+                                               and clinic_no = '" + EscapeSqlLiteral(gdt.Rows[i]["CLINIC_NO"].ToString()) + @"'
                                             union all
                                             select sum(round(CHARGES,2)) charges
                                               from clinic_master
@@ -301,8 +301,8 @@ namespace SelfPaying
                                                 on (clinic_master.visit_date = outp_treat_rec.visit_date and
                                                    clinic_master.visit_no = outp_treat_rec.visit_no)
                                              where charge_indicator = 0
-                                               and patient_id = '" + SqlText(PatientID) + @"'
-                                               and clinic_no = '" + SqlText(gdt.Rows[i]["CLINIC_NO"].ToString()) + @"')";
+                                               and patient_id = '" + EscapeSqlLiteral(PatientID) + @"'
+                                               and clinic_no = '" + EscapeSqlLiteral(gdt.Rows[i]["CLINIC_NO"].ToString()) + @"')";
                         DataTable dtCharges = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(chargeSql);
                         if (dtCharges != null && dtCharges.Rows.Count > 0)
                         {
@@ -459,13 +459,13 @@ namespace SelfPaying
                                 on (a.visit_date = c.visit_date and a.visit_no = c.visit_no)
                               left join dept_dict d
                                 on (b.ordered_by_dept = d.dept_code)
-                             where c.patient_id = '" + SqlText(PatientID) + @"'
-                               and c.CLINIC_NO = '" + SqlText(RegisterNO) + "' AND a.charge_indicator = '0' group by presc_no";
+                             where c.patient_id = '" + EscapeSqlLiteral(PatientID) + @"'
+                               and c.CLINIC_NO = '" + EscapeSqlLiteral(RegisterNO) + "' AND a.charge_indicator = '0' group by presc_no";
                 DataTable gdt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(StrSql);
                 //查询到了数据
                 if (gdt != null && gdt.Rows.Count > 0)
                 {
-                    string strsql1 = "select  * from   pat_card_memo  where  patient_id='" + SqlText(PatientID) + "'";
+                    string strsql1 = "select  * from   pat_card_memo  where  patient_id='" + EscapeSqlLiteral(PatientID) + "'";
                     DataTable gdt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strsql1);
                     if (gdt1.Rows.Count == 0) gdt1.Rows.Add(gdt1.NewRow());
                     XmlElement ResultCode = strXMLOUt.CreateNode("ResultCode", "0");

@@ -56,12 +56,12 @@ namespace SelfPaying
                 #endregion
                 float numberfee = 0;
                 string str1 = " select * from clinic_for_regist " +
-                                 " where clinic_date=to_date('" + EscapeSql(strDate) + "','yyyy-mm-dd') and clinic_label='"
-                                 + EscapeSql(strLabel) + "' and time_desc='" + EscapeSql(strDesc) + "'";
+                                 " where clinic_date=to_date('" + EscapeSqlLiteral(strDate) + "','yyyy-mm-dd') and clinic_label='"
+                                 + EscapeSqlLiteral(strLabel) + "' and time_desc='" + EscapeSqlLiteral(strDesc) + "'";
                 DataTable dt1 = ToOracle.ExecuteSqlToDT(str1);
                 string sqlq0 = @"  select * from  CLINIC_INDEX a left join DEPT_DICT b
                             on(a.clinic_dept = b.dept_code)
-                            where clinic_label = '" + EscapeSql(strLabel) + @"'";
+                            where clinic_label = '" + EscapeSqlLiteral(strLabel) + @"'";
                 DataTable dt0 = ToOracle.ExecuteSqlToDT(sqlq0);
 
                 if (dt0 == null || dt0.Rows.Count <= 0)
@@ -102,7 +102,7 @@ namespace SelfPaying
                     return strReturn;
                 }
                 string sqlq2 = @"SELECT  B.PRICE,A.CHARGE_ITEM,A.CLINIC_TYPE FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSql(dt0.Rows[0]["CLINIC_TYPE"].ToString()) + @"' 
+                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(dt0.Rows[0]["CLINIC_TYPE"].ToString()) + @"' 
                             and stop_date is null";
                 DataTable dt2 = ToOracle.ExecuteSqlToDT(sqlq2);
                 if (dt1 != null && dt1.Rows.Count > 0)
@@ -190,7 +190,7 @@ namespace SelfPaying
                         AddLog.AddTxt("接口名称：DoPreReg入参：" + MaskPassword(strXML) + "出参：" + mytoXmlD.GetXmlString(), "接口出入参", "Log");
                         return strReturn;
                     }
-                    string str = "select  * from pat_card_memo  where patient_id='" + EscapeSql(strPatientID) + "'";
+                    string str = "select  * from pat_card_memo  where patient_id='" + EscapeSqlLiteral(strPatientID) + "'";
                     DataTable dtt = ToOracle.ExecuteSqlToDT(str);
                     if (dtt == null || dtt.Rows.Count <= 0)
                     {
@@ -236,7 +236,7 @@ namespace SelfPaying
                     ToOraclSql insertSql = new ToOraclSql();
 
                     insertSql.SetTableName("clinic_master");
-                    insertSql.SetInsert("visit_date", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
+                    insertSql.SetInsert("visit_date", "to_date('" + EscapeSqlLiteral(strDate) + "','YYYY/MM/DD')", "2");
                     string str3 = "select outpadm.visit_no.nextval  visit_no1 from dual";
                     DataTable dt3 = ToOracle.ExecuteSqlToDT(str3);
                     visit_noT = dt3.Rows[0]["visit_no1"].ToString();
@@ -333,8 +333,8 @@ namespace SelfPaying
                     insertSql.SetInsert("cash_fee", "0.00", "0");
                     insertSql.SetInsert("self_fee", "0.00", "0");
                     insertSql.SetInsert("insur_flag", "0", "0");
-                    string sqle = "select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + EscapeSql(strDate) + @"','yyyy/mm/dd')
-                    and clinic_label = '" + EscapeSql(strLabel) + "' and visit_time_desc = '" + EscapeSql(strDesc) + @"'";
+                    string sqle = "select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + EscapeSqlLiteral(strDate) + @"','yyyy/mm/dd')
+                    and clinic_label = '" + EscapeSqlLiteral(strLabel) + "' and visit_time_desc = '" + EscapeSqlLiteral(strDesc) + @"'";
                     DataTable dte = ToOracle.ExecuteSqlToDT(sqle);
                     if (DateTime.Parse(strDate).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd")))
                     {
@@ -365,9 +365,9 @@ namespace SelfPaying
 
                     string sqlq1 = @"select *
                   from clinic_for_regist
-                 where clinic_date = to_date('" + EscapeSql(strDate) + @"', 'yyyy/mm/dd')
-                   and clinic_label = '" + EscapeSql(strLabel) + @"'
-                   and time_desc = '" + EscapeSql(strDesc) + @"'";
+                 where clinic_date = to_date('" + EscapeSqlLiteral(strDate) + @"', 'yyyy/mm/dd')
+                   and clinic_label = '" + EscapeSqlLiteral(strLabel) + @"'
+                   and time_desc = '" + EscapeSqlLiteral(strDesc) + @"'";
                     DataTable dt11 = ToOracle.ExecuteSqlToDT(sqlq1);
                     if (dt11 != null && dt11.Rows.Count > 0)
                     {
@@ -379,8 +379,8 @@ namespace SelfPaying
                         if (string.IsNullOrWhiteSpace(appointmentLimits) || int.Parse(appointmentLimits) > int.Parse(appointmentNum))
                         {
                             listsql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=nvl(APPOINTMENT_NUM,0)+1 
-                    where  clinic_date = to_date('" + EscapeSql(strDate) + @"', 'YYYY-MM-DD')
-                    AND CLINIC_LABEL = '" + EscapeSql(strLabel) + "' AND TIME_DESC = '" + EscapeSql(strDesc) + "'");
+                    where  clinic_date = to_date('" + EscapeSqlLiteral(strDate) + @"', 'YYYY-MM-DD')
+                    AND CLINIC_LABEL = '" + EscapeSqlLiteral(strLabel) + "' AND TIME_DESC = '" + EscapeSqlLiteral(strDesc) + "'");
                         }
                         else
                         {
@@ -456,7 +456,7 @@ namespace SelfPaying
                     //插入clinicResolve表优化挂号，加快查询速度
                     insertSql = new ToOraclSql();
                     insertSql.SetTableName("TB_RegistrationResolve");
-                    insertSql.SetInsert("VISIT_DATE", "to_date('" + EscapeSql(strDate) + "','YYYY/MM/DD')", "2");
+                    insertSql.SetInsert("VISIT_DATE", "to_date('" + EscapeSqlLiteral(strDate) + "','YYYY/MM/DD')", "2");
                     switch (strDesc)
                     {
                         case "":
@@ -490,7 +490,7 @@ namespace SelfPaying
                     helper.CloseDB();
                     if (flag >= 0)
                     {
-                        string sqlq = "select  * from  clinic_master  where patient_id='" + EscapeSql(strPatientID) + "' and visit_date=to_date('" + EscapeSql(strDate) + "','yyyy-mm-dd') and clinic_label='" + EscapeSql(strLabel) + "' and visit_time_desc='" + EscapeSql(strDesc) + @"'  and visit_no='" + visit_noT + "'";
+                        string sqlq = "select  * from  clinic_master  where patient_id='" + EscapeSqlLiteral(strPatientID) + "' and visit_date=to_date('" + EscapeSqlLiteral(strDate) + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlLiteral(strLabel) + "' and visit_time_desc='" + EscapeSqlLiteral(strDesc) + @"'  and visit_no='" + visit_noT + "'";
                         DataTable dt1q = ToOracle.ExecuteSqlToDT(sqlq);
 
                         //回写
@@ -518,7 +518,7 @@ namespace SelfPaying
                         mytoXmlD.SetNodeValue("response", result7);
                         XmlElement result8 = mytoXmlD.CreateNode("FeeItem", dt1q.Rows[0]["CLINIC_LABEL"].ToString());
                         mytoXmlD.SetNodeValue("response", result8);
-                        string sqldu = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + EscapeSql(dt1q.Rows[0]["CLINIC_LABEL"].ToString()) + "'";
+                        string sqldu = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + EscapeSqlLiteral(dt1q.Rows[0]["CLINIC_LABEL"].ToString()) + "'";
                         DataTable dtdu = ToOracle.ExecuteSqlToDT(sqldu);
                         if (dtdu != null && dtdu.Rows.Count > 0)
                         {
@@ -534,7 +534,7 @@ namespace SelfPaying
                             XmlElement result10 = mytoXmlD.CreateNode("DepartmentAddress", "");
                             mytoXmlD.SetNodeValue("response", result10);
                         }
-                        string sqld = "select * from STAFF_DICT where USER_NAME = '" + EscapeSql(dt1q.Rows[0]["DOCTOR"].ToString()) + @"' and dept_code = '" + EscapeSql(dt1q.Rows[0]["VISIT_DEPT"].ToString()) + @"'";
+                        string sqld = "select * from STAFF_DICT where USER_NAME = '" + EscapeSqlLiteral(dt1q.Rows[0]["DOCTOR"].ToString()) + @"' and dept_code = '" + EscapeSqlLiteral(dt1q.Rows[0]["VISIT_DEPT"].ToString()) + @"'";
                         DataTable dtq = ToOracle.ExecuteSqlToDT(sqld);
                         if (dtq != null && dtq.Rows.Count > 0)
                         {
@@ -550,7 +550,7 @@ namespace SelfPaying
                             XmlElement DoctorName = mytoXmlD.CreateNode("DoctorName", "");
                             mytoXmlD.SetNodeValue("response", DoctorName);
                         }
-                        string sqlBalance = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + EscapeSql(strPatientID) + "' and card_no='" + EscapeSql(strCardNO) + "' and used_flag='0' and   visit_id='0'";
+                        string sqlBalance = "select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt  where patient_id='" + EscapeSqlLiteral(strPatientID) + "' and card_no='" + EscapeSqlLiteral(strCardNO) + "' and used_flag='0' and   visit_id='0'";
                         DataTable dtBalance = ToOracle.ExecuteSqlToDT(sqlBalance);
                         if (dtBalance != null && dtBalance.Rows.Count > 0)
                         {
@@ -671,11 +671,6 @@ namespace SelfPaying
             return strReturn;
 
 
-        }
-
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
 
         #endregion

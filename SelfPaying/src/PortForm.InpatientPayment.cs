@@ -143,7 +143,7 @@ namespace SelfPaying
 
                     //病人ID   住院号查询  成功条件
                     string sqlvisitid = @"select * from  pat_master_index  left join  pat_visit  
-                                            on (pat_master_index.patient_id=pat_visit.patient_id)  where  pat_master_index.inp_no='" + EscapeSql(InPatientID) + @"'   and    DISCHARGE_DATE_TIME      is   null order by  VISIT_ID  desc ";
+                                            on (pat_master_index.patient_id=pat_visit.patient_id)  where  pat_master_index.inp_no='" + EscapeSqlLiteral(InPatientID) + @"'   and    DISCHARGE_DATE_TIME      is   null order by  VISIT_ID  desc ";
 
                     DataTable dtvisitid = DisposeModel.ToOracle.ExecuteSqlToDT(sqlvisitid);
 
@@ -156,7 +156,7 @@ namespace SelfPaying
 
                         var sql1 = new ToOraclSql();
                         sql1.SetTableName("prepayment_rcpt");
-                        sql1.SetInsert("PATIENT_ID", @"(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSql(InPatientID) + @"')", "2");
+                        sql1.SetInsert("PATIENT_ID", @"(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSqlLiteral(InPatientID) + @"')", "2");
 
 
 
@@ -236,7 +236,7 @@ namespace SelfPaying
                     //查询账户余额
 
                     string sqlma = @"select  (case when sum(amount) is null then 0 else  sum(amount) end)  
-                        amount  from  prepayment_rcpt  where PATIENT_ID=(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSql(InPatientID) + @"') and used_flag='0' and  TRANSACT_TYPE<>'作废' AND VISIT_ID>0  ";
+                        amount  from  prepayment_rcpt  where PATIENT_ID=(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSqlLiteral(InPatientID) + @"') and used_flag='0' and  TRANSACT_TYPE<>'作废' AND VISIT_ID>0  ";
 
                     DataTable dtma = DisposeModel.ToOracle.ExecuteSqlToDT(sqlma);
                     if (dtma != null && dtma.Rows.Count > 0)
@@ -319,9 +319,9 @@ namespace SelfPaying
                 var EndDate = xmlOut.GetFirstValue("Request/EndDate");//结束时间
                 var UserID = xmlOut.GetFirstValue("Request/UserID");//终端ID
 
-                string sqlIn = @"SELECT  * FROM  prepayment_rcpt  WHERE PATIENT_ID=(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSql(InPatientCardNO) + @"')
-                                AND TRANSACT_DATE>=TO_DATE('" + EscapeSql(StartDate) + @" 00:00:00','yyyy-mm-dd hh24:mi:ss') 
-                                AND TRANSACT_DATE<=TO_DATE('" + EscapeSql(EndDate) + @" 23:59:59','yyyy-mm-dd hh24:mi:ss') and   used_flag='0' and   visit_id<>'0' ";
+                string sqlIn = @"SELECT  * FROM  prepayment_rcpt  WHERE PATIENT_ID=(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSqlLiteral(InPatientCardNO) + @"')
+                                AND TRANSACT_DATE>=TO_DATE('" + EscapeSqlLiteral(StartDate) + @" 00:00:00','yyyy-mm-dd hh24:mi:ss') 
+                                AND TRANSACT_DATE<=TO_DATE('" + EscapeSqlLiteral(EndDate) + @" 23:59:59','yyyy-mm-dd hh24:mi:ss') and   used_flag='0' and   visit_id<>'0' ";
 
                 DataTable dt = DisposeModel.ToOracle.ExecuteSqlToDT(sqlIn);
 
@@ -803,7 +803,7 @@ namespace SelfPaying
                                        and a.PATIENT_ID =
                                            (select patient_id
                                               from pat_master_index
-                                             where inp_no = '" + EscapeSql(InPatientCardNO) + @"')
+                                             where inp_no = '" + EscapeSqlLiteral(InPatientCardNO) + @"')
                                        and ADMISSION_DATE_TIME >=
                                            to_date('" + DateTime.Parse(StartDate).ToString("yyyy/MM/dd 00:00:01") + @"',
                                                    'yyyy/MM/dd hh24:mi:ss')
@@ -844,7 +844,7 @@ namespace SelfPaying
                         //判断打印  0不能打印   1可以打印
                         string sqlprt = @"select * from INP_BILL_DETAIL_PRINT  where patient_id=(select patient_id
                                               from pat_master_index
-                                             where inp_no = '" + EscapeSql(InPatientCardNO) + @"')";
+                                             where inp_no = '" + EscapeSqlLiteral(InPatientCardNO) + @"')";
 
                         DataTable dtprt = DisposeModel.ToOracle.ExecuteSqlToDT(sqlprt);
 

@@ -11,11 +11,6 @@ namespace SelfPaying
 {
     public partial class PortForm : System.Web.Services.WebService
     {
-        private static string SqlEscape(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         #region 无卡预约挂号查询(3030)
         /// <summary>
         /// 无卡预约挂号查询
@@ -72,7 +67,7 @@ namespace SelfPaying
                 string EndDate = toxml.GetFirstValue("Request/EndDate");//结束时间
                 string UserID = toxml.GetFirstValue("Request/UserID");//用户ID
 
-                string strSql = @" select * from clinic_master WHERE PATIENT_ID in (select  patient_id from  pat_card_memo  where  id_no='"+ SqlEscape(CardID) + "') AND VISIT_DATE>=TO_DATE('"+SqlEscape(StartDate)+"','yyyy-mm-dd') and VISIT_DATE<= TO_DATE('"+SqlEscape(EndDate)+ "', 'yyyy-mm-dd') and mode_code='Z' and registration_status='0'";
+                string strSql = @" select * from clinic_master WHERE PATIENT_ID in (select  patient_id from  pat_card_memo  where  id_no='"+ EscapeSqlLiteral(CardID) + "') AND VISIT_DATE>=TO_DATE('"+EscapeSqlLiteral(StartDate)+"','yyyy-mm-dd') and VISIT_DATE<= TO_DATE('"+EscapeSqlLiteral(EndDate)+ "', 'yyyy-mm-dd') and mode_code='Z' and registration_status='0'";
                 
                 DataTable dtClinicMaster = ToOracle.ExecuteSqlToDT(strSql);
                 if (dtClinicMaster != null && dtClinicMaster.Rows.Count > 0)
@@ -86,7 +81,7 @@ namespace SelfPaying
                     {
                         DataRow dr = dtClinicMaster.Rows[i];
                         XmlElement item = tx.CreateNode("Item", null);
-                        string sql = "select  * from  DEPT_DICT where dept_code='" + SqlEscape(dr["VISIT_DEPT"].ToString()) + "'";
+                        string sql = "select  * from  DEPT_DICT where dept_code='" + EscapeSqlLiteral(dr["VISIT_DEPT"].ToString()) + "'";
                         DataTable dt = ToOracle.ExecuteSqlToDT(sql);
                         if (dt != null && dt.Rows.Count > 0)
                         {
@@ -104,7 +99,7 @@ namespace SelfPaying
                         item.AppendChild(BookDate);
                         XmlElement Noon = tx.CreateNode("Noon", dr["VISIT_TIME_DESC"].ToString());
                         item.AppendChild(Noon);
-                        string sqlDoctor = "SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + SqlEscape(dr["DOCTOR"].ToString()) + "'";
+                        string sqlDoctor = "SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + EscapeSqlLiteral(dr["DOCTOR"].ToString()) + "'";
                         DataTable dtDoctor = ToOracle.ExecuteSqlToDT(sqlDoctor);
                         if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
@@ -119,7 +114,7 @@ namespace SelfPaying
                         XmlElement RegLevelName = tx.CreateNode("RegLevelName", dr["CLINIC_TYPE"].ToString());
                         item.AppendChild(RegLevelName);
                         string sqlFee = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlEscape(dr["CLINIC_TYPE"].ToString()) + "' AND A.CHARGE_ITEM='挂号费' and stop_date is null";
+                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(dr["CLINIC_TYPE"].ToString()) + "' AND A.CHARGE_ITEM='挂号费' and stop_date is null";
                         DataTable dtFee = ToOracle.ExecuteSqlToDT(sqlFee);
                         if (dtFee != null && dtFee.Rows.Count > 0)
                         {
@@ -133,7 +128,7 @@ namespace SelfPaying
                         }
  
                         string sqlDiagfee = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlEscape(dr["CLINIC_TYPE"].ToString()) + "' AND A.CHARGE_ITEM='诊疗费' and stop_date is null";
+                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(dr["CLINIC_TYPE"].ToString()) + "' AND A.CHARGE_ITEM='诊疗费' and stop_date is null";
                         DataTable dtDiagfee = ToOracle.ExecuteSqlToDT(sqlDiagfee);
                         if (dtDiagfee != null && dtDiagfee.Rows.Count > 0)
                         {

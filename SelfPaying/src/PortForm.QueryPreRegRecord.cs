@@ -47,7 +47,7 @@ namespace SelfPaying
                 #endregion
 
                 #region SQL查询预约数据
-                string strSql = @" select * from clinic_master WHERE PATIENT_ID='" + SqlText(PatientID) + @"' AND VISIT_DATE>=TO_DATE('" + SqlText(StartDate) + @"','yyyy-mm-dd') and VISIT_DATE<= TO_DATE('" + SqlText(EndDate) + @"', 'yyyy-mm-dd') and mode_code='Z' and registration_status='0'";
+                string strSql = @" select * from clinic_master WHERE PATIENT_ID='" + EscapeSqlLiteral(PatientID) + @"' AND VISIT_DATE>=TO_DATE('" + EscapeSqlLiteral(StartDate) + @"','yyyy-mm-dd') and VISIT_DATE<= TO_DATE('" + EscapeSqlLiteral(EndDate) + @"', 'yyyy-mm-dd') and mode_code='Z' and registration_status='0'";
                 DataTable dt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strSql);
                 #endregion
 
@@ -186,7 +186,7 @@ namespace SelfPaying
         {
             XmlElement element2 = xmlRes.CreateNode("Item", null);
 
-            string deptSql = @"select  * from  DEPT_DICT where dept_code='" + SqlText(drow["VISIT_DEPT"].ToString()) + @"'";
+            string deptSql = @"select  * from  DEPT_DICT where dept_code='" + EscapeSqlLiteral(drow["VISIT_DEPT"].ToString()) + @"'";
             DataTable dtDept = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(deptSql);
             if (dtDept != null && dtDept.Rows.Count > 0)
             {
@@ -205,7 +205,7 @@ namespace SelfPaying
             XmlElement element6 = xmlRes.CreateNode("Noon", drow["VISIT_TIME_DESC"].ToString());//午别
             element2.AppendChild(element6);
 
-            string doctorSql = @"SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + SqlText(drow["DOCTOR"].ToString()) + @"'";
+            string doctorSql = @"SELECT  * FROM STAFF_DICT  WHERE USER_NAME='" + EscapeSqlLiteral(drow["DOCTOR"].ToString()) + @"'";
             DataTable dtDoctor = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(doctorSql);
             if (dtDoctor != null && dtDoctor.Rows.Count > 0)
             {
@@ -222,7 +222,7 @@ namespace SelfPaying
             element2.AppendChild(element8);
 
             string regFeeSql = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlText(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='挂号费' and stop_date is null"; ;
+                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='挂号费' and stop_date is null"; ;
             DataTable dtRegFee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(regFeeSql);
             if (dtRegFee != null && dtRegFee.Rows.Count > 0)
             {
@@ -236,7 +236,7 @@ namespace SelfPaying
             }
 
             string diagFeeSql = @"SELECT  A.CHARGE_ITEM,B.PRICE  FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + SqlText(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='诊疗费' and stop_date is null";
+                            ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(drow["CLINIC_TYPE"].ToString()) + @"' AND A.CHARGE_ITEM='诊疗费' and stop_date is null";
             DataTable dtDiagFee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(diagFeeSql);
             if (dtDiagFee != null && dtDiagFee.Rows.Count > 0)
             {
@@ -295,18 +295,6 @@ namespace SelfPaying
             element2.AppendChild(element21);
 
             element1.AppendChild(element2);
-        }
-        #endregion
-
-        #region SQL字符串转义
-        /// <summary>
-        /// SQL字符串转义
-        /// </summary>
-        /// <param name="value"></param>
-        /// <returns></returns>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
         #endregion
 

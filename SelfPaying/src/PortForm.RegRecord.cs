@@ -30,9 +30,9 @@ namespace SelfPaying
                 var strEndDate = paramsxml.GetFirstValue("Request/EndDate");//时间区间结束时间
                 var strUserID = paramsxml.GetFirstValue("Request/UserID");//操作员
 
-                var sql = @"select * from clinic_master  WHERE PATIENT_ID='" + SqlText(strPatientID) + @"'  
-                                  AND  REGISTERING_DATE>=TO_DATE('" + SqlText(strStartDate) + " 0:00:01','yyyy-mm-dd hh24:mi:ss')" + @"
-                                  and  REGISTERING_DATE<=TO_DATE('" + SqlText(strEndDate) + " 23:59:59','yyyy-mm-dd hh24:mi:ss') and registration_status='1'";
+                var sql = @"select * from clinic_master  WHERE PATIENT_ID='" + EscapeSqlLiteral(strPatientID) + @"'  
+                                  AND  REGISTERING_DATE>=TO_DATE('" + EscapeSqlLiteral(strStartDate) + " 0:00:01','yyyy-mm-dd hh24:mi:ss')" + @"
+                                  and  REGISTERING_DATE<=TO_DATE('" + EscapeSqlLiteral(strEndDate) + " 23:59:59','yyyy-mm-dd hh24:mi:ss') and registration_status='1'";
                 var dt = ToOracle.ExecuteSqlToDT(sql);
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -94,7 +94,7 @@ namespace SelfPaying
                         var feeItem = outputxml.CreateNode("FeeItem", dr["CLINIC_LABEL"].ToString());
                         row.AppendChild(feeItem);
                         //根据收费项目 查询基础数据表取值
-                        string deptSql = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + SqlText(dr["CLINIC_LABEL"].ToString()) + @"' ";
+                        string deptSql = "SELECT  *  FROM    CLINIC_INDEX   WHERE  CLINIC_LABEL='" + EscapeSqlLiteral(dr["CLINIC_LABEL"].ToString()) + @"' ";
                         var dtDept = ToOracle.ExecuteSqlToDT(deptSql);
                         if (dtDept != null && dtDept.Rows.Count > 0)
                         {
@@ -118,7 +118,7 @@ namespace SelfPaying
                             row.AppendChild(deptaddress);
                         }
                         //医生代码（未处理：未知）
-                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + SqlText(dr["DOCTOR"].ToString()) + @"' and dept_code = '" + SqlText(dr["VISIT_DEPT"].ToString())+ @"'";
+                        string doctorSql = "select * from STAFF_DICT where USER_NAME = '" + EscapeSqlLiteral(dr["DOCTOR"].ToString()) + @"' and dept_code = '" + EscapeSqlLiteral(dr["VISIT_DEPT"].ToString())+ @"'";
                         var dtDoctor = ToOracle.ExecuteSqlToDT(doctorSql);
                         if (dtDoctor != null && dtDoctor.Rows.Count > 0)
                         {
@@ -140,7 +140,7 @@ namespace SelfPaying
                         }
                         //总金额
                         string balanceSql = @"select (case when sum(amount) is null then 0 else  sum(amount) end)   amount  from  prepayment_rcpt 
-                            where patient_id='" + SqlText(dr["PATIENT_ID"].ToString()) + @"'  and used_flag='0' and   visit_id='0'";
+                            where patient_id='" + EscapeSqlLiteral(dr["PATIENT_ID"].ToString()) + @"'  and used_flag='0' and   visit_id='0'";
                         var dtBalance = ToOracle.ExecuteSqlToDT(balanceSql);
                         if (dtBalance !=null && dtBalance.Rows.Count>0)
                         {
@@ -358,7 +358,7 @@ namespace SelfPaying
                 var strDepartmentID = paramsxml.GetFirstValue("Request/DepartmentID");//科室ID
                 var strUserID = paramsxml.GetFirstValue("Request/UserID");//操作员
 
-                var sql = @"select  * from   V_STAFF_DICT_DR  where clinic_date=to_date('" + SqlText(strDate) + "','yyyy-mm-dd') and  dept_code='" + SqlText(strDepartmentID) + "'";
+                var sql = @"select  * from   V_STAFF_DICT_DR  where clinic_date=to_date('" + EscapeSqlLiteral(strDate) + "','yyyy-mm-dd') and  dept_code='" + EscapeSqlLiteral(strDepartmentID) + "'";
                 sql = @"select time_desc, sum(REGISTRATION_LIMITS) REGISTRATION_LIMITS,sum(CURRENT_NO) CURRENT_NO,sum(APPOINTMENT_LIMITS) APPOINTMENT_LIMITS,sum(REGISTRATION_NUM) REGISTRATION_NUM,sum(APPOINTMENT_NUM) APPOINTMENT_NUM
                       from (select TIME_DESC,
                                    (case
@@ -368,8 +368,8 @@ namespace SelfPaying
                                       REGISTRATION_LIMITS
                                    end) REGISTRATION_LIMITS,CURRENT_NO,APPOINTMENT_LIMITS,REGISTRATION_NUM,APPOINTMENT_NUM
                               from V_STAFF_DICT_DR
-                             where clinic_date = to_date('" + SqlText(strDate) + @"', 'yyyy-mm-dd')
-                               and dept_code = '" + SqlText(strDepartmentID) + @"')
+                             where clinic_date = to_date('" + EscapeSqlLiteral(strDate) + @"', 'yyyy-mm-dd')
+                               and dept_code = '" + EscapeSqlLiteral(strDepartmentID) + @"')
                      group by TIME_DESC";
                 var dt = ToOracle.ExecuteSqlToDT(sql);
                 if (dt != null && dt.Rows.Count > 0)

@@ -105,7 +105,7 @@ namespace SelfPaying
                     webReturn = sRegState;
                     if (webReturn.Equals("1")) { rePlatNum = sOldPlatNum; reChannelNum = sOldChannelNum; }
 
-                    string sql = "select  *  from  CLINIC_FOR_REGIST_LS where CFRL_NEW_ID='" + EscapeSqlText(sHisRegisterCode) + "'";
+                    string sql = "select  *  from  CLINIC_FOR_REGIST_LS where CFRL_NEW_ID='" + EscapeSqlLiteral(sHisRegisterCode) + "'";
                     DataTable dt_ = null;
                     dt_ = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql);
                     if (dt_ == null || dt_.Rows.Count <= 0)
@@ -162,7 +162,7 @@ namespace SelfPaying
                         //判断病人是否退号
 
                         List<string> listSql = new List<string>();
-                        string sqlCountTNB = "select * from clinic_master  WHERE trade_no='" + EscapeSqlText(rePlatNum) + "' and registration_status=0";
+                        string sqlCountTNB = "select * from clinic_master  WHERE trade_no='" + EscapeSqlLiteral(rePlatNum) + "' and registration_status=0";
                         DataTable dt_TNB = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCountTNB);
                         bool isNum = (dt_TNB != null && dt_TNB.Rows.Count > 0);
                         if (isNum)
@@ -175,8 +175,8 @@ namespace SelfPaying
                             string sqlCount = @"select *
                                   from clinic_for_regist
                                  where clinic_date = to_date('" + jzDateStr + @"', 'yyyy/mm/dd')
-                                   and clinic_label = '" + EscapeSqlText(cancelClinicLabel) + @"'
-                                   and time_desc = '" + EscapeSqlText(cancelTimeDesc) + @"'";
+                                   and clinic_label = '" + EscapeSqlLiteral(cancelClinicLabel) + @"'
+                                   and time_desc = '" + EscapeSqlLiteral(cancelTimeDesc) + @"'";
                             DataTable dt_count = null;
                             dt_count = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount);
                             if (dt_count != null && dt_count.Rows.Count > 0)
@@ -214,16 +214,16 @@ namespace SelfPaying
                             string sql_update = @"update clinic_for_regist
       set    appointment_num=appointment_num -1,CURRENT_NO=CURRENT_NO-1
                                             where  clinic_date=to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/mm/dd')
-                                            and    clinic_label='" + EscapeSqlText(dt_TNB.Rows[0]["CLINIC_LABEL"].ToString()) + @"'
-                                            and    time_desc='" + EscapeSqlText(dt_TNB.Rows[0]["VISIT_TIME_DESC"].ToString()) + @"'";
+                                            and    clinic_label='" + EscapeSqlLiteral(dt_TNB.Rows[0]["CLINIC_LABEL"].ToString()) + @"'
+                                            and    time_desc='" + EscapeSqlLiteral(dt_TNB.Rows[0]["VISIT_TIME_DESC"].ToString()) + @"'";
                             listSql.Add(sql_update);
                             string sql_update_wait = @"Delete From OUTP_WAIT_QUEUE
-                                        Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/mm/dd') And VISIT_NO ='" + EscapeSqlText(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"'And WORKED_INDICATOR =0";
+                                        Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/mm/dd') And VISIT_NO ='" + EscapeSqlLiteral(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"'And WORKED_INDICATOR =0";
                             listSql.Add(sql_update_wait);
 
                             string sql_update_del = @"Delete From Clinic_Master
-                                            Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/MM/dd') And VISIT_NO ='" + EscapeSqlText(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"' And REGISTRATION_STATUS =0";
-                            string sqlCount_nameS = @"SELECT   *  FROM  Clinic_Master  Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/MM/dd') And VISIT_NO ='" + EscapeSqlText(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"' And REGISTRATION_STATUS =0";
+                                            Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/MM/dd') And VISIT_NO ='" + EscapeSqlLiteral(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"' And REGISTRATION_STATUS =0";
+                            string sqlCount_nameS = @"SELECT   *  FROM  Clinic_Master  Where VISIT_DATE =to_date('" + DateTime.Parse(dt_TNB.Rows[0]["VISIT_DATE"].ToString()).ToString("yyyy/MM/dd") + @"','yyyy/MM/dd') And VISIT_NO ='" + EscapeSqlLiteral(dt_TNB.Rows[0]["VISIT_NO"].ToString()) + @"' And REGISTRATION_STATUS =0";
                             DataTable dtName = null;
                             dtName = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount_nameS);
                             listSql.Add(sql_update_del);
@@ -396,7 +396,7 @@ namespace SelfPaying
                         }
                     }
 
-                    string strSQL = " select  *  from  pat_master_index  where id_no='" + EscapeSqlText(sHolderNum) + "'";
+                    string strSQL = " select  *  from  pat_master_index  where id_no='" + EscapeSqlLiteral(sHolderNum) + "'";
                     DataTable dt = null;
                     dt = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strSQL);
                     string webPatid = "";
@@ -488,11 +488,11 @@ namespace SelfPaying
                     string timeDesc = sOldHisRegisterCode.Split('_')[2].ToString();
                     //读取挂号限号情况
                     string returnVisitNo = "";
-                    string sqlCount1 = "select * from clinic_for_regist  where clinic_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(clinicLabel) + "' and time_desc='" + EscapeSqlText(timeDesc) + "'";
+                    string sqlCount1 = "select * from clinic_for_regist  where clinic_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlLiteral(clinicLabel) + "' and time_desc='" + EscapeSqlLiteral(timeDesc) + "'";
                     DataTable dt_count1 = null;
                     dt_count1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount1);
                     string sqlDType = @"  select * from  CLINIC_INDEX a left join DEPT_DICT b               
-                    on(a.clinic_dept = b.dept_code)    where clinic_label = '" + EscapeSqlText(sOldHisRegisterCode.Split('_')[1]) + @"'";
+                    on(a.clinic_dept = b.dept_code)    where clinic_label = '" + EscapeSqlLiteral(sOldHisRegisterCode.Split('_')[1]) + @"'";
                     DataTable dt_DType = null;
                     dt_DType = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlDType);
                     if (dt_DType == null || dt_DType.Rows.Count <= 0)
@@ -538,7 +538,7 @@ namespace SelfPaying
                         return xmlF.GetXmlString();
                     }
                     string sqlFee = @"SELECT  B.PRICE,A.CHARGE_ITEM,A.CLINIC_TYPE FROM  CLINIC_TYPE_SETTING A LEFT JOIN PRICE_LIST B
-                        ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlText(dt_DType.Rows[0]["CLINIC_TYPE"].ToString()) + "' and stop_date is null";
+                        ON(A.PRICE_ITEM = B.ITEM_CODE) WHERE CLINIC_TYPE = '" + EscapeSqlLiteral(dt_DType.Rows[0]["CLINIC_TYPE"].ToString()) + "' and stop_date is null";
                     DataTable dt_fee = null;
                     dt_fee = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlFee);
                     if (dt_count1 != null && dt_count1.Rows.Count > 0)
@@ -642,7 +642,7 @@ namespace SelfPaying
                             return returnstr;
                         }
 
-                        string strSQL1 = "select  * from pat_master_index  where patient_id='" + EscapeSqlText(webPatid) + "'";
+                        string strSQL1 = "select  * from pat_master_index  where patient_id='" + EscapeSqlLiteral(webPatid) + "'";
                         DataTable dt1 = null;
                         dt1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(strSQL1);
 
@@ -842,7 +842,7 @@ namespace SelfPaying
                         oraclSQL1.SetInsert("self_fee", "0.00", "0");
                         oraclSQL1.SetInsert("insur_flag", "0", "0");
                         string sql_orderyyNum = @"select max(serial_no_actual)+1 aa from clinic_master  where visit_date=to_date('" + jzDate + @"','yyyy/mm/dd')
-                    and clinic_label = '" + EscapeSqlText(clinicLabel) + "' and visit_time_desc = '" + EscapeSqlText(timeDesc) + "'";
+                    and clinic_label = '" + EscapeSqlLiteral(clinicLabel) + "' and visit_time_desc = '" + EscapeSqlLiteral(timeDesc) + "'";
 
                         DataTable dt_orderyyNum = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sql_orderyyNum);
                         bool isToday = (DateTime.Parse(jzDate).ToString("yyyy-MM-dd").Equals(DateTime.Now.ToString("yyyy-MM-dd")));
@@ -880,8 +880,8 @@ namespace SelfPaying
                         string sqlCount2 = @"select *
                                   from clinic_for_regist
                                  where clinic_date = to_date('" + jzDate + @"', 'yyyy/mm/dd')
-                                   and clinic_label = '" + EscapeSqlText(clinicLabel) + @"'
-                                   and time_desc = '" + EscapeSqlText(timeDesc) + @"'";
+                                   and clinic_label = '" + EscapeSqlLiteral(clinicLabel) + @"'
+                                   and time_desc = '" + EscapeSqlLiteral(timeDesc) + @"'";
                         DataTable dt_count2 = null;
                         dt_count2 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount2);
                         if (dt_count2 != null && dt_count2.Rows.Count > 0)
@@ -921,7 +921,7 @@ namespace SelfPaying
                             {
                                 listSql.Add(@"update clinic_for_regist set APPOINTMENT_NUM=APPOINTMENT_NUM+1,CURRENT_NO=CURRENT_NO+1
                                             where  clinic_date = to_date('" + jzDate + @"', 'YYYY-MM-DD')
-                                                   AND CLINIC_LABEL = '" + EscapeSqlText(clinicLabel) + @"' AND TIME_DESC = '" + EscapeSqlText(timeDesc) + @"'");
+                                                   AND CLINIC_LABEL = '" + EscapeSqlLiteral(clinicLabel) + @"' AND TIME_DESC = '" + EscapeSqlLiteral(timeDesc) + @"'");
                             }
                             else
                             {
@@ -1045,7 +1045,7 @@ namespace SelfPaying
                         bool succeeded = (resultInsert >= 0);
                         if (succeeded)
                         {
-                            string sqlCount_names1 = "select  * from  clinic_master  where patient_id='" + EscapeSqlText(webPatid) + "' and visit_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlText(clinicLabel) + "' and visit_time_desc='" + EscapeSqlText(timeDesc) + "'  and visit_no='" + EscapeSqlText(returnVisitNo) + "'";
+                            string sqlCount_names1 = "select  * from  clinic_master  where patient_id='" + EscapeSqlLiteral(webPatid) + "' and visit_date=to_date('" + jzDate + "','yyyy-mm-dd') and clinic_label='" + EscapeSqlLiteral(clinicLabel) + "' and visit_time_desc='" + EscapeSqlLiteral(timeDesc) + "'  and visit_no='" + EscapeSqlLiteral(returnVisitNo) + "'";
                             DataTable dtName1 = SystemModel.DisposeModel.ToOracle.ExecuteSqlToDT(sqlCount_names1);
                             System.Xml.XmlElement state = xmlF.CreateNode("state", null);
                             state.SetAttribute("success", "true");
@@ -1251,11 +1251,6 @@ namespace SelfPaying
                 SystemModel.DisposeModel.AddLog.AddTxt("接口名称：Register入参：" + strXML + "出参：" + xmlF.GetXmlString(), "接口出入参", "register");
                 return returnstr1;
             }
-        }
-
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
     }
 }
