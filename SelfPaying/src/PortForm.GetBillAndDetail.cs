@@ -210,7 +210,7 @@ namespace SelfPaying
                         //分开的处方表
                         //关键字serial_no
                         // 目前自己手动实现分组的功能
-                        Dictionary<string, string> drugs = getDataTableItem(dataTable2, "serial_no");
+                        Dictionary<string, string> drugs = GetDistinctValues(dataTable2, "serial_no");
 
 
                         string operator_by = "";
@@ -767,7 +767,7 @@ namespace SelfPaying
         }
 
         /// <summary>Each distinct value of the column, as key and value, in first-seen order.</summary>
-        private static Dictionary<string, string> getDataTableItem(DataTable table, string column)
+        private static Dictionary<string, string> GetDistinctValues(DataTable table, string column)
         {
             Dictionary<string, string> items = new Dictionary<string, string>();
             foreach (DataRow row in table.Rows)

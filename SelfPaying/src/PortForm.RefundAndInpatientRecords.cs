@@ -711,7 +711,7 @@ namespace SelfPaying
 
         }
 
-        public string GetNowDate2(string strDate, string strFlag)
+        public string FormatDate(string strDate, string strFlag)
         {
             string strNewDate = System.DateTime.Parse(strDate).ToString(strFlag);
             return strNewDate;
