@@ -14,8 +14,6 @@ namespace SelfPaying
     /// </summary>
     public partial class PortForm : System.Web.Services.WebService
     {
-        private string strRetXml { get; set; }
-
         #region 取消挂号
         [WebMethod(Description = "预约挂号取消")]
         public string CancelOrder(string strXML)

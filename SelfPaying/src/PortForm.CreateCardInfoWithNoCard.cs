@@ -13,11 +13,6 @@ namespace SelfPaying
 {
     public partial class PortForm : System.Web.Services.WebService
     {
-        private string strKey = "YOUR_KEY";
-        private string strID = "YOUR_ID";
-        private string strPassWord = "YOUR_PASSWORD";
-        public string strDate = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
-
         /// <summary>
         /// 无卡建立档案信息
         /// </summary>

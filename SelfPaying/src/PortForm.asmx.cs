@@ -19,6 +19,11 @@ namespace SelfPaying
     [System.Web.Services.Protocols.SoapDocumentService(RoutingStyle = System.Web.Services.Protocols.SoapServiceRoutingStyle.RequestElement)]
     public partial class PortForm : System.Web.Services.WebService
     {
+        private string strKey = "YOUR_KEY";
+        private string strID = "YOUR_ID";
+        private string strPassWord = "YOUR_PASSWORD";
+        public string strDate = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+        private string strRetXml { get; set; }
 
         [WebMethod(Description = "锁定解锁号源")]
         public string register(string strXML)
