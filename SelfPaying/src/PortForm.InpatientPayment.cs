@@ -39,32 +39,32 @@ namespace SelfPaying
             try
             {
                 //解析传入的XML               
-                DisposeModel.ToXML xmlOut = new DisposeModel.ToXML();
-                xmlOut.CreatXml(strXML);
+                DisposeModel.ToXML xmlRequest = new DisposeModel.ToXML();
+                xmlRequest.CreatXml(strXML);
 
 
                 //结点信息
-                var TransCode = xmlOut.GetFirstValue("Request/TransCode");//交易码
-                var InPatientID = xmlOut.GetFirstValue("Request/InPatientID");//住院号
-                var InPatientName = xmlOut.GetFirstValue("Request/InPatientName");//患者姓名
-                var OperatorNO = xmlOut.GetFirstValue("Request/OperatorNO");//操作员
-                var OperDate = xmlOut.GetFirstValue("Request/OperDate");//操作时间
-                var TranNO = xmlOut.GetFirstValue("Request/TranNO");//交易号
+                var TransCode = xmlRequest.GetFirstValue("Request/TransCode");//交易码
+                var InPatientID = xmlRequest.GetFirstValue("Request/InPatientID");//住院号
+                var InPatientName = xmlRequest.GetFirstValue("Request/InPatientName");//患者姓名
+                var OperatorNO = xmlRequest.GetFirstValue("Request/OperatorNO");//操作员
+                var OperDate = xmlRequest.GetFirstValue("Request/OperDate");//操作时间
+                var TranNO = xmlRequest.GetFirstValue("Request/TranNO");//交易号
 
-                var UserID = xmlOut.GetFirstValue("Request/UserID");//操作（充值）终端ID
+                var UserID = xmlRequest.GetFirstValue("Request/UserID");//操作（充值）终端ID
 
 
                 var VisitID = "";
 
                 //支付明细
-                xmlOut.GetNodes("Request/List");
+                xmlRequest.GetNodes("Request/List");
                 List<string> listSql = new List<string>();
                 string rstransno = "";
 
                 string payway = "自微信";
                 string paywaynum = "0";
 
-                foreach (XmlNode PayMode in xmlOut.objNodes[0].ChildNodes)
+                foreach (XmlNode PayMode in xmlRequest.objNodes[0].ChildNodes)
                 {
                     var PayTypeID = "";//交易类型
                     var Amount = "";//交易金额
@@ -308,16 +308,16 @@ namespace SelfPaying
             try
             {
                 //解析传入的XML               
-                DisposeModel.ToXML xmlOut = new DisposeModel.ToXML();
-                xmlOut.CreatXml(strXML);
+                DisposeModel.ToXML xmlRequest = new DisposeModel.ToXML();
+                xmlRequest.CreatXml(strXML);
 
                 //结点信息
-                var TransCode = xmlOut.GetFirstValue("Request/TransCode");//交易码
-                var InPatientCardNO = xmlOut.GetFirstValue("Request/InPatientID");//住院号
-                var InPatientID = xmlOut.GetFirstValue("Request/InPatientID");//病人id
-                var StartDate = xmlOut.GetFirstValue("Request/StartDate");//开始时间
-                var EndDate = xmlOut.GetFirstValue("Request/EndDate");//结束时间
-                var UserID = xmlOut.GetFirstValue("Request/UserID");//终端ID
+                var TransCode = xmlRequest.GetFirstValue("Request/TransCode");//交易码
+                var InPatientCardNO = xmlRequest.GetFirstValue("Request/InPatientID");//住院号
+                var InPatientID = xmlRequest.GetFirstValue("Request/InPatientID");//病人id
+                var StartDate = xmlRequest.GetFirstValue("Request/StartDate");//开始时间
+                var EndDate = xmlRequest.GetFirstValue("Request/EndDate");//结束时间
+                var UserID = xmlRequest.GetFirstValue("Request/UserID");//终端ID
 
                 string sqlIn = @"SELECT  * FROM  prepayment_rcpt  WHERE PATIENT_ID=(select PATIENT_ID from  pat_master_index   where  inp_no='" + EscapeSqlLiteral(InPatientCardNO) + @"')
                                 AND TRANSACT_DATE>=TO_DATE('" + EscapeSqlLiteral(StartDate) + @" 00:00:00','yyyy-mm-dd hh24:mi:ss') 
@@ -486,16 +486,16 @@ namespace SelfPaying
             try
             {
                 //解析传入的XML               
-                DisposeModel.ToXML xmlOut = new DisposeModel.ToXML();
-                xmlOut.CreatXml(strXML);
+                DisposeModel.ToXML xmlRequest = new DisposeModel.ToXML();
+                xmlRequest.CreatXml(strXML);
 
 
                 //结点信息
-                var TransCode = xmlOut.GetFirstValue("Request/TransCode");//交易码
-                var CardTypeID = xmlOut.GetFirstValue("Request/CardTypeID");//就诊卡类型
-                var CardNO = xmlOut.GetFirstValue("Request/CardNO");//就诊卡号
-                var PatientID = xmlOut.GetFirstValue("Request/PatientID");//病人编号
-                var UserID = xmlOut.GetFirstValue("Request/UserID");//操作（充值）终端ID
+                var TransCode = xmlRequest.GetFirstValue("Request/TransCode");//交易码
+                var CardTypeID = xmlRequest.GetFirstValue("Request/CardTypeID");//就诊卡类型
+                var CardNO = xmlRequest.GetFirstValue("Request/CardNO");//就诊卡号
+                var PatientID = xmlRequest.GetFirstValue("Request/PatientID");//病人编号
+                var UserID = xmlRequest.GetFirstValue("Request/UserID");//操作（充值）终端ID
 
                 string sql = @"select  sysdate as systemdate from dual";
                 DataTable dt = DisposeModel.ToOracle.ExecuteSqlToDT(sql);
@@ -684,22 +684,22 @@ namespace SelfPaying
             try
             {
                 //解析传入的XML               
-                DisposeModel.ToXML xmlOut = new DisposeModel.ToXML();
-                xmlOut.CreatXml(strXML);
+                DisposeModel.ToXML xmlRequest = new DisposeModel.ToXML();
+                xmlRequest.CreatXml(strXML);
 
 
                 //结点信息
-                var TransCode = xmlOut.GetFirstValue("request/TransCode");//交易码
-                var CardTypeID = xmlOut.GetFirstValue("request/CardTypeID");//就诊卡类型
-                var CardNO = xmlOut.GetFirstValue("request/CardNO");//就诊卡号
-                var Password = xmlOut.GetFirstValue("request/Password");//密码
-                var InPatientID = xmlOut.GetFirstValue("request/InPatientID");//住院号
-                var UserID = xmlOut.GetFirstValue("request/UserID");//终端ID
+                var TransCode = xmlRequest.GetFirstValue("request/TransCode");//交易码
+                var CardTypeID = xmlRequest.GetFirstValue("request/CardTypeID");//就诊卡类型
+                var CardNO = xmlRequest.GetFirstValue("request/CardNO");//就诊卡号
+                var Password = xmlRequest.GetFirstValue("request/Password");//密码
+                var InPatientID = xmlRequest.GetFirstValue("request/InPatientID");//住院号
+                var UserID = xmlRequest.GetFirstValue("request/UserID");//终端ID
 
                 //结点信息字符串XMl 
-                xmlOut.GetNodes("request/List");
+                xmlRequest.GetNodes("request/List");
 
-                foreach (XmlNode PayMode in xmlOut.objNodes)
+                foreach (XmlNode PayMode in xmlRequest.objNodes)
                 {
                     var PayTypeID = PayMode.Attributes["PayTypeID"].Value.ToString();//支付方式编号
                     var PayModeName = PayMode.Attributes["PayModeName"].Value.ToString();//支付方式名称
@@ -779,16 +779,16 @@ namespace SelfPaying
             try
             {
                 //解析传入的XML               
-                DisposeModel.ToXML xmlOut = new DisposeModel.ToXML();
-                xmlOut.CreatXml(strXML);
+                DisposeModel.ToXML xmlRequest = new DisposeModel.ToXML();
+                xmlRequest.CreatXml(strXML);
 
                 //结点信息
-                var TransCode = xmlOut.GetFirstValue("Request/TransCode");//交易码
-                var InPatientCardNO = xmlOut.GetFirstValue("Request/InPatientID");//住院号
-                var InPatientID = xmlOut.GetFirstValue("Request/InPatientID");//病人id
-                var StartDate = xmlOut.GetFirstValue("Request/BeginDate");//开始时间
-                var EndDate = xmlOut.GetFirstValue("Request/EndDate");//结束时间
-                var UserID = xmlOut.GetFirstValue("Request/UserID");//终端ID
+                var TransCode = xmlRequest.GetFirstValue("Request/TransCode");//交易码
+                var InPatientCardNO = xmlRequest.GetFirstValue("Request/InPatientID");//住院号
+                var InPatientID = xmlRequest.GetFirstValue("Request/InPatientID");//病人id
+                var StartDate = xmlRequest.GetFirstValue("Request/BeginDate");//开始时间
+                var EndDate = xmlRequest.GetFirstValue("Request/EndDate");//结束时间
+                var UserID = xmlRequest.GetFirstValue("Request/UserID");//终端ID
 
 
 
