@@ -64,22 +64,22 @@ namespace SelfPaying
                     // no row data is copied into them.
                     for(int i = 0; i < dtTime.Rows.Count; i++)
                     {
-                        System.Xml.XmlElement AccLogendata = toXML.CreateNode("Item", "");
+                        System.Xml.XmlElement item = toXML.CreateNode("Item", "");
                         System.Xml.XmlElement InvoiceNO = toXML.CreateNode("InvoiceNO", "");
-                        AccLogendata.AppendChild(InvoiceNO);
+                        item.AppendChild(InvoiceNO);
                         System.Xml.XmlElement TotalCost = toXML.CreateNode("TotalCost", "");
-                        AccLogendata.AppendChild(TotalCost);
+                        item.AppendChild(TotalCost);
                         System.Xml.XmlElement PayTypeID = toXML.CreateNode("PayTypeID", "");
-                        AccLogendata.AppendChild(PayTypeID);
+                        item.AppendChild(PayTypeID);
                         System.Xml.XmlElement PayTypeName = toXML.CreateNode("PayTypeName", "");
-                        AccLogendata.AppendChild(PayTypeName);
+                        item.AppendChild(PayTypeName);
                         System.Xml.XmlElement RegisterNONode = toXML.CreateNode("RegisterNO", "");
-                        AccLogendata.AppendChild(RegisterNONode);
+                        item.AppendChild(RegisterNONode);
                         System.Xml.XmlElement DepartmentName = toXML.CreateNode("DepartmentName", "");
-                        AccLogendata.AppendChild(DepartmentName);
+                        item.AppendChild(DepartmentName);
                         System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", "");
-                        AccLogendata.AppendChild(DoctorName);
-                        responselist.AppendChild(AccLogendata);
+                        item.AppendChild(DoctorName);
+                        responselist.AppendChild(item);
                     }
                     
                     toXML.SetNodeValue("response", responselist);
@@ -95,22 +95,22 @@ namespace SelfPaying
 
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null);
 
-                    System.Xml.XmlElement AccLogendata = toXML.CreateNode("Item", "");
+                    System.Xml.XmlElement item = toXML.CreateNode("Item", "");
                     System.Xml.XmlElement InvoiceNO = toXML.CreateNode("InvoiceNO", "");
-                    AccLogendata.AppendChild(InvoiceNO);
+                    item.AppendChild(InvoiceNO);
                     System.Xml.XmlElement TotalCost = toXML.CreateNode("TotalCost", "");
-                    AccLogendata.AppendChild(TotalCost);
+                    item.AppendChild(TotalCost);
                     System.Xml.XmlElement PayTypeID = toXML.CreateNode("PayTypeID", "");
-                    AccLogendata.AppendChild(PayTypeID);
+                    item.AppendChild(PayTypeID);
                     System.Xml.XmlElement PayTypeName = toXML.CreateNode("PayTypeName", "");
-                    AccLogendata.AppendChild(PayTypeName);
+                    item.AppendChild(PayTypeName);
                     System.Xml.XmlElement RegisterNONode = toXML.CreateNode("RegisterNO", "");
-                    AccLogendata.AppendChild(RegisterNONode);
+                    item.AppendChild(RegisterNONode);
                     System.Xml.XmlElement DepartmentName = toXML.CreateNode("DepartmentName", "");
-                    AccLogendata.AppendChild(DepartmentName);
+                    item.AppendChild(DepartmentName);
                     System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", "");
-                    AccLogendata.AppendChild(DoctorName);
-                    responselist.AppendChild(AccLogendata);
+                    item.AppendChild(DoctorName);
+                    responselist.AppendChild(item);
                     toXML.SetNodeValue("response", responselist);
                 }
             }
@@ -125,59 +125,59 @@ namespace SelfPaying
                 // A new List is built here. Anything appended to the response before the exception
                 // stays in the document, so this List can follow partial output.
                 System.Xml.XmlElement responselist = toXML.CreateNode("List", null);
-                System.Xml.XmlElement AccLogendata = toXML.CreateNode("Item", "");
+                System.Xml.XmlElement item = toXML.CreateNode("Item", "");
 
                 System.Xml.XmlElement InvoiceNO = toXML.CreateNode("InvoiceNO", "");
-                AccLogendata.AppendChild(InvoiceNO);
+                item.AppendChild(InvoiceNO);
                 System.Xml.XmlElement TotalCost = toXML.CreateNode("TotalCost", "");
-                AccLogendata.AppendChild(TotalCost);
+                item.AppendChild(TotalCost);
                 System.Xml.XmlElement PayTypeID = toXML.CreateNode("PayTypeID", "");
-                AccLogendata.AppendChild(PayTypeID);
+                item.AppendChild(PayTypeID);
                 System.Xml.XmlElement PayTypeName = toXML.CreateNode("PayTypeName", "");
-                AccLogendata.AppendChild(PayTypeName);
+                item.AppendChild(PayTypeName);
                 System.Xml.XmlElement RegisterNO = toXML.CreateNode("RegisterNO", "");
-                AccLogendata.AppendChild(RegisterNO);
+                item.AppendChild(RegisterNO);
                 System.Xml.XmlElement DepartmentName = toXML.CreateNode("DepartmentName", "");
-                AccLogendata.AppendChild(DepartmentName);
+                item.AppendChild(DepartmentName);
                 System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", "");
-                AccLogendata.AppendChild(DoctorName);
-                responselist.AppendChild(AccLogendata);
+                item.AppendChild(DoctorName);
+                responselist.AppendChild(item);
                 toXML.SetNodeValue("response", responselist);
 
 
 
-                System.Xml.XmlElement AccLogendata_details = toXML.CreateNode("Item", "");
+                System.Xml.XmlElement detailItem = toXML.CreateNode("Item", "");
                 System.Xml.XmlElement TransNO = toXML.CreateNode("TransNO", "");
-                AccLogendata_details.AppendChild(TransNO);
+                detailItem.AppendChild(TransNO);
                 System.Xml.XmlElement PatientNO = toXML.CreateNode("PatientNO", "");
-                AccLogendata_details.AppendChild(PatientNO);
+                detailItem.AppendChild(PatientNO);
                 System.Xml.XmlElement PatientName = toXML.CreateNode("PatientName", "");
-                AccLogendata_details.AppendChild(PatientName);
+                detailItem.AppendChild(PatientName);
                 System.Xml.XmlElement InvoiceNO_details = toXML.CreateNode("InvoiceNO", "");
-                AccLogendata_details.AppendChild(InvoiceNO_details);
+                detailItem.AppendChild(InvoiceNO_details);
                 System.Xml.XmlElement OutTransNO = toXML.CreateNode("OutTransNO", "");
-                AccLogendata_details.AppendChild(OutTransNO);
+                detailItem.AppendChild(OutTransNO);
                 System.Xml.XmlElement BankCardNO = toXML.CreateNode("BankCardNO", "");
-                AccLogendata_details.AppendChild(BankCardNO);
+                detailItem.AppendChild(BankCardNO);
                 System.Xml.XmlElement PosNO = toXML.CreateNode("PosNO", "");
-                AccLogendata_details.AppendChild(PosNO);
+                detailItem.AppendChild(PosNO);
                 System.Xml.XmlElement OperCode = toXML.CreateNode("OperCode", "");
-                AccLogendata_details.AppendChild(OperCode);
+                detailItem.AppendChild(OperCode);
                 System.Xml.XmlElement TransDate = toXML.CreateNode("TransDate", "");
-                AccLogendata_details.AppendChild(TransDate);
+                detailItem.AppendChild(TransDate);
                 System.Xml.XmlElement PayTypeID_details = toXML.CreateNode("PayTypeID", "");
-                AccLogendata_details.AppendChild(PayTypeID_details);
+                detailItem.AppendChild(PayTypeID_details);
                 System.Xml.XmlElement TotalFee = toXML.CreateNode("TotalFee", "");
-                AccLogendata_details.AppendChild(TotalFee);
+                detailItem.AppendChild(TotalFee);
                 System.Xml.XmlElement BussType = toXML.CreateNode("BussType", "");
-                AccLogendata_details.AppendChild(BussType);
+                detailItem.AppendChild(BussType);
                 System.Xml.XmlElement OutTransNoSurce = toXML.CreateNode("OutTransNoSurce", "");
-                AccLogendata_details.AppendChild(OutTransNoSurce);
+                detailItem.AppendChild(OutTransNoSurce);
                 System.Xml.XmlElement TermianlCode = toXML.CreateNode("TermianlCode", "");
-                AccLogendata_details.AppendChild(TermianlCode);
+                detailItem.AppendChild(TermianlCode);
                 System.Xml.XmlElement OperType = toXML.CreateNode("OperType", "");
-                AccLogendata_details.AppendChild(OperType);
-                responselist.AppendChild(AccLogendata_details);
+                detailItem.AppendChild(OperType);
+                responselist.AppendChild(detailItem);
                 toXML.SetNodeValue("response", responselist);
             }
 
@@ -242,29 +242,29 @@ namespace SelfPaying
                     // ORDER BY.
                     foreach (DataRow dr in dt.Rows)
                     {
-                        System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                        System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                         System.Xml.XmlElement DeptID = toXML.CreateNode("DeptID", dr["DEPT_CODE"].ToString());
-                        roomdata.AppendChild(DeptID);
+                        item.AppendChild(DeptID);
 
                         System.Xml.XmlElement DoctID = toXML.CreateNode("DoctID", dr["DOCTOR"].ToString());
-                        roomdata.AppendChild(DoctID);
+                        item.AppendChild(DoctID);
 
                         System.Xml.XmlElement DeptName = toXML.CreateNode("DeptName", dr["DEPT_NAME"].ToString());
-                        roomdata.AppendChild(DeptName);
+                        item.AppendChild(DeptName);
 
                         System.Xml.XmlElement DoctName = toXML.CreateNode("DoctName", dr["NAME"].ToString());
-                        roomdata.AppendChild(DoctName);
+                        item.AppendChild(DoctName);
 
                         // ScheduleTime is CLINIC_DATE converted by DataRow ToString, so its text
                         // follows the server's current culture, not the yyyy/MM/dd form used in
                         // the query.
                         System.Xml.XmlElement ScheduleTime =
                             toXML.CreateNode("ScheduleTime", dr["CLINIC_DATE"].ToString());
-                        roomdata.AppendChild(ScheduleTime);
+                        item.AppendChild(ScheduleTime);
 
 
-                        responselist.AppendChild(roomdata);
+                        responselist.AppendChild(item);
                     }
 
                     toXML.SetNodeValue("response", responselist);
@@ -279,27 +279,27 @@ namespace SelfPaying
                     toXML.SetNodeValue("response", responseMsg);
 
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                    System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                    System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                     System.Xml.XmlElement DeptID = toXML.CreateNode("DeptID", "");
-                    roomdata.AppendChild(DeptID);
+                    item.AppendChild(DeptID);
 
                     System.Xml.XmlElement DoctID = toXML.CreateNode("DoctID", "");
-                    roomdata.AppendChild(DoctID);
+                    item.AppendChild(DoctID);
 
                     System.Xml.XmlElement DeptName = toXML.CreateNode("DeptName", "");
-                    roomdata.AppendChild(DeptName);
+                    item.AppendChild(DeptName);
 
                     System.Xml.XmlElement DoctName = toXML.CreateNode("DoctName", "");
-                    roomdata.AppendChild(DoctName);
+                    item.AppendChild(DoctName);
                     string strDeptName = "";
                     string strSchId = "";
 
                     // Both strings are empty, so ScheduleTime is written empty.
                     System.Xml.XmlElement ScheduleTime = toXML.CreateNode("ScheduleTime", strDeptName + strSchId);
-                    roomdata.AppendChild(ScheduleTime);
+                    item.AppendChild(ScheduleTime);
 
-                    responselist.AppendChild(roomdata);
+                    responselist.AppendChild(item);
                     toXML.SetNodeValue("response", responselist);
                 }
             }
@@ -313,26 +313,26 @@ namespace SelfPaying
                 toXML.SetNodeValue("response", responseMsg);
 
                 System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                 System.Xml.XmlElement DeptID = toXML.CreateNode("DeptID", "");
-                roomdata.AppendChild(DeptID);
+                item.AppendChild(DeptID);
 
                 System.Xml.XmlElement DoctID = toXML.CreateNode("DoctID", "");
-                roomdata.AppendChild(DoctID);
+                item.AppendChild(DoctID);
 
                 System.Xml.XmlElement DeptName = toXML.CreateNode("DeptName", "");
-                roomdata.AppendChild(DeptName);
+                item.AppendChild(DeptName);
 
                 System.Xml.XmlElement DoctName = toXML.CreateNode("DoctName", "");
-                roomdata.AppendChild(DoctName);
+                item.AppendChild(DoctName);
                 string strDeptName = "";
                 string strSchId = "";
 
                 System.Xml.XmlElement ScheduleTime = toXML.CreateNode("ScheduleTime", strDeptName + strSchId);
-                roomdata.AppendChild(ScheduleTime);
+                item.AppendChild(ScheduleTime);
 
-                responselist.AppendChild(roomdata);
+                responselist.AppendChild(item);
                 toXML.SetNodeValue("response", responselist);
             }
             return toXML.GetXmlString();
@@ -372,17 +372,17 @@ namespace SelfPaying
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null);
                     foreach (DataRow dr in dt.Rows)
                     {
-                        System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                        System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                         // The request values TransCode and UserID read above do not affect the
                         // query; every caller gets the same list.
                         System.Xml.XmlElement DeptID = toXML.CreateNode("DepartmentID", dr["DEPT_CODE"].ToString());
-                        roomdata.AppendChild(DeptID);
+                        item.AppendChild(DeptID);
 
                         System.Xml.XmlElement DeptName =
                             toXML.CreateNode("DepartmentName", dr["DEPT_NAME"].ToString());
-                        roomdata.AppendChild(DeptName);
-                        responselist.AppendChild(roomdata);
+                        item.AppendChild(DeptName);
+                        responselist.AppendChild(item);
                     }
 
                     toXML.SetNodeValue("response", responselist);
@@ -395,15 +395,15 @@ namespace SelfPaying
                     toXML.SetNodeValue("response", responseMsg);
 
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                    System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                    System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                     System.Xml.XmlElement DeptID = toXML.CreateNode("DepartmentID", "");
-                    roomdata.AppendChild(DeptID);
+                    item.AppendChild(DeptID);
 
                     System.Xml.XmlElement DeptName = toXML.CreateNode("DepartmentName", "");
-                    roomdata.AppendChild(DeptName);
+                    item.AppendChild(DeptName);
 
-                    responselist.AppendChild(roomdata);
+                    responselist.AppendChild(item);
                     toXML.SetNodeValue("response", responselist);
                 }
             }
@@ -415,15 +415,15 @@ namespace SelfPaying
                 toXML.SetNodeValue("response", responseMsg);
 
                 System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                 System.Xml.XmlElement DeptID = toXML.CreateNode("DepartmentID", "");
-                roomdata.AppendChild(DeptID);
+                item.AppendChild(DeptID);
 
                 System.Xml.XmlElement DeptName = toXML.CreateNode("DepartmentName", "");
-                roomdata.AppendChild(DeptName);
+                item.AppendChild(DeptName);
 
-                responselist.AppendChild(roomdata);
+                responselist.AppendChild(item);
                 toXML.SetNodeValue("response", responselist);
             }
             return toXML.GetXmlString();
@@ -464,27 +464,27 @@ namespace SelfPaying
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null);
                     foreach (DataRow dr in dt.Rows)
                     {
-                        System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                        System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                         // DBNull values become empty strings through ToString, so a doctor without
                         // a title or department still produces an Item.
                         System.Xml.XmlElement DoctorID = toXML.CreateNode("DoctorID", dr["USER_NAME"].ToString());
-                        roomdata.AppendChild(DoctorID);
+                        item.AppendChild(DoctorID);
 
                         System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", dr["NAME"].ToString());
-                        roomdata.AppendChild(DoctorName);
+                        item.AppendChild(DoctorName);
 
                         // DoctorLevel is taken from the TITLE column.
                         System.Xml.XmlElement DoctorLevel = toXML.CreateNode("DoctorLevel", dr["TITLE"].ToString());
-                        roomdata.AppendChild(DoctorLevel);
+                        item.AppendChild(DoctorLevel);
 
                         // With select * over two tables, DEPT_CODE is read by name from the
                         // combined result. Which table's column it resolves to depends on how the
                         // provider names the duplicate columns.
                         System.Xml.XmlElement DepartmentID = toXML.CreateNode("DepartmentID", dr["DEPT_CODE"].ToString());
-                        roomdata.AppendChild(DepartmentID);
+                        item.AppendChild(DepartmentID);
 
-                        responselist.AppendChild(roomdata);
+                        responselist.AppendChild(item);
                     }
 
                     toXML.SetNodeValue("response", responselist);
@@ -499,18 +499,18 @@ namespace SelfPaying
                     toXML.SetNodeValue("response", responseMsg);
 
                     System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                    System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                    System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                     System.Xml.XmlElement DoctorID = toXML.CreateNode("DoctorID", "");
-                    roomdata.AppendChild(DoctorID);
+                    item.AppendChild(DoctorID);
 
                     System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", "");
-                    roomdata.AppendChild(DoctorName);
+                    item.AppendChild(DoctorName);
 
                     System.Xml.XmlElement DoctorLevel = toXML.CreateNode("DoctorLevel", "");
-                    roomdata.AppendChild(DoctorLevel);
+                    item.AppendChild(DoctorLevel);
 
-                    responselist.AppendChild(roomdata);
+                    responselist.AppendChild(item);
                     toXML.SetNodeValue("response", responselist);
                 }
             }
@@ -524,18 +524,18 @@ namespace SelfPaying
                 toXML.SetNodeValue("response", responseMsg);
 
                 System.Xml.XmlElement responselist = toXML.CreateNode("List", null); //header element
-                System.Xml.XmlElement roomdata = toXML.CreateNode("Item", null);
+                System.Xml.XmlElement item = toXML.CreateNode("Item", null);
 
                 System.Xml.XmlElement DoctorID = toXML.CreateNode("DoctorID", "");
-                roomdata.AppendChild(DoctorID);
+                item.AppendChild(DoctorID);
 
                 System.Xml.XmlElement DoctorName = toXML.CreateNode("DoctorName", "");
-                roomdata.AppendChild(DoctorName);
+                item.AppendChild(DoctorName);
 
                 System.Xml.XmlElement DoctorLevel = toXML.CreateNode("DoctorLevel", "");
-                roomdata.AppendChild(DoctorLevel);
+                item.AppendChild(DoctorLevel);
 
-                responselist.AppendChild(roomdata);
+                responselist.AppendChild(item);
                 toXML.SetNodeValue("response", responselist);
             }
             return toXML.GetXmlString();
